@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Has no members of its own and behaves exactly as a Bullet.
+/// </summary>
+public class FrozenField : Bullet {
+}
