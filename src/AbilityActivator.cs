@@ -387,7 +387,7 @@ public class AbilityActivator : MonoBehaviour {
         if (playerController != null)
         {
             networkAgent = playerController.transform.GetComponent<NetworkAgent>();
-            if (playerController == PlayerSpawner.myActivePlayer)
+            if (playerController.gameObject == PlayerSpawner.myActivePlayer)
             {
                 isPlayer = true;
             }

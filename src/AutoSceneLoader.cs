@@ -3,7 +3,7 @@ using UnityEngine;
 public class AutoSceneLoader: MonoBehaviour {
 
    private void Start () {
-        SceneLoader.LoadLevel("menu");
+        SceneLoader.LoadLevel("menu", null);
         InitializeAds();
     }
 

@@ -206,7 +206,7 @@ public class Bullet : MonoBehaviour
     /// it; the caller then treats the shot as not landing. Component lookups are cached per
     /// collider and team, so repeated hits on the same collider skip GetComponent.
     /// </summary>
-    protected bool SetDamage(Collider otherCol, Vector3 _initialPos, Vector3 hitPos, float damageCoefficient, bool spawnHitEffect, bool destroyAfterHit, bool passThroughFriend = false)
+    protected bool SetDamage(Collider otherCol, Vector3 _initialPos, Vector3 hitPos, float damageCoefficient = 1f, bool spawnHitEffect = false, bool destroyAfterHit = false, bool passThroughFriend = false)
     {
         stopForceCorrected = stopForce * damageCoefficient;
         stopForceVector = (hitPos - _initialPos).normalized * stopForceCorrected;

@@ -202,7 +202,7 @@ public class BulletHomingMissile : BulletSlow
 			return;
 		}
 
-		if(layerMaskEnemy.Contains(other.gameObject.layer))
+		if((layerMaskEnemy & (1 << other.gameObject.layer)) != 0)
 		{
 			collided = true;
 

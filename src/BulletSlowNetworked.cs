@@ -277,7 +277,7 @@ public class BulletSlowNetworked : Bullet {
         {
             // True only when the hit object's layer bit is already in layerMaskUnhittable, i.e.
             // OR-ing it in changes nothing; then the body freezes instead of bouncing.
-            if ((layerMaskUnhittable.value | (1 << other.gameObject.layer)) == layerMaskUnhittable.value)
+            if ((layerMaskUnhittable | (1 << other.gameObject.layer)) == layerMaskUnhittable)
             {
                 rb.isKinematic = true;
             }

@@ -385,7 +385,7 @@ public class CharacterStats : MonoBehaviour
         {
             damageCoeffArmor = damageCoeffAcid;
         }
-        else if (damageTypeId == (int)Bullet.DamageType.Electricity)
+        else if (damageTypeId == (int)Bullet.DamageType.Electicity)
         {
             damageCoeffArmor = damageCoeffElecticity;
         }

@@ -415,8 +415,8 @@ public class Director : PunBehaviour, IPunObservable
 		missionData = MissionDataContainer.GetMissionData();
 
         damageTypeList.Add((int)Bullet.DamageType.Ballistic);
-        damageTypeList.Add((int)Bullet.DamageType.Laser);
-        damageTypeList.Add((int)Bullet.DamageType.Flame);
+        damageTypeList.Add((int)Bullet.DamageType.Fire);
+        damageTypeList.Add((int)Bullet.DamageType.Frost);
 	}
 
 

@@ -10,6 +10,8 @@ public class ForceField : MonoBehaviour {
 
     #region Public_VARIABLES
 
+    public bool Enabled;
+
     // hit volume action
     public virtual bool RecieveDamage( float damage, Vector3 hitPos, int TeamId, int PlayerId ) { return false; }
 
@@ -17,8 +19,16 @@ public class ForceField : MonoBehaviour {
     public virtual void RechargeForceField() { }
 
 
+    public virtual void UpgradeHp(float hpCoef) { }
+
+
     // return active player id, shield related
     public virtual int ActorId { get { return 0; } }
 
     #endregion Public_VARIABLES
+}
+
+public enum ForceFieldType
+{
+    ForceFieldNormal
 }

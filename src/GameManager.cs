@@ -233,8 +233,8 @@ public class GameManager : UIManager
             currencyCount = score / (int)scoreToCrystalsPrice;
         }
 
-        // Mission currency is added only for a win in a mode other than Deathmatch or None.
-        if (win == true && PlayerSpawner.MyGameMode != PlayerSpawner.GameMode.Deathmatch && PlayerSpawner.MyGameMode != PlayerSpawner.GameMode.None)
+        // Mission currency is added only for a win in a mode other than Deathmatch or Empty.
+        if (win == true && PlayerSpawner.MyGameMode != PlayerSpawner.GameMode.Deathmatch && PlayerSpawner.MyGameMode != PlayerSpawner.GameMode.Empty)
         {
             currencyCount += MissionDataContainer.GetMissionData().currencyReward;
         }

@@ -43,7 +43,7 @@ public class PriceChecker : MonoBehaviour
 
         // All three weapon types index the same list, and any type not named here uses the
         // material list. An id past a list's end throws IndexOutOfRangeException.
-        if (itemType == ArmoryManager.ItemType.MachineGun || itemType == ArmoryManager.ItemType.Secondary || itemType == ArmoryManager.ItemType.Special)
+        if (itemType == ArmoryManager.ItemType.Primary || itemType == ArmoryManager.ItemType.Secondary || itemType == ArmoryManager.ItemType.Special)
         {
             return int.Parse(pricesWeaponsArr[itemId]);
         }

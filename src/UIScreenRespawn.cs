@@ -48,9 +48,9 @@ public class UIScreenRespawn : UIScreen {
                 gameRestartingTextGo.SetActive(true);
             }
         } else {
-            // Team colours apply only in TeamAssault and SinglePlayer: TeamId 0 is red and any
+            // Team colours apply only in TeamAssault and Single: TeamId 0 is red and any
             // other id is blue.
-            if (PlayerSpawner.MyGameMode == PlayerSpawner.GameMode.TeamAssault || PlayerSpawner.MyGameMode == PlayerSpawner.GameMode.SinglePlayer) {
+            if (PlayerSpawner.MyGameMode == PlayerSpawner.GameMode.TeamAssault || PlayerSpawner.MyGameMode == PlayerSpawner.GameMode.Single) {
                 if (switchTeamButton != null && !teamChanged) {
                     switchTeamButton.SetActive(true);
                 }

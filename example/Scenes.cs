@@ -1,0 +1,169 @@
+using System;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+/// <summary>
+/// The host's part of the scenes: each builder creates only the root objects that the scene's
+/// scripts find by name, tag or type; the rest comes from the Resources prefabs.
+/// Tests call RegisterAll() too, then load a scene by name.
+/// </summary>
+public static class Scenes
+{
+	/// <summary>The boot scene (the log calls it "StartScene"): AutoSceneLoader loads "menu".</summary>
+	public const string StartScene = "StartScene";
+	public const string Menu = "menu";
+	public const string GDPR = "GDPR";
+	public const string AppodealDemo = "AppodealDemo";
+	public const string MenuPrefab = "MainMenu";
+	public const string GDPRPrefab = "GDPRConsent";
+
+	/// <summary>The map scenes named by the SceneLoader prefab's SceneData (room "map" = index).</summary>
+	public static readonly string[] Maps = {
+		"game_level0", "game_level1", "game_level2", "game_level3", "game_level4",
+		"game_level5", "game_level6", "game_level7", "game_level8", "game_level9"
+	};
+
+	public static void RegisterAll()
+	{
+		Engine.RegisterScene(StartScene, BuildStartScene);
+		Engine.RegisterScene(Menu, BuildMenu);
+		Engine.RegisterScene(GDPR, BuildGDPR);
+		Engine.RegisterScene(AppodealDemo, BuildAppodealDemo);
+		foreach (string map in Maps)
+		{
+			string sceneName = map;
+			Engine.RegisterScene(sceneName, () => BuildMap(sceneName));
+		}
+	}
+
+	public static void BuildStartScene()
+	{
+		new GameObject("AutoSceneLoader").AddComponent<AutoSceneLoader>();
+	}
+
+	/// <summary>
+	/// Main menu: EventSystem, camera presets, the camera, the ad wrapper and the MenuCreator that
+	/// instantiates the menu prefab (MenuManager with its screens) in its Awake.
+	/// </summary>
+	public static void BuildMenu()
+	{
+		BuildEventSystem();
+		BuildCameraPositions(
+			Preset(CameraStaticPosition.CameraPosType.DefaultCenter, new Vector3(0f, 2f, -6f), 10f),
+			Preset(CameraStaticPosition.CameraPosType.DefaultArmoryMain, new Vector3(0f, 1.8f, -4f), 5f),
+			Preset(CameraStaticPosition.CameraPosType.DefaultArmoryPlayer, new Vector3(1f, 1.5f, -3f), 5f),
+			Preset(CameraStaticPosition.CameraPosType.DefaultArmoryWeapon, new Vector3(0.5f, 1.2f, -1.5f), 0f),
+			Preset(CameraStaticPosition.CameraPosType.DefaultArmorySupport, new Vector3(-1f, 2f, -3f), 10f),
+			Preset(CameraStaticPosition.CameraPosType.DefaultArmoryVehicle, new Vector3(0f, 3f, -8f), 15f));
+		BuildCamera();
+		new GameObject("AdManager").AddComponent<AdManager>();
+		AddConfigured<MenuCreator>(new GameObject("MenuCreator"), mc => mc.menuPrefab = Resources.Load<GameObject>(MenuPrefab));
+	}
+
+	/// <summary>Consent dialog: GDPRmanager with its two pop-ups (GDPRconsentMain, GDPRconsentYes).</summary>
+	public static void BuildGDPR()
+	{
+		BuildEventSystem();
+		UnityEngine.Object.Instantiate(Resources.Load<GameObject>(GDPRPrefab));
+	}
+
+	/// <summary>Consent known: initialise the ads and go on to the menu.</summary>
+	public static void BuildAppodealDemo()
+	{
+		BuildEventSystem();
+		new GameObject("AutoSceneLoader").AddComponent<AutoSceneLoader>();
+	}
+
+	/// <summary>
+	/// A map: camera presets, the camera, player and base spawn points and "Respawn" points.
+	/// </summary>
+	public static void BuildMap(string sceneName)
+	{
+		BuildEventSystem();
+		BuildCameraPositions(
+			Preset(CameraStaticPosition.CameraPosType.DefaultCenter, new Vector3(0f, 20f, -20f), 40f),
+			Preset(CameraStaticPosition.CameraPosType.DefaultTeam1, new Vector3(0f, 20f, -40f), 30f),
+			Preset(CameraStaticPosition.CameraPosType.DefaultTeam2, new Vector3(0f, 20f, 40f), 30f));
+		BuildCamera();
+
+		Point("PlayerSpawnPosPVE", new Vector3(0f, 0f, -20f));
+		Point("PlayerSpawnPosAssault1", new Vector3(0f, 0f, -30f));
+		Point("PlayerSpawnPosAssault2", new Vector3(0f, 0f, 30f));
+		Point("BaseSpawnPos1", new Vector3(0f, 0f, -40f));
+		Point("BaseSpawnPos2", new Vector3(0f, 0f, 40f));
+		Vector3[] respawns = {
+			new Vector3(-25f, 0f, 10f), new Vector3(25f, 0f, 10f),
+			new Vector3(-25f, 0f, 30f), new Vector3(25f, 0f, 30f)
+		};
+		for (int i = 0; i < respawns.Length; i++)
+		{
+			Point("RespawnPoint" + i, respawns[i]).tag = "Respawn";
+		}
+	}
+
+	// ------------------------------------------------------------------ pieces
+
+	public static GameObject BuildEventSystem()
+	{
+		GameObject go = new GameObject("EventSystem");
+		go.AddComponent<EventSystem>();
+		return go;
+	}
+
+	private struct CameraPreset
+	{
+		public CameraStaticPosition.CameraPosType type;
+		public Vector3 position;
+		public float pitch;
+	}
+
+	private static CameraPreset Preset(CameraStaticPosition.CameraPosType type, Vector3 position, float pitch)
+	{
+		return new CameraPreset { type = type, position = position, pitch = pitch };
+	}
+
+	/// <summary>"CameraPositions" with one CameraStaticPosition child per preset (GameCamera finds them).</summary>
+	private static GameObject BuildCameraPositions(params CameraPreset[] presets)
+	{
+		GameObject root = new GameObject("CameraPositions");
+		foreach (CameraPreset preset in presets)
+		{
+			GameObject go = new GameObject(preset.type.ToString());
+			go.transform.SetParent(root.transform);
+			go.transform.position = preset.position;
+			go.transform.rotation = Quaternion.Euler(preset.pitch, 0f, 0f);
+			go.AddComponent<CameraStaticPosition>().cameraPosType = preset.type;
+		}
+		return root;
+	}
+
+	/// <summary>The scene camera; built after "CameraPositions", which GameCamera's Awake looks up.</summary>
+	private static GameObject BuildCamera()
+	{
+		GameObject go = new GameObject("GameCamera");
+		go.tag = "MainCamera";
+		go.AddComponent<Camera>();
+		go.AddComponent<GameCamera>();
+		return go;
+	}
+
+	private static GameObject Point(string name, Vector3 position)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.position = position;
+		return go;
+	}
+
+	/// <summary>
+	/// Adds a component whose serialized fields must be set before its Awake, as a scene file
+	/// would: the object is built inactive and activated afterwards.
+	/// </summary>
+	private static T AddConfigured<T>(GameObject go, Action<T> configure) where T : Component
+	{
+		go.SetActive(false);
+		T component = go.AddComponent<T>();
+		configure(component);
+		go.SetActive(true);
+		return component;
+	}
+}

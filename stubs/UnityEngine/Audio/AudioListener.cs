@@ -1,0 +1,7 @@
+// Stand-in for UnityEngine's AudioListener.
+namespace UnityEngine
+{
+    public class AudioListener : Behaviour
+    {
+    }
+}

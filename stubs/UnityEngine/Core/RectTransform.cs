@@ -1,0 +1,5 @@
+// Stand-in for UnityEngine.RectTransform's declaration (the UI part adds its members).
+namespace UnityEngine
+{
+    public partial class RectTransform : Transform { }
+}

@@ -1,0 +1,9 @@
+// Stand-in for UnityEngine.Space (the frame Transform moves in).
+namespace UnityEngine
+{
+    public enum Space
+    {
+        World = 0,
+        Self = 1
+    }
+}

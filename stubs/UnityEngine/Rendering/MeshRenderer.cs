@@ -1,0 +1,7 @@
+// Stand-in for UnityEngine's MeshRenderer.
+namespace UnityEngine
+{
+    public class MeshRenderer : Renderer
+    {
+    }
+}
