@@ -16,6 +16,9 @@ public static class Scenes
 	public const string AppodealDemo = "AppodealDemo";
 	public const string MenuPrefab = "MainMenu";
 	public const string GDPRPrefab = "GDPRConsent";
+	/// <summary>The game scene's HUD with its GameManager, and the per-scene network setup.</summary>
+	public const string GameManagerPrefab = "GameManager";
+	public const string PlayerSpawnerPrefab = "PlayerSpawner";
 
 	/// <summary>The map scenes named by the SceneLoader prefab's SceneData (room "map" = index).</summary>
 	public static readonly string[] Maps = {
@@ -75,7 +78,8 @@ public static class Scenes
 	}
 
 	/// <summary>
-	/// A map: camera presets, the camera, player and base spawn points and "Respawn" points.
+	/// A map: camera presets, the camera, player and base spawn points, "Respawn" points, then the
+	/// GameManager (HUD screens) and the PlayerSpawner, which spawn the director and the player.
 	/// </summary>
 	public static void BuildMap(string sceneName)
 	{
@@ -99,6 +103,9 @@ public static class Scenes
 		{
 			Point("RespawnPoint" + i, respawns[i]).tag = "Respawn";
 		}
+
+		UnityEngine.Object.Instantiate(Resources.Load<GameObject>(GameManagerPrefab));
+		UnityEngine.Object.Instantiate(Resources.Load<GameObject>(PlayerSpawnerPrefab));
 	}
 
 	// ------------------------------------------------------------------ pieces

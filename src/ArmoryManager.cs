@@ -728,8 +728,8 @@ public class ArmoryManager : MonoBehaviour {
 
     void CreateReserveWeaponNumSave()
     {
-        // The three ids are joined with no separator. Example: 10, 0 and 30 give "10030".
-        string numSave = activePrimaryWeaponId + "" + activeSecondaryWeaponId + "" + activeSpecialWeaponId;
+        // The three ids are joined with ':' as WeaponManager.LoadActiveWeaponIds checks them. Example: 10, 0 and 30 give "10:0:30".
+        string numSave = activePrimaryWeaponId + ":" + activeSecondaryWeaponId + ":" + activeSpecialWeaponId;
         appId = B64X.Encrypt(numSave.ToString(), MenuManager.MidState);
 
         // appId keeps a copy of the stored string.

@@ -38,7 +38,8 @@ public static class PhotonCloud
         PhotonNetwork.RoomListChanged();
     }
 
-    internal static RoomInfo[] GetLobbyList()
+    /// <summary>What a client in the lobby is shown: visible rooms with their lobby-listed properties.</summary>
+    public static RoomInfo[] GetLobbyList()
     {
         List<RoomInfo> list = new List<RoomInfo>();
         foreach (Room room in rooms)

@@ -27,5 +27,27 @@ namespace Game.Tests
 
             Assert.Equal(2, CurrencyExpManager.GetCurrencyCount());
         }
+
+        [Fact]
+        public void ExperienceRaisesTheLevelShownInTheTopBarWithANewLevelNotice()
+        {
+            BootToMenu();
+            Transform notices = Object.FindObjectOfType<NotificationsManager>().notificationsScreenPanel;
+
+            // Level n (0-based) starts at 3000 * n^1.35: level 1 spans 3000 to 7647.
+            CurrencyExpManager.ChangeExperienceCount(5000);
+
+            Assert.Equal(1, ExperienceVisualizer.GetLevel());
+            Assert.Equal("2", Find<UnityEngine.UI.Text>("LevelText").text);
+            Assert.Equal("2000/4647", Find<UnityEngine.UI.Text>("XpText").text);
+            Assert.Equal("rank_1", Find<UnityEngine.UI.Image>("RankImage").sprite.name);
+            Assert.Single(notices.GetComponentsInChildren<NotificationPanel>());
+
+            CurrencyExpManager.ChangeExperienceCount(100);
+
+            Assert.Equal("2100/4647", Find<UnityEngine.UI.Text>("XpText").text);
+            Assert.Single(notices.GetComponentsInChildren<NotificationPanel>());
+            AssertNoErrors();
+        }
     }
 }

@@ -1,5 +1,8 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -7,18 +10,56 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Shared fixture: every test starts in an empty stand-in world with a fresh PlayerPrefs folder
-    // and the example's scene builders registered.
+    // Shared fixture: every test starts as a fresh run of the program: an empty stand-in world, the
+    // static fields of the game and the stand-ins as they were at start, a fresh PlayerPrefs folder.
     public abstract class GameTest : IDisposable
     {
         readonly string prefsDir;
+        static readonly List<KeyValuePair<FieldInfo, object>> startStatics = new List<KeyValuePair<FieldInfo, object>>();
+
+        static GameTest()
+        {
+            foreach (Type type in typeof(Engine).Assembly.GetTypes())
+            {
+                if (type.ContainsGenericParameters)
+                    continue;
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (field.IsLiteral)
+                        continue;
+                    try { startStatics.Add(new KeyValuePair<FieldInfo, object>(field, field.GetValue(null))); }
+                    catch (TypeInitializationException) { }
+                }
+            }
+        }
 
         protected GameTest()
         {
+            Engine.Reset();
+            RestoreStatics();
             prefsDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(prefsDir);
             Environment.SetEnvironmentVariable("PLAYERPREFS_DIR", prefsDir);
             Engine.Reset();
+        }
+
+        /// <summary>Static fields back to their start values; collections that were empty at start are emptied.</summary>
+        static void RestoreStatics()
+        {
+            foreach (KeyValuePair<FieldInfo, object> start in startStatics)
+            {
+                object value = start.Value;
+                bool emptyCollection = value is ICollection collection && collection.Count == 0;
+                if (start.Key.IsInitOnly)
+                {
+                    if (emptyCollection && start.Key.GetValue(null) is IList list) list.Clear();
+                    else if (emptyCollection && start.Key.GetValue(null) is IDictionary dictionary) dictionary.Clear();
+                    continue;
+                }
+                if (emptyCollection && !(value is Array))
+                    value = Activator.CreateInstance(value.GetType());
+                start.Key.SetValue(null, value);
+            }
         }
 
         /// <summary>Boots as the host does (start scene, AutoSceneLoader) and runs frames until the main menu is up.</summary>
@@ -52,6 +93,17 @@ namespace Game.Tests
         protected static T Find<T>(string name) where T : Component
         {
             return GameObject.Find(name).GetComponent<T>();
+        }
+
+        /// <summary>Runs the action and returns what it logged (Debug writes to standard error).</summary>
+        protected static string LogOf(Action action)
+        {
+            TextWriter old = Console.Error;
+            StringWriter log = new StringWriter();
+            Console.SetError(log);
+            try { action(); }
+            finally { Console.SetError(old); }
+            return log.ToString();
         }
 
         protected static void AssertNoErrors()

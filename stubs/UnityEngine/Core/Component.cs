@@ -20,13 +20,10 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
 
-        public Component GetComponent(System.Type type) { return m_GameObject.GetComponent(type); }
-
         public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
 
         public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(false); }
 
-        public T GetComponentInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentInChildren<T>(includeInactive); }
 
         public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(false); }
 

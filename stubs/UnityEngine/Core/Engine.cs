@@ -457,11 +457,14 @@ namespace UnityEngine
         // ---- reset ----
 
         /// <summary>
-        /// Destroys every object at once (DontDestroyOnLoad ones too, without messages), clears coroutines,
-        /// pending work and time, re-reads PlayerPrefs, then raises OnReset.
+        /// Destroys every object at once (DontDestroyOnLoad ones too; as when the player quits, live
+        /// objects get only OnDisable, so static event subscriptions made in OnEnable end), clears
+        /// coroutines, pending work and time, re-reads PlayerPrefs, then raises OnReset.
         /// </summary>
         public static void Reset()
         {
+            foreach (GameObject go in sceneObjects.ToArray())
+                if (!go.destroyed && go.m_Transform.m_Parent == null && go.IsLive) Deactivate(go);
             foreach (GameObject go in sceneObjects.ToArray())
                 if (!go.destroyed) DestroyGameObject(go, false);
             sceneObjects.Clear();

@@ -84,6 +84,14 @@ namespace UnityEngine
             return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
         }
 
+        /// <summary>Like Unity's serializer, builds a [Serializable] class even without a parameterless constructor.</summary>
+        private static object NewObject(Type t)
+        {
+            if (t.IsValueType || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                return Activator.CreateInstance(t, true);
+            return System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+        }
+
         // ---- copying (Instantiate) ----
 
         /// <summary>Copies the serialized fields of src into dst; Object references found in map are remapped.</summary>
@@ -122,7 +130,7 @@ namespace UnityEngine
                 return list;
             }
             if (!IsSerializableType(t)) return v;
-            object copy = t.IsValueType ? System.Runtime.CompilerServices.RuntimeHelpers.GetObjectValue(v) : Activator.CreateInstance(t, true);
+            object copy = t.IsValueType ? System.Runtime.CompilerServices.RuntimeHelpers.GetObjectValue(v) : NewObject(t);
             foreach (FieldInfo f in GetFields(t))
                 f.SetValue(copy, CopyValue(f.GetValue(v), f.FieldType, map, depth + 1));
             return copy;
@@ -200,7 +208,7 @@ namespace UnityEngine
                 return list;
             }
             if (depth > MaxDepth || e.ValueKind != JsonValueKind.Object) return t.IsValueType ? Activator.CreateInstance(t) : null;
-            object instance = Activator.CreateInstance(t, true);
+            object instance = NewObject(t);
             FillFields(instance, e, resolver, depth);
             return instance;
         }

@@ -16,20 +16,7 @@ namespace UnityEngine
         /// <summary>Belongs to the DontDestroyOnLoad scene.</summary>
         internal bool dontDestroyOnLoad;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name) : this(name, false) { }
-
-        public GameObject(string name, params Type[] components) : this(name, false)
-        {
-            if (components == null) return;
-            foreach (Type t in components)
-            {
-                if (t == typeof(Transform)) continue;
-                if (t == typeof(RectTransform)) { ReplaceTransform(typeof(RectTransform)); continue; }
-                AddComponent(t);
-            }
-        }
 
         internal GameObject(string name, bool asset)
         {

@@ -79,11 +79,6 @@ namespace UnityEngine
             Engine.ScheduleDestroy(obj, t);
         }
 
-        public static void DestroyImmediate(Object obj)
-        {
-            if (!IsAlive(obj)) return;
-            Engine.DestroyNow(obj);
-        }
 
         /// <summary>Keeps the root GameObject of obj (and its children) alive through scene loads.</summary>
         public static void DontDestroyOnLoad(Object target)
@@ -140,9 +135,5 @@ namespace UnityEngine
             return (T)Cloner.Clone(original, null, true, position, rotation);
         }
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)Cloner.Clone(original, parent, true, position, rotation);
-        }
     }
 }

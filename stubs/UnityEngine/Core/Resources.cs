@@ -131,7 +131,7 @@ namespace UnityEngine
             return go;
         }
 
-        /// <summary>Object fields: "." the root, "A/B" a child path, "res:Name" another prefab, inline ScriptableObjects, named placeholders.</summary>
+        /// <summary>Object fields: "." the root, "A/B" a child path, "res:Name" another prefab, "res:Prefab/field[i]" an asset held by another prefab, inline ScriptableObjects, named placeholders.</summary>
         private static Object Resolve(JsonElement e, Type type, GameObject root, FieldSerializer.ObjectResolver resolver)
         {
             if (e.ValueKind == JsonValueKind.Null || e.ValueKind == JsonValueKind.Undefined) return null;
@@ -158,6 +158,7 @@ namespace UnityEngine
                 return c;
             }
             if (sceneRef || type.IsAbstract) return null;
+            if (e.ValueKind == JsonValueKind.String && e.GetString().StartsWith("res:")) return ResolveShared(e.GetString().Substring(4), type, root);
             Object o;
             try
             {
@@ -176,6 +177,28 @@ namespace UnityEngine
                 if (e.TryGetProperty("name", out n) && n.ValueKind == JsonValueKind.String) o.name = n.GetString();
             }
             return o;
+        }
+
+        /// <summary>"Prefab/field[index]": the asset held by a serialized field of another prefab's root (shared, as one asset in Unity).</summary>
+        private static Object ResolveShared(string spec, Type type, GameObject root)
+        {
+            int slash = spec.LastIndexOf('/');
+            string field = slash < 0 ? "" : spec.Substring(slash + 1);
+            int index = -1;
+            int bracket = field.IndexOf('[');
+            if (bracket >= 0 && field.EndsWith("]") && int.TryParse(field.Substring(bracket + 1, field.Length - bracket - 2), out index)) field = field.Substring(0, bracket);
+            GameObject prefab = slash < 0 ? null : LoadPrefab(spec.Substring(0, slash));
+            if (prefab != null)
+                foreach (Component c in prefab.components)
+                    foreach (System.Reflection.FieldInfo f in FieldSerializer.GetFields(c.GetType()))
+                    {
+                        if (f.Name != field) continue;
+                        object value = f.GetValue(c);
+                        if (index >= 0) value = value is System.Collections.IList list && index < list.Count ? list[index] : null;
+                        if (type.IsInstanceOfType(value)) return (Object)value;
+                    }
+            Debug.LogError("Resources: reference 'res:" + spec + "' not found from prefab " + root.name);
+            return null;
         }
 
         private static Type FindComponentType(string name)

@@ -126,10 +126,6 @@ namespace UnityEngine
             return rotation * d;
         }
 
-        public Vector3 InverseTransformDirection(Vector3 d)
-        {
-            return Quaternion.Inverse(rotation) * d;
-        }
 
         private static float Div(float a, float b)
         {
@@ -160,12 +156,6 @@ namespace UnityEngine
             }
         }
 
-        public int childCount { get { return m_Children.Count; } }
-
-        public Transform GetChild(int index)
-        {
-            return m_Children[index];
-        }
 
         /// <summary>A direct child by name, or a path "A/B" down the children.</summary>
         public Transform Find(string n)

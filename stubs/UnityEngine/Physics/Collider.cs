@@ -10,7 +10,7 @@ namespace UnityEngine
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 
-        public bool isTrigger { get { return m_IsTrigger; } set { m_IsTrigger = value; } }
+        public bool isTrigger { get { return m_IsTrigger; } }
 
         // World axis-aligned bounds of the shape.
         public Bounds bounds

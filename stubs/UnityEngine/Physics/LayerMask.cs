@@ -6,7 +6,6 @@ namespace UnityEngine
     {
         [SerializeField] private int m_Value;
 
-        public int value { get { return m_Value; } set { m_Value = value; } }
 
         public static implicit operator int(LayerMask mask) { return mask.m_Value; }
 

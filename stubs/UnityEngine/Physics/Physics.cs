@@ -5,8 +5,7 @@ namespace UnityEngine
 {
     public static class Physics
     {
-        private static readonly Vector3 DefaultGravity = new Vector3(0f, -9.81f, 0f);
-        private static Vector3 s_Gravity = DefaultGravity;
+        private static readonly Vector3 s_Gravity = new Vector3(0f, -9.81f, 0f);
         private static int s_NextId;
 
         private static readonly HashSet<Collider> s_Colliders = new HashSet<Collider>();
@@ -32,10 +31,9 @@ namespace UnityEngine
             s_Colliders.Clear();
             s_Bodies.Clear();
             s_Contacts.Clear();
-            s_Gravity = DefaultGravity;
         }
 
-        public static Vector3 gravity { get { return s_Gravity; } set { s_Gravity = value; } }
+        public static Vector3 gravity { get { return s_Gravity; } }
 
         internal static int NextId() { return System.Threading.Interlocked.Increment(ref s_NextId); }
 

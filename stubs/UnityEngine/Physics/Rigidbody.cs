@@ -18,11 +18,7 @@ namespace UnityEngine
 
         public bool isKinematic { get { return m_IsKinematic; } set { m_IsKinematic = value; } }
 
-        public bool useGravity { get { return m_UseGravity; } set { m_UseGravity = value; } }
-
-        public float drag { get { return m_Drag; } set { m_Drag = value; } }
-
-        public float mass { get { return m_Mass; } set { m_Mass = value; } }
+        public float drag { get { return m_Drag; } }
 
         internal bool IsLive { get { return !destroyed && gameObject != null && gameObject.activeInHierarchy; } }
 

@@ -51,7 +51,7 @@ namespace UnityEngine
                 m_ConstantMax = constant;
             }
 
-            public float constant { get { return m_ConstantMax; } set { m_ConstantMax = value; } }
+            public float constant { get { return m_ConstantMax; } }
 
             public float constantMin { get { return m_ConstantMin; } }
 

@@ -1,0 +1,256 @@
+using System;
+using System.IO;
+using Assets.Scripts.Common;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    // J9 armory: browse, buy, equip; J10 mod shop; J11 persisted unlocks, loadout and mods;
+    // Back from the armory; J32 the loadout checksum ("TempAppData") WeaponManager checks.
+    public class ArmoryTests : GameTest
+    {
+        static void Press(string buttonName)
+        {
+            Find<Button>(buttonName).onClick.Invoke();
+            Engine.Step();
+        }
+
+        /// <summary>Boots, gets the crystals (before the screen opens: a gain presses Back) and opens the armory.</summary>
+        static ArmoryManager OpenArmory(int crystals = 0)
+        {
+            BootToMenu();
+            if (crystals > 0)
+                CurrencyExpManager.ChangeCurrencyCount(crystals);
+            Press("ArmoryButton");
+            Engine.Step(20);
+            Assert.Equal(UIScreen.UIScreenType.MenuArmoryUI, ActiveScreen());
+            return ObjectFinder.GetArmorymanager();
+        }
+
+        /// <summary>ArmoryManager shows one action button at (0, 0) and moves the others 500 down.</summary>
+        static bool Shown(string buttonName)
+        {
+            return Find<RectTransform>(buttonName).anchoredPosition == Vector2.zero;
+        }
+
+        static string Info(string row)
+        {
+            return Find<Text>(row + "Value").text;
+        }
+
+        static string Log(Action action)
+        {
+            TextWriter old = Console.Error;
+            StringWriter log = new StringWriter();
+            Console.SetError(log);
+            try { action(); }
+            finally { Console.SetError(old); }
+            return log.ToString();
+        }
+
+        // ------------------------------------------------------------------ J9
+
+        [Fact]
+        public void APlayerBrowsesBuysAndEquipsAWeapon()
+        {
+            ArmoryManager armory = OpenArmory(1000);
+            Assert.Equal(ArmoryManager.ItemType.Armory, armory.ActiveItemType);
+
+            Press("PrimaryTypeButton");
+            Assert.True(GameObject.Find("PrimaryList").activeSelf);
+            Assert.Equal("Assault Rifle", Info("PrimaryNameInfo"));
+            Assert.True(Shown("CustomizeButton"));
+
+            // Carbine: 300 crystals, level 1, which level 0 may buy (one level early).
+            Press("Primary11Button");
+            Assert.Equal("Carbine", Info("PrimaryNameInfo"));
+            Assert.True(Shown("BuyButton"));
+            Assert.Equal("300", Find<Text>("ItemPriceText").text);
+
+            Press("BuyButton");
+            Assert.Equal(700, CurrencyExpManager.GetCurrencyCount());
+            Assert.Equal(2, ItemUnlocksData.GetWeaponData(11).unl);
+            Assert.Equal(11, PlayerPrefs.GetInt(ArmoryManager.primaryWeaponPrefsKey));
+            Assert.True(Shown("CustomizeButton"));
+            Assert.False(Find<ArmoryItemButton>("Primary11Button").pricePanel.activeSelf);
+            Assert.Equal("equipped", Find<Image>("Primary11Status").sprite.name);
+            AssertNoErrors();
+        }
+
+        [Fact]
+        public void WithTooFewCrystalsBuyOpensTheGetCrystalsVideoAndChangesNothing()
+        {
+            OpenArmory(100);
+            Press("PrimaryTypeButton");
+            Press("Primary11Button");
+
+            string log = Log(() => Press("BuyButton"));
+
+            Assert.Contains("AddCount", log);
+            Assert.Equal(100, CurrencyExpManager.GetCurrencyCount());
+            Assert.Equal(1, ItemUnlocksData.GetWeaponData(11).unl);
+            Assert.Equal(10, PlayerPrefs.GetInt(ArmoryManager.primaryWeaponPrefsKey));
+        }
+
+        [Fact]
+        public void AnItemTwoLevelsAheadShowsTheLevelItNeedsInsteadOfBuy()
+        {
+            OpenArmory(1000);
+            Press("PrimaryTypeButton");
+
+            Press("Primary14Button");
+
+            Assert.False(Shown("BuyButton"));
+            Assert.True(Shown("LevelReqButton"));
+            Assert.Equal("2", Find<Text>("ItemLevelReqText").text);
+            Assert.Equal(1000, CurrencyExpManager.GetCurrencyCount());
+        }
+
+        // ------------------------------------------------------------------ J10
+
+        [Fact]
+        public void AModIsPreviewedBoughtForItsShareOfTheItemPriceAndOwnedModsActivate()
+        {
+            OpenArmory(1000);
+            Press("PrimaryTypeButton");
+            Press("CustomizeButton");
+            Assert.True(GameObject.Find("ItemModList").activeSelf);
+            Assert.Equal("No Attachment", Find<Text>("ModNameText").text);
+            Assert.True(GameObject.Find("ModActivatedText").activeSelf);
+            Assert.Equal("30 ", Info("ModDamageInfo"));
+
+            // A locked mod: its bonus is previewed in the stats, its price is 0.25 x 800.
+            Press("SwipeRightButton");
+            Assert.Equal("Compensator", Find<Text>("ModNameText").text);
+            Assert.Equal("200", Find<Text>("ModPriceText").text);
+            Assert.Equal("30 <color=#059400>[+6]</color>", Info("ModDamageInfo"));
+
+            Press("PurchaseButton");
+            Assert.Equal(800, CurrencyExpManager.GetCurrencyCount());
+            WeaponDataModel rifle = ItemUnlocksData.GetWeaponData(10);
+            Assert.Equal(1, rifle.ba);
+            Assert.Equal(2, rifle.bad[1]);
+            Assert.True(GameObject.Find("ModActivatedText").activeSelf);
+
+            // Swiping onto an owned mod installs it at once.
+            Press("SwipeRightButton");
+            Assert.Equal(0, ItemUnlocksData.GetWeaponData(10).ba);
+            Assert.True(GameObject.Find("ModActivatedText").activeSelf);
+            AssertNoErrors();
+        }
+
+        [Fact]
+        public void AMaterialIsShownOnThePreviewModelAndTooFewCrystalsBuyNothing()
+        {
+            OpenArmory(100);
+            Press("CharacterTypeButton");
+            Press("CustomizeButton");
+            Renderer body = Find<Renderer>("CharacterBody0");
+            Assert.Equal("CharacterMaterial_Factory", body.sharedMaterial.name);
+
+            Press("SwipeRightButton");
+            Assert.Equal("Desert", Find<Text>("ModNameText").text);
+            Assert.Equal("CharacterMaterial_Desert", body.sharedMaterial.name);
+            string log = Log(() => Press("PurchaseButton"));
+
+            Assert.Contains("AddCount", log);
+            Assert.Equal(100, CurrencyExpManager.GetCurrencyCount());
+            Assert.Equal(0, ItemUnlocksData.GetCharacterData(0).mt);
+            Assert.Equal(1, ItemUnlocksData.GetCharacterData(0).mtd[1]);
+        }
+
+        // ------------------------------------------------------------------ J11
+
+        [Fact]
+        public void UnlocksLoadoutAndModsSurviveARestart()
+        {
+            OpenArmory(2000);
+            Press("PrimaryTypeButton");
+            Press("Primary11Button");
+            Press("BuyButton");
+            Press("CustomizeButton");
+            Press("SwipeRightButton");
+            Press("PurchaseButton");
+            Press("WeaponMaterialTab");
+            Press("SwipeRightButton");
+            Press("PurchaseButton");
+
+            Engine.Reset();
+            OpenArmory();
+            Press("PrimaryTypeButton");
+
+            Assert.Equal("Carbine", Info("PrimaryNameInfo"));
+            Assert.False(Find<ArmoryItemButton>("Primary11Button").pricePanel.activeSelf);
+            WeaponDataModel carbine = ItemUnlocksData.GetWeaponData(11);
+            Assert.Equal(1, carbine.ba);
+            Assert.Equal(new[] { 2, 2 }, carbine.bad);
+            Assert.Equal(1, carbine.mt);
+            Assert.Equal(2, carbine.mtd[1]);
+            Assert.Equal(1, carbine.mtd[2]);
+            Assert.Equal(2000 - 300 - 75 - 36, CurrencyExpManager.GetCurrencyCount());
+            AssertNoErrors();
+        }
+
+        // ------------------------------------------------------------------ Back
+
+        [Fact]
+        public void BackLeavesTheModShopThenTheCategoryThenTheArmory()
+        {
+            ArmoryManager armory = OpenArmory();
+            Press("PrimaryTypeButton");
+            Press("CustomizeButton");
+
+            Press("BackButton");
+            Assert.True(GameObject.Find("PrimaryList").activeSelf);
+            Assert.Equal(ArmoryManager.ItemType.Primary, armory.ActiveItemType);
+
+            Press("BackButton");
+            Assert.True(GameObject.Find("ArmoryCategoryList").activeSelf);
+            Assert.Equal(ArmoryManager.ItemType.Armory, armory.ActiveItemType);
+
+            Input.SimulateKeyDown(KeyCode.Escape);
+            Engine.Step(300);
+            Assert.Equal(UIScreen.UIScreenType.MenuMainUI, ActiveScreen());
+            Vector3 center = GameObject.Find("CameraPositions/DefaultCenter").transform.position;
+            Assert.True(Vector3.Distance(center, Find<Camera>("GameCamera").transform.position) < 0.05f);
+            AssertNoErrors();
+        }
+
+        // ------------------------------------------------------------------ J32
+
+        /// <summary>An autopilot character, as Ai starts it: its WeaponManager loads the saved loadout and checks it.</summary>
+        static void StartAutopilotWeapons()
+        {
+            GameObject go = new GameObject("Autopilot");
+            go.SetActive(false);
+            go.AddComponent<ComponentFinder>();
+            go.AddComponent<CharacterStats>();
+            go.AddComponent<PhotonView>();
+            go.AddComponent<NetworkAgent>();
+            WeaponManager weapons = go.AddComponent<WeaponManager>();
+            weapons.primaryWeaponNum = -1;
+            go.SetActive(true);
+            weapons.InitializePlayerWeaponManager(false, true);
+        }
+
+        [Fact]
+        public void TheLoadoutChecksumTheArmoryWritesPassesWeaponManagersCheckAndATamperedLoadoutDisconnects()
+        {
+            OpenArmory(1000);
+            Press("PrimaryTypeButton");
+            Press("Primary11Button");
+            Press("BuyButton");
+            Assert.Equal("11:0:30", B64X.Decrypt(PlayerPrefs.GetString("TempAppData"), MenuManager.MidState));
+            PhotonNetwork.offlineMode = true;
+
+            StartAutopilotWeapons();
+            Assert.True(PhotonNetwork.connected);
+
+            PlayerPrefs.SetInt(ArmoryManager.primaryWeaponPrefsKey, 26);
+            StartAutopilotWeapons();
+            Assert.False(PhotonNetwork.connected);
+        }
+    }
+}

@@ -1,0 +1,168 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    // J14 match lifecycle, J15 Survive, J16 spawning the player.
+    public class MatchTests : GameTest
+    {
+        /// <summary>Starts the first mission (Survive on game_level0) from the mission map, as a player does.</summary>
+        static void StartSurvive()
+        {
+            BootToMenu();
+            Find<Button>("PlayButton").onClick.Invoke();
+            Engine.Step(20);
+            Find<Button>("StartMissionButton").onClick.Invoke();
+            RunUntilScene("game_level0");
+            // GameManager spawns the player two frames after its Start.
+            Engine.Step(10);
+        }
+
+        static void RunUntilScene(string sceneName)
+        {
+            for (int i = 0; i < 300 && SceneManager.GetActiveScene().name != sceneName; i++)
+                Engine.Step();
+            Assert.Equal(sceneName, SceneManager.GetActiveScene().name);
+            // SceneLoader ends its load (and lets the next one in) a frame after the switch.
+            Engine.Step(2);
+        }
+
+        /// <summary>The wave's enemies: AI characters of the -777 team.</summary>
+        static List<SearchableCharacter> Enemies()
+        {
+            return CharacterStats.searhableCharacters.FindAll(sc => sc.scTeamId == -777 && !sc.scIsPlayer);
+        }
+
+        [Fact]
+        public void StartingASurviveMissionSpawnsThePlayerAndTheDirectorAndShowsTheHud()
+        {
+            // The loadout chosen in the armory: character 1, primary weapon 11.
+            PlayerPrefs.SetInt(ArmoryManager.characterPrefsKey, 1);
+            PlayerPrefs.SetInt(ArmoryManager.primaryWeaponPrefsKey, 11);
+            StartSurvive();
+
+            GameObject player = PlayerSpawner.myActivePlayer;
+            Assert.NotNull(player);
+            Assert.StartsWith("HeavyTrooper", player.name);
+            Assert.Equal(11, player.GetComponent<WeaponManager>().ActiveWeaponNum);
+            Assert.Equal(GameObject.Find("PlayerSpawnPosPVE").transform.position, player.transform.position);
+            Assert.True(player.GetComponent<PlayerController>().enabled);
+            Assert.True(player.GetComponent<NetworkAgent>().IsPlayer);
+            Assert.Equal(0, player.GetComponent<NetworkAgent>().PlayerId);
+            Assert.IsType<DirectorSurvive>(ObjectFinder.GetDirector());
+            Assert.Equal("Director", ObjectFinder.GetDirector().gameObject.tag);
+            Assert.Equal(PlayerSpawner.GameMode.Survive, PlayerSpawner.MyGameMode);
+            Assert.Equal(0, PlayerSpawner.myScoreCounter.playerId);
+            Assert.Equal(UIScreen.UIScreenType.GameMainUI, ActiveScreen());
+            AssertNoErrors();
+        }
+
+        [Fact]
+        public void TheFirstSurviveWaveSpawnsEnemiesAtTheRespawnPoints()
+        {
+            StartSurvive();
+            List<Vector3> respawns = new List<Vector3>();
+            foreach (GameObject point in GameObject.FindGameObjectsWithTag("Respawn"))
+                respawns.Add(point.transform.position);
+
+            // The wave is announced, then spawning starts after a 3 s pause.
+            Assert.Single(Object.FindObjectOfType<NotificationsManager>().notificationsRowsPanel.GetComponentsInChildren<NotificationPanel>());
+            Assert.Contains(GameObject.FindGameObjectsWithTag("Spawner")[0].transform.position, respawns);
+            Assert.Empty(Enemies());
+            for (int i = 0; i < 200 && Enemies().Count == 0; i++)
+                Engine.Step();
+
+            List<SearchableCharacter> enemies = Enemies();
+            Assert.Single(enemies);
+            Assert.Contains(enemies[0].scTransform.position, respawns);
+            Assert.True(enemies[0].GetComponent<Ai>().enabled);
+            // Mission 0 starts with 3 enemies at a time.
+            Engine.Step(100);
+            Assert.Equal(3, Enemies().Count);
+            AssertNoErrors();
+        }
+
+        static void KillPlayer()
+        {
+            CharacterStats player = PlayerSpawner.myActivePlayer.GetComponent<CharacterStats>();
+            player.TakeDamage(Bullet.DamageType.Ballistic, 10000f, 1f, Vector3.zero, Vector3.zero, 0f, 0f, -777);
+            Engine.Step(100);
+        }
+
+        [Fact]
+        public void SurvivingPastTheLastWaveWinsAndLosingTheLastLifeEndsTheMatchWithItsStars()
+        {
+            StartSurvive();
+            GameManager gameManager = ObjectFinder.GetGameManager();
+            // Mission 0 has 5 waves: the win is marked when wave 6 begins.
+            for (int i = 0; i < 100 && !gameManager.Win; i++)
+            {
+                foreach (SearchableCharacter enemy in Enemies())
+                    enemy.csCharacterStats.TakeDamage(Bullet.DamageType.Ballistic, 10000f, 1f, Vector3.zero, Vector3.zero, 0f, 0f, PlayerSpawner.PlayerId);
+                Engine.Step(50);
+            }
+            Assert.True(gameManager.Win);
+            Assert.False(gameManager.GameIsOver);
+
+            // Survive gives two lives offline.
+            KillPlayer();
+            Assert.Equal(UIScreen.UIScreenType.GameRespawnUI, ActiveScreen());
+            Find<Button>("RespawnButton").onClick.Invoke();
+            Engine.Step(20);
+            Assert.Equal(UIScreen.UIScreenType.GameMainUI, ActiveScreen());
+            KillPlayer();
+
+            Assert.True(gameManager.GameIsOver);
+            Assert.Equal(UIScreen.UIScreenType.GameOverUI, ActiveScreen());
+            // One star for waves 6 to 10; the reward is the mission's 5 crystals plus one per 9999 points.
+            Assert.Equal(1, PlayerPrefs.GetInt("m0"));
+            Assert.Equal(5 + ScoreManager.GetScore() / 9999, CurrencyExpManager.GetCurrencyCount());
+            AssertNoErrors();
+        }
+
+        [Fact]
+        public void PauseStopsTimeOfflineAndResumeRestoresIt()
+        {
+            StartSurvive();
+
+            Find<Button>("PauseButton").onClick.Invoke();
+            Engine.Step(20);
+
+            Assert.Equal(UIScreen.UIScreenType.GamePauseUI, ActiveScreen());
+            Assert.Equal("RESUME", Find<Text>("ResumeText").text);
+            Assert.Equal(0f, Time.timeScale);
+            // Nothing spawns while paused.
+            Engine.Step(300);
+            Assert.Empty(Enemies());
+
+            Find<Button>("ResumeButton").onClick.Invoke();
+            Engine.Step(20);
+
+            Assert.Equal(UIScreen.UIScreenType.GameMainUI, ActiveScreen());
+            Assert.Equal(1f, Time.timeScale);
+            AssertNoErrors();
+        }
+
+        [Fact]
+        public void ExitReturnsToTheMenu()
+        {
+            StartSurvive();
+            Find<Button>("PauseButton").onClick.Invoke();
+            Engine.Step(20);
+
+            Find<Button>("ExitButton").onClick.Invoke();
+            RunUntilScene("menu");
+            for (int i = 0; i < 200 && ActiveScreen() != UIScreen.UIScreenType.MenuMainUI; i++)
+                Engine.Step();
+
+            Assert.Equal(UIScreen.UIScreenType.MenuMainUI, ActiveScreen());
+            Assert.Equal(1f, Time.timeScale);
+            // Leaving before the last wave earns no stars.
+            Assert.Equal(0, PlayerPrefs.GetInt("m0"));
+            AssertNoErrors();
+        }
+    }
+}

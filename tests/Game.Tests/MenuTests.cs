@@ -1,0 +1,199 @@
+using AppodealAds.Unity.Api;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    // J3 main menu and screen navigation, J6 ads and rewarded video, J7 rate/more games/quit,
+    // J8 leaderboard without sign-in.
+    public class MenuTests : GameTest
+    {
+        static void Press(string buttonName)
+        {
+            Find<Button>(buttonName).onClick.Invoke();
+        }
+
+        // ------------------------------------------------------------------ J3
+
+        [Fact]
+        public void MainMenuButtonsOpenTheirScreensAndBackOrEscapeReturns()
+        {
+            MenuManager menu = BootToMenu();
+            GameObject back = menu.backButton;
+            Assert.False(back.activeSelf);
+
+            // A player waits for each screen's 0.2 s fade: a switch back within the fade is undone
+            // when the old screen's fade-out ends (UIScreen.ActivateScreen leaves it running).
+            // Entering level select also calls the Android host (ADManager.ShowYS): off Android
+            // that is swallowed, so the press goes through.
+            Press("PlayButton");
+            Assert.Equal(UIScreen.UIScreenType.MenuLevelSelectUI, ActiveScreen());
+            Assert.True(back.activeSelf);
+            Engine.Step(20);
+            Press("BackButton");
+            Assert.Equal(UIScreen.UIScreenType.MenuMainUI, ActiveScreen());
+            Assert.False(back.activeSelf);
+
+            Engine.Step(20);
+            Press("SettingsButton");
+            Assert.Equal(UIScreen.UIScreenType.MenuSettingsUI, ActiveScreen());
+            Engine.Step(20);
+            Input.SimulateKeyDown(KeyCode.Escape);
+            Engine.Step();
+            Assert.Equal(UIScreen.UIScreenType.MenuMainUI, ActiveScreen());
+
+            Engine.Step(20);
+            Press("SupportButton");
+            Assert.Equal(UIScreen.UIScreenType.MenuSupportUI, ActiveScreen());
+            Engine.Step(20);
+            Press("BackButton");
+            Assert.Equal(UIScreen.UIScreenType.MenuMainUI, ActiveScreen());
+            Engine.Step(20);
+            Assert.True(Find<Button>("PlayButton").isActiveAndEnabled);
+            AssertNoErrors();
+        }
+
+        [Fact]
+        public void PlayerStatsPopUpOpensOverTheMenuAndBackClosesIt()
+        {
+            MenuManager menu = BootToMenu();
+
+            Press("PlayerStatsButton");
+            Engine.Step(20);
+            Assert.True(menu.playerStatsScreen.ScreenActivated);
+            Assert.True(menu.playerStatsScreen.gameObject.activeSelf);
+            Assert.True(menu.backButton.activeSelf);
+
+            Press("BackButton");
+            Engine.Step(20);
+            Assert.False(menu.playerStatsScreen.gameObject.activeSelf);
+            Assert.False(menu.backButton.activeSelf);
+            Assert.Equal(UIScreen.UIScreenType.MenuMainUI, ActiveScreen());
+        }
+
+        [Theory]
+        [InlineData(1, "DisconnectedOkButton")]
+        [InlineData(2, "DisconnectedPingOkButton")]
+        public void AStoredDisconnectShowsItsNoticeOnceAtMenuStart(int message, string okButton)
+        {
+            PlayerPrefs.SetInt("DisconnectedMsg", message);
+
+            MenuManager menu = BootToMenu();
+
+            UISingleScreenBase shown = message == 1 ? menu.disconnectedNotificationScreen : menu.disconnectedPingNotificationScreen;
+            UISingleScreenBase other = message == 1 ? menu.disconnectedPingNotificationScreen : menu.disconnectedNotificationScreen;
+            Assert.True(shown.ScreenActivated);
+            Assert.False(other.ScreenActivated);
+            Assert.Equal(0, PlayerPrefs.GetInt("DisconnectedMsg", -1));
+
+            Press(okButton);
+            Engine.Step(20);
+            Assert.False(shown.gameObject.activeSelf);
+            AssertNoErrors();
+        }
+
+        // ------------------------------------------------------------------ J6
+
+        [Fact]
+        public void GetCrystalsAsksTheHostForAVideoAndItsCallbackAddsACrystal()
+        {
+            MenuManager menu = BootToMenu();
+
+            // Off Android the host call has no Java VM to reach; ADManager swallows that.
+            Press("GetCrystalsButton");
+            // The host's answer to "AddCount" once the video has played.
+            menu.GetCount();
+
+            Assert.Equal(1, CurrencyExpManager.GetCurrencyCount());
+            Assert.Equal("1", Find<Text>("CrystalCountText").text);
+            AssertNoErrors();
+        }
+
+        [Fact]
+        public void AFinishedRewardedVideoAddsACrystal()
+        {
+            BootToMenu();
+
+            Appodeal.rewardedVideoListener.onRewardedVideoFinished(1, "crystal");
+
+            Assert.Equal(1, CurrencyExpManager.GetCurrencyCount());
+        }
+
+        [Fact]
+        public void WithNoVideoLoadedWatchingShowsTheNoAdScreenUntilOk()
+        {
+            MenuManager menu = BootToMenu();
+            // Nothing in the game opens this pop-up (MenuManager.getCrystalsScreen is unused).
+            menu.getCrystalsScreen.ActivateScreen();
+
+            Press("WatchVideoButton");
+            Assert.Equal(UIScreen.UIScreenType.GameNoAdUI, ActiveScreen());
+
+            Engine.Step(20);
+            Press("NoAdOkButton");
+            Assert.Equal(UIScreen.UIScreenType.MenuMainUI, ActiveScreen());
+            Assert.Equal(0, CurrencyExpManager.GetCurrencyCount());
+        }
+
+        [Fact]
+        public void ALoadedVideoIsShownAndSkippingItPaysNothing()
+        {
+            MenuManager menu = BootToMenu();
+            Appodeal.loadedAdTypes = Appodeal.REWARDED_VIDEO;
+
+            menu.ShowAd("rewarded_video");
+            Assert.False(Appodeal.isLoaded(Appodeal.REWARDED_VIDEO));
+            Appodeal.rewardedVideoListener.onRewardedVideoClosed(false);
+
+            Assert.Equal(UIScreen.UIScreenType.MenuMainUI, ActiveScreen());
+            Assert.Equal(0, CurrencyExpManager.GetCurrencyCount());
+            AssertNoErrors();
+        }
+
+        // ------------------------------------------------------------------ J7
+
+        [Fact]
+        public void ExitStoresTheSplashFlagAndQuits()
+        {
+            BootToMenu();
+
+            string log = LogOf(() => Press("ExitButton"));
+
+            Assert.Equal(1, PlayerPrefs.GetInt("GetSplash"));
+            Assert.Contains("Application.Quit", log);
+        }
+
+        [Fact]
+        public void RateAndMoreGamesOpenTheStorePagesAndShareNeedsAndroid()
+        {
+            BootToMenu();
+
+            string rate = LogOf(() => Press("RateButton"));
+            string more = LogOf(() => Press("MoreGamesButton"));
+            string share = LogOf(() => Press("ShareButton"));
+
+            Assert.Contains("Application.OpenURL: https://play.google.com/store/apps/details?id=", rate);
+            Assert.Contains("Application.OpenURL: https://play.google.com/store/apps/dev?id=", more);
+            Assert.DoesNotContain("OpenURL", share);
+            AssertNoErrors();
+        }
+
+        // ------------------------------------------------------------------ J8
+
+        [Fact]
+        public void LeaderboardWithoutSignInShowsTheLoginScreenUntilClosed()
+        {
+            MenuManager menu = BootToMenu();
+
+            Press("LeaderboardButton");
+            Engine.Step(20);
+            Assert.True(menu.loginGooglePlayScreen.ScreenActivated);
+
+            Press("LoginGooglePlayCloseButton");
+            Engine.Step(20);
+            Assert.False(menu.loginGooglePlayScreen.gameObject.activeSelf);
+            AssertNoErrors();
+        }
+    }
+}

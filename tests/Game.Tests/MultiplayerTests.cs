@@ -1,0 +1,208 @@
+using System.Linq;
+using ExitGames.Client.Photon;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    // J28 player name, J29 create a room, J30 room list and join, Back on the multiplayer screen.
+    public class MultiplayerTests : GameTest
+    {
+        static void Press(string button)
+        {
+            Find<Button>(button).onClick.Invoke();
+            Engine.Step(5);
+        }
+
+        /// <summary>Main menu → MULTIPLAYER; waits until the launcher has joined the lobby and the list cooldown is over.</summary>
+        static MultiplayerUIManager OpenMultiplayer()
+        {
+            BootToMenu();
+            // The match on the map is other jobs' work: here the map scene loads empty.
+            Engine.RegisterScene("game_level2", () => { });
+            Press("MultiplayerButton");
+            Engine.Step(200);
+            Assert.Equal(UIScreen.UIScreenType.MenuMultiplayerUI, ActiveScreen());
+            Assert.True(PhotonNetwork.insideLobby);
+            return Object.FindObjectOfType<MultiplayerUIManager>();
+        }
+
+        /// <summary>A room another client made, as that client's NetworkLauncher publishes it.</summary>
+        static void OtherClientsRoom(string roomName, string version, string serverName, string password)
+        {
+            Hashtable properties = new Hashtable();
+            properties["version"] = version;
+            properties["pass"] = password;
+            properties["name"] = serverName;
+            properties["map"] = "3";
+            properties["mode"] = "3";
+            properties["diff"] = "1";
+            PhotonCloud.CreateRoom(roomName, new RoomOptions
+            {
+                MaxPlayers = 4,
+                CustomRoomProperties = properties,
+                CustomRoomPropertiesForLobby = new[] { "version", "pass", "name", "map", "mode", "diff" }
+            });
+        }
+
+        static ServerListElementUI[] Rows()
+        {
+            return Find<Transform>("ServerList").GetComponentsInChildren<ServerListElementUI>();
+        }
+
+        static ServerListElementUI Row(string serverName)
+        {
+            return Rows().Single(r => r.customRoomNameText.text == serverName);
+        }
+
+        /// <summary>The room's map loads, with the loading screen showing that map's title and the room's mode.</summary>
+        static void AssertMapLoads(string sceneName)
+        {
+            Assert.False(PhotonNetwork.isMessageQueueRunning);
+            Assert.Equal(LocalisationManager.Translate(SceneLoader.Instance.GetSceneDataByName(sceneName).sceneTitle), SceneLoader.Instance.sceneNameText.text);
+            Assert.Equal(SceneLoader.GetGameModeTitle(PhotonNetwork.room.CustomProperties["mode"].ToString()), SceneLoader.Instance.gameModeText.text);
+            for (int i = 0; i < 100 && SceneManager.GetActiveScene().name != sceneName; i++)
+                Engine.Step();
+            Assert.Equal(sceneName, SceneManager.GetActiveScene().name);
+            Engine.Step(60); // SceneLoader's static "loading" flag clears when its splash ends
+        }
+
+        [Fact]
+        public void TheStoredNameIsShownAndANewNameIsStoredAndBecomesTheNickname()
+        {
+            PlayerPrefs.SetString("PlayerName", "Ace");
+            OpenMultiplayer();
+            InputField nameField = Find<InputField>("PlayerNameInputField");
+            Assert.Equal("Ace", nameField.text);
+            Assert.Equal("Ace", PhotonNetwork.player.NickName);
+
+            nameField.onEndEdit.Invoke("Bolt");
+
+            Assert.Equal("Bolt", PlayerPrefs.GetString("PlayerName"));
+            Assert.Equal("Bolt", PhotonNetwork.player.NickName);
+            AssertNoErrors();
+        }
+
+        [Fact]
+        public void CreatingARoomPublishesItsSettingsAndLoadsItsMap()
+        {
+            OpenMultiplayer();
+            Press("CreateServerButton");
+            MultiplayerUIServerCreate create = Object.FindObjectOfType<MultiplayerUIServerCreate>();
+            Find<InputField>("ServerNameInputField").onEndEdit.Invoke("Night Raid");
+            Find<InputField>("ServerPasswordInputField").onEndEdit.Invoke("pw");
+            // Dropdown and slider changes reach their handlers as the scene wires them.
+            Find<Dropdown>("ModeDropdown").value = 4; // Defence
+            create.ServerModeDropdownValChange();
+            Find<Dropdown>("MapDropdown").value = 2; // third map: SceneLoader index 3
+            create.ServerMapDropdownValChange();
+            Find<Dropdown>("DifficultyDropdown").value = 2; // Hard
+            create.ServerDifficultyDropdownValChange();
+            Find<Slider>("PlayerCountSlider").value = 3;
+            create.ServerPlayerCountChange();
+
+            Press("CreateRoomButton");
+            Engine.Step(5);
+
+            RoomInfo room = Assert.Single(PhotonCloud.GetLobbyList());
+            Assert.Equal(3, room.MaxPlayers);
+            Hashtable p = room.CustomProperties;
+            Assert.Equal(new object[] { "0", "pw", "Night Raid", "3", "2", "2" },
+                new[] { p["version"], p["pass"], p["name"], p["map"], p["mode"], p["diff"] });
+            Assert.True(PhotonNetwork.inRoom && PhotonNetwork.isMasterClient);
+            AssertMapLoads("game_level2");
+            AssertNoErrors();
+        }
+
+        [Fact]
+        public void AModeWithoutDifficultyCapsThePlayersAndSendsDifficultyThree()
+        {
+            OpenMultiplayer();
+            Press("CreateServerButton");
+            Find<Dropdown>("ModeDropdown").value = 2; // Deathmatch
+            Object.FindObjectOfType<MultiplayerUIServerCreate>().ServerModeDropdownValChange();
+
+            Assert.Equal(8, Find<Slider>("PlayerCountSlider").maxValue);
+            Assert.False(Find<Dropdown>("DifficultyDropdown").interactable);
+            Press("CreateRoomButton");
+            Engine.Step(5);
+            Assert.Equal("3", PhotonNetwork.room.CustomProperties["diff"]);
+            Assert.Equal("1", PhotonNetwork.room.CustomProperties["mode"]);
+        }
+
+        [Fact]
+        public void TheListShowsOtherClientsRoomsAndOnlyRoomsOfThisVersionJoin()
+        {
+            OpenMultiplayer();
+            OtherClientsRoom("r1", "0", "Alpha", "");
+            OtherClientsRoom("r2", "1", "Old Beta", "");
+            PhotonCloud.CreateRoom("bare", new RoomOptions { MaxPlayers = 4 });
+            Press("BrowseServersButton");
+            Engine.Step(5);
+
+            Assert.Equal(new[] { "Alpha", "Old Beta" }, Rows().Select(r => r.customRoomNameText.text).OrderBy(n => n));
+            Assert.Equal("0/4", Row("Alpha").playersText.text);
+            Assert.Equal(Row("Alpha").baseColor, Row("Alpha").backgroundImage.color);
+            Assert.Equal(Row("Old Beta").inactiveColor, Row("Old Beta").backgroundImage.color);
+
+            Row("Old Beta").GetComponent<Button>().onClick.Invoke();
+            Engine.Step(10);
+            Assert.False(PhotonNetwork.inRoom);
+
+            Row("Alpha").GetComponent<Button>().onClick.Invoke();
+            Engine.Step(5);
+            Assert.Equal("r1", PhotonNetwork.room.Name);
+            AssertMapLoads("game_level2");
+            AssertNoErrors();
+        }
+
+        [Fact]
+        public void APasswordRoomAsksForThePasswordAndOnlyTheRightOneJoins()
+        {
+            OpenMultiplayer();
+            OtherClientsRoom("locked", "0", "Gamma", "secret");
+            Press("BrowseServersButton");
+            Engine.Step(5);
+            Assert.Equal(1f, Row("Gamma").locakedCg.alpha);
+
+            Row("Gamma").GetComponent<Button>().onClick.Invoke();
+            Engine.Step(5);
+            MultiplayerUIPasswordCheck passwordCheck = Object.FindObjectOfType<MultiplayerUIPasswordCheck>();
+            Assert.True(passwordCheck.ScreenActivated);
+
+            Find<InputField>("PasswordInputField").onEndEdit.Invoke("guess");
+            Press("PasswordOkButton");
+            Engine.Step(10);
+            Assert.False(PhotonNetwork.inRoom);
+            Assert.True(passwordCheck.ScreenActivated);
+
+            Find<InputField>("PasswordInputField").onEndEdit.Invoke("secret");
+            Press("PasswordOkButton");
+            Assert.False(passwordCheck.ScreenActivated);
+            Assert.Equal("locked", PhotonNetwork.room.Name);
+            AssertMapLoads("game_level2");
+            AssertNoErrors();
+        }
+
+        [Fact]
+        public void BackOnASubScreenReturnsToTheMultiplayerMainScreenThenToTheMainMenu()
+        {
+            MultiplayerUIManager manager = OpenMultiplayer();
+            Press("CreateServerButton");
+            Assert.True(manager.multiplayerUiPanelServerCreate.activeSelf);
+
+            Press("BackButton");
+            Engine.Step(20);
+            Assert.True(manager.multiplayerUiPanelMain.activeSelf);
+            Assert.False(manager.multiplayerUiPanelServerCreate.activeSelf);
+            Assert.Equal(UIScreen.UIScreenType.MenuMultiplayerUI, ActiveScreen());
+
+            Press("BackButton");
+            Engine.Step(20);
+            Assert.Equal(UIScreen.UIScreenType.MenuMainUI, ActiveScreen());
+            AssertNoErrors();
+        }
+    }
+}

@@ -1,0 +1,172 @@
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    // J25: settings. The sliders, toggles and dropdowns call their SettingsManager handler when
+    // their value changes; a test sets the value, then calls the handler as that binding would.
+    public class SettingsTests : GameTest
+    {
+        static SettingsManager OpenSettings()
+        {
+            BootToMenu();
+            Find<Button>("SettingsButton").onClick.Invoke();
+            Engine.Step(20);
+            Assert.Equal(UIScreen.UIScreenType.MenuSettingsUI, ActiveScreen());
+            return Object.FindObjectOfType<SettingsManager>();
+        }
+
+        /// <summary>The value the settings wrote to an exposed mixer parameter (the stand-in keeps them).</summary>
+        static float Mixer(SettingsManager settings, string parameter)
+        {
+            FieldInfo field = typeof(AudioMixer).GetField("parameters", BindingFlags.Instance | BindingFlags.NonPublic);
+            return ((Dictionary<string, float>)field.GetValue(settings.masterMixer))[parameter];
+        }
+
+        [Fact]
+        public void EachSettingIsStoredAndApplied()
+        {
+            SettingsManager settings = OpenSettings();
+            float sensitivityEvent = -1f;
+            bool? autoAimEvent = null;
+            SettingsManager.LookSensSettingsChangeAction onSens = s => sensitivityEvent = s;
+            SettingsManager.AutoAimSettingsChangeAction onAim = e => autoAimEvent = e;
+            SettingsManager.OnLookSensSettingsChange += onSens;
+            SettingsManager.OnAutoAimSettingsChange += onAim;
+            try
+            {
+                Find<Slider>("SoundsVolumeSlider").value = 0.5f;
+                settings.SetSoundsVolume();
+                Find<Slider>("MusicVolumeSlider").value = 0f;
+                settings.SetMusicVolume();
+                Find<Slider>("LookSensitivitySlider").value = 0.8f;
+                settings.SetSensitivity();
+                Find<Toggle>("AutoAimToggle").isOn = false;
+                settings.SetAutoAim();
+                Find<Toggle>("AutoFireToggle").isOn = false;
+                settings.SetAutoFire();
+                Find<Toggle>("StaticJoystickToggle").isOn = true;
+                settings.SetStaticJoystick();
+                Find<Dropdown>("GraphicsDropdown").value = 0;
+                settings.GraphicsDropdownValChange();
+            }
+            finally
+            {
+                SettingsManager.OnLookSensSettingsChange -= onSens;
+                SettingsManager.OnAutoAimSettingsChange -= onAim;
+            }
+
+            Assert.Equal(0.5f, PlayerPrefs.GetFloat("soundsVolume"));
+            Assert.Equal(-6.02f, Mixer(settings, "soundsVol"), 2);
+            Assert.True(SettingsManager.enableSounds);
+            Assert.Equal(0f, PlayerPrefs.GetFloat("musicVolume", 1f));
+            Assert.Equal(-80f, Mixer(settings, "musicVol"));
+            Assert.False(SettingsManager.enableMusic);
+            Assert.Equal(0.8f, PlayerPrefs.GetFloat("lookSensitivity"));
+            Assert.Equal(0.8f, sensitivityEvent);
+            Assert.Equal(0, PlayerPrefs.GetInt("enableAutoAim", -1));
+            Assert.False(SettingsManager.enableAutoAim);
+            Assert.False(autoAimEvent);
+            Assert.Equal(0, PlayerPrefs.GetInt("enableAutoFire", -1));
+            Assert.False(SettingsManager.enableAutoFire);
+            Assert.Equal(1, PlayerPrefs.GetInt("enableStaticJoystick"));
+            Assert.True(SettingsManager.enableStaticJoystick);
+            Assert.Equal(0, PlayerPrefs.GetInt("graphicsQuality", -1));
+            Assert.Equal(0, SettingsManager.graphicsQualityLevel);
+            AssertNoErrors();
+        }
+
+        [Fact]
+        public void StoredSettingsAreLoadedIntoTheControlsAndTheMixerAtStart()
+        {
+            PlayerPrefs.SetFloat("soundsVolume", 0.01f);
+            PlayerPrefs.SetFloat("musicVolume", 0.5f);
+            PlayerPrefs.SetFloat("lookSensitivity", 0.9f);
+            PlayerPrefs.SetInt("enableAutoAim", 0);
+            PlayerPrefs.SetInt("enableStaticJoystick", 1);
+            PlayerPrefs.SetInt("graphicsQuality", 1);
+
+            SettingsManager settings = OpenSettings();
+
+            Assert.Equal(0.01f, Find<Slider>("SoundsVolumeSlider").value);
+            Assert.Equal(0.9f, Find<Slider>("LookSensitivitySlider").value);
+            Assert.False(Find<Toggle>("AutoAimToggle").isOn);
+            Assert.True(Find<Toggle>("AutoFireToggle").isOn);
+            Assert.True(Find<Toggle>("StaticJoystickToggle").isOn);
+            Assert.Equal("MEDIUM", Find<Dropdown>("GraphicsDropdown").captionText.text);
+            Assert.Equal(0.9f, SettingsManager.lookSensitivity);
+            Assert.False(SettingsManager.enableAutoAim);
+            Assert.True(SettingsManager.enableStaticJoystick);
+            Assert.Equal(1, SettingsManager.graphicsQualityLevel);
+            // Below -25 dB the channel is muted and flagged off.
+            Assert.Equal(-80f, Mixer(settings, "soundsVol"));
+            Assert.False(SettingsManager.enableSounds);
+            Assert.Equal(-6.02f, Mixer(settings, "musicVol"), 2);
+        }
+
+        [Fact]
+        public void WithNothingStoredTheStaticJoystickIsOffAndGraphicsAreMax()
+        {
+            OpenSettings();
+
+            Assert.False(SettingsManager.enableStaticJoystick);
+            Assert.False(Find<Toggle>("StaticJoystickToggle").isOn);
+            Assert.Equal(2, SettingsManager.graphicsQualityLevel);
+            Assert.Equal("MAX", Find<Dropdown>("GraphicsDropdown").captionText.text);
+        }
+
+        [Fact]
+        public void ChoosingARegionStoresItAsTheManualRegionAndTheLastEntryClearsIt()
+        {
+            SettingsManager settings = OpenSettings();
+            Dropdown region = Find<Dropdown>("RegionDropdown");
+
+            region.value = 3;
+            settings.RegionDropdownValChange();
+            Assert.Equal("ru", PlayerPrefs.GetString("PUNCloudManualRegion"));
+
+            region.value = 8;
+            settings.RegionDropdownValChange();
+            Assert.Equal("", PlayerPrefs.GetString("PUNCloudManualRegion", "unset"));
+        }
+
+        [Fact]
+        public void TheBestRegionIsMarkedAutoAndChoosingItStoresNoManualRegion()
+        {
+            PlayerPrefs.SetString("PUNCloudBestRegion", "asia");
+            SettingsManager settings = OpenSettings();
+            Dropdown region = Find<Dropdown>("RegionDropdown");
+
+            Assert.Equal(4, region.value);
+            Assert.Equal("ASIA (AUTO)", region.captionText.text);
+
+            region.value = 4;
+            settings.RegionDropdownValChange();
+            Assert.Equal("", PlayerPrefs.GetString("PUNCloudManualRegion", "unset"));
+        }
+
+        [Fact]
+        public void AStoredManualRegionIsShownAtStart()
+        {
+            PlayerPrefs.SetString("PUNCloudBestRegion", "eu");
+            PlayerPrefs.SetString("PUNCloudManualRegion", "kr");
+
+            OpenSettings();
+
+            Assert.Equal(5, Find<Dropdown>("RegionDropdown").value);
+            Assert.Equal("KOREA", Find<Dropdown>("RegionDropdown").captionText.text);
+        }
+
+        [Fact]
+        public void OffAndroidTheSettingsHideTheGooglePlayPanel()
+        {
+            OpenSettings();
+
+            Assert.Null(GameObject.Find("GooglePlayPanel"));
+        }
+    }
+}
