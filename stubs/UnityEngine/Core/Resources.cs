@@ -131,7 +131,7 @@ namespace UnityEngine
             return go;
         }
 
-        /// <summary>Object fields: "." the root, "A/B" a child path, "res:Name" another prefab, "res:Prefab/field[i]" an asset held by another prefab, inline ScriptableObjects, named placeholders.</summary>
+        /// <summary>Object fields: "." the root, "A/B" a child path, "/A/B" from the outermost root, "res:Name" another prefab, "res:Prefab/field[i]" an asset held by another prefab, inline ScriptableObjects, named placeholders.</summary>
         private static Object Resolve(JsonElement e, Type type, GameObject root, FieldSerializer.ObjectResolver resolver)
         {
             if (e.ValueKind == JsonValueKind.Null || e.ValueKind == JsonValueKind.Undefined) return null;
@@ -141,6 +141,14 @@ namespace UnityEngine
                 string s = e.GetString();
                 GameObject target;
                 if (s.StartsWith("res:")) target = LoadPrefab(s.Substring(4));
+                else if (s.StartsWith("/"))
+                {
+                    // From a nested prefab: a path from the outermost prefab's root ("/" is that root).
+                    Transform top = root.m_Transform;
+                    while (top.m_Parent != null) top = top.m_Parent;
+                    Transform t = s.Length == 1 ? top : top.Find(s.Substring(1));
+                    target = t != null ? t.m_GameObject : null;
+                }
                 else if (s == "." || s.Length == 0) target = root;
                 else
                 {
