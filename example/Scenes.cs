@@ -19,6 +19,8 @@ public static class Scenes
 	/// <summary>The game scene's HUD with its GameManager, and the per-scene network setup.</summary>
 	public const string GameManagerPrefab = "GameManager";
 	public const string PlayerSpawnerPrefab = "PlayerSpawner";
+	/// <summary>The menu's PlayerSpawner, set up for the background demo battle (DirectorDemo).</summary>
+	public const string MenuPlayerSpawnerPrefab = "MenuPlayerSpawner";
 
 	/// <summary>The map scenes named by the SceneLoader prefab's SceneData (room "map" = index).</summary>
 	public static readonly string[] Maps = {
@@ -61,6 +63,44 @@ public static class Scenes
 		BuildCamera();
 		new GameObject("AdManager").AddComponent<AdManager>();
 		AddConfigured<MenuCreator>(new GameObject("MenuCreator"), mc => mc.menuPrefab = Resources.Load<GameObject>(MenuPrefab));
+		BuildMenuDemo();
+	}
+
+	/// <summary>
+	/// The background demo battle: the demo's spawn point and "Respawn" points in front of the menu
+	/// camera, and the PlayerSpawner (demo mode in "menu"), which spawns DirectorDemo; once it has
+	/// started (offline room), the scene spawns the AI copy of the player's character, again after it falls.
+	/// </summary>
+	private static void BuildMenuDemo()
+	{
+		Point("PlayerSpawnPosPVE", new Vector3(0f, 0f, 15f));
+		Vector3[] respawns = { new Vector3(-12f, 0f, 35f), new Vector3(12f, 0f, 35f), new Vector3(0f, 0f, 40f) };
+		for (int i = 0; i < respawns.Length; i++)
+		{
+			Point("RespawnPoint" + i, respawns[i]).tag = "Respawn";
+		}
+		PlayerSpawner spawner = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(MenuPlayerSpawnerPrefab)).GetComponent<PlayerSpawner>();
+		spawner.StartCoroutine(SpawnDemoPlayer(spawner));
+	}
+
+	private static System.Collections.IEnumerator SpawnDemoPlayer(PlayerSpawner spawner)
+	{
+		// PlayerSpawner.Start creates the offline room and reads the mode first.
+		while (PlayerSpawner.Instance != spawner)
+		{
+			yield return null;
+		}
+		while (true)
+		{
+			spawner.PlayerSpawn();
+			// A fallen demo character comes back a few seconds later, while the demo's offline room
+			// lasts (the multiplayer screen goes online).
+			do
+			{
+				yield return new WaitForSeconds(3f);
+			}
+			while (PlayerSpawner.myActivePlayer != null || !PhotonNetwork.offlineMode);
+		}
 	}
 
 	/// <summary>Consent dialog: GDPRmanager with its two pop-ups (GDPRconsentMain, GDPRconsentYes).</summary>
@@ -95,6 +135,10 @@ public static class Scenes
 		Point("PlayerSpawnPosAssault2", new Vector3(0f, 0f, 30f));
 		Point("BaseSpawnPos1", new Vector3(0f, 0f, -40f));
 		Point("BaseSpawnPos2", new Vector3(0f, 0f, 40f));
+		// The ground (its top just under y = 0): thrown grenades and other bodies land on it.
+		GameObject ground = Point("Ground", new Vector3(0f, -0.51f, 0f));
+		ground.transform.localScale = new Vector3(400f, 1f, 400f);
+		ground.AddComponent<BoxCollider>();
 		Vector3[] respawns = {
 			new Vector3(-25f, 0f, 10f), new Vector3(25f, 0f, 10f),
 			new Vector3(-25f, 0f, 30f), new Vector3(25f, 0f, 30f)

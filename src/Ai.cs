@@ -961,9 +961,9 @@ public class Ai : TKFCharacterController
             yield break;
         }
 
-        // Never true after the loop, since targetDistance starts at scanRadius and only decreases;
-        // if nothing was nearer than scanRadius, target stays null and is assigned below.
-        if (targetDistance > scanRadius)
+        // targetDistance starts at scanRadius and only decreases, so it is still scanRadius when
+        // nothing was nearer: no target then.
+        if (targetDistance >= scanRadius)
         {
             targetTransform = null;
             lookAtActorId = -1;

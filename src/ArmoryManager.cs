@@ -425,6 +425,8 @@ public class ArmoryManager : MonoBehaviour {
 
     void ChangeAutopilotEquipment(ItemType it, int id)
     {
+        // The menu demo's AI character (Ai.WeaponChange) takes the selected primary weapon.
+        if (it == ItemType.Primary && OnSelectWeaponEvent != null) OnSelectWeaponEvent(id);
     }
 
     void UpdateBuyButton(int _price, int levelReq)

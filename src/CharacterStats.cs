@@ -518,7 +518,7 @@ public class CharacterStats : MonoBehaviour
             }
         }
 
-        if (isPlayer && networkAgent.LocalControl)
+        if (isPlayer && networkAgent.LocalControl && !demoMode)
         {
             // This is invoked without a null check, so a subscriber must exist before the local
             // player dies.

@@ -148,7 +148,7 @@ public class MovingMetricsHelper : MonoBehaviour
 
                     linearMovingSpeed = movingVectorHorizontal.magnitude / movingTimeCheckTime;
 
-                    if (networkAgent.IsPlayer && localControl)
+                    if (networkAgent.IsPlayer && localControl && dynamicCrosshair != null)
                         dynamicCrosshair.ChangeSizeConstant(Mathf.Round((1 + linearMovingSpeed / 3) * 10) / 10);
 
 

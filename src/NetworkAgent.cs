@@ -784,7 +784,8 @@ public class NetworkAgent : Photon.PunBehaviour, IPunObservable
         int reward = characterStats.GetRewardScore();
 
         GameManager gm = ObjectFinder.GetGameManager();
-        if ((gm != null) && (gm.GameIsOver))
+        // The menu's demo battle scores nothing.
+        if ((gm != null) && (gm.GameIsOver) || ObjectFinder.GetDemoMode())
         {
             return;
         }

@@ -221,7 +221,8 @@ public class PlayerSpawner : Photon.PunBehaviour
         string value = PhotonNetwork.player.NickName;
         // The default name gets the player id appended, e.g. "Player 3", so default-named players
         // can be told apart.
-        if (value == "Player")
+        // The menu demo leaves the player's name alone.
+        if (value == "Player" && !demo)
         {
             value = "Player " + PlayerId;
             PhotonNetwork.player.NickName = value;
@@ -613,7 +614,8 @@ public class PlayerSpawner : Photon.PunBehaviour
             }
         }
 
-        GameCamera.SetFollowTarget(myActivePlayer.transform, playerId);
+        // The menu demo leaves the camera on the menu's own positions.
+        if (!demo) GameCamera.SetFollowTarget(myActivePlayer.transform, playerId);
         Radar.StartRadar(myActivePlayer.transform);
         PlayerPrefs.SetInt("TeamChanged", 0);
         PlayerPrefs.Save();

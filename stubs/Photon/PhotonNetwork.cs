@@ -45,6 +45,7 @@ public static class PhotonNetwork
         instantiated.Clear();
         pending.Clear();
         handler = null;
+        nextSerializeTime = 0f;
         automaticallySyncScene = false;
         sendRate = 20;
         sendRateOnSerialize = 10;
@@ -426,7 +427,7 @@ public static class PhotonNetwork
 
     public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group)
     {
-        return DoInstantiate(prefabName, position, rotation, false);
+        return DoInstantiate(prefabName, position, rotation, localPlayer.ID);
     }
 
     public static GameObject InstantiateSceneObject(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data)
@@ -436,10 +437,10 @@ public static class PhotonNetwork
             Debug.LogError("InstantiateSceneObject(" + prefabName + ") failed: only the master client may instantiate scene objects.");
             return null;
         }
-        return DoInstantiate(prefabName, position, rotation, true);
+        return DoInstantiate(prefabName, position, rotation, 0);
     }
 
-    private static GameObject DoInstantiate(string prefabName, Vector3 position, Quaternion rotation, bool sceneObject)
+    private static GameObject DoInstantiate(string prefabName, Vector3 position, Quaternion rotation, int owner)
     {
         if (!inRoom)
         {
@@ -459,7 +460,6 @@ public static class PhotonNetwork
             return null;
         }
 
-        int owner = sceneObject ? 0 : localPlayer.ID;
         int[] ids = new int[prefabViews.Length];
         for (int i = 0; i < ids.Length; i++)
         {
@@ -566,6 +566,113 @@ public static class PhotonNetwork
 
     #endregion
 
+    #region Other clients of the room (PhotonRemoteClient)
+
+    private static bool InRoom(Room r)
+    {
+        return !offline && state == ClientState.Joined && joinedRoom == r;
+    }
+
+    internal static void RemotePlayerConnected(Room r, PhotonPlayer newPlayer)
+    {
+        if (InRoom(r))
+        {
+            Enqueue(() => SendMonoMessage("OnPhotonPlayerConnected", newPlayer));
+        }
+    }
+
+    /// <summary>The leaver's objects are destroyed; a new master hears OnMasterClientSwitched.</summary>
+    internal static void RemotePlayerLeft(Room r, PhotonPlayer leaver, bool masterSwitched)
+    {
+        if (!InRoom(r))
+        {
+            return;
+        }
+        int leaverId = leaver.ID;
+        Enqueue(() =>
+        {
+            foreach (GameObject go in instantiated.ToArray())
+            {
+                if (go == null || go.GetComponent<PhotonView>().ownerId == leaverId)
+                {
+                    instantiated.Remove(go);
+                    if (go != null)
+                    {
+                        UnityEngine.Object.Destroy(go);
+                    }
+                }
+            }
+            if (masterSwitched)
+            {
+                SendMonoMessage("OnMasterClientSwitched", r.GetPlayer(r.masterClientId));
+            }
+        });
+        leaver.ID = -1;
+    }
+
+    internal static GameObject RemoteInstantiate(PhotonPlayer owner, string prefabName, Vector3 position, Quaternion rotation)
+    {
+        return DoInstantiate(prefabName, position, rotation, owner.ID);
+    }
+
+    internal static void RemoteRpc(Room r, PhotonView view, string methodName, object[] parameters)
+    {
+        if (InRoom(r))
+        {
+            Enqueue(() =>
+            {
+                if (view != null)
+                {
+                    view.ExecuteRpc(methodName, parameters);
+                }
+            });
+        }
+    }
+
+    internal static void RemoteSerialize(Room r, PhotonView view, object[] data)
+    {
+        if (InRoom(r))
+        {
+            Enqueue(() =>
+            {
+                if (view != null)
+                {
+                    view.Serialize(new PhotonStream(false, data));
+                }
+            });
+        }
+    }
+
+    internal static void SendRpc(string methodName, PhotonTargets target, object[] parameters)
+    {
+        PhotonCloud.SendRpc(joinedRoom, localPlayer, methodName, target, parameters);
+    }
+
+    private static float nextSerializeTime;
+
+    /// <summary>While other clients are in the room, the local client's own observed views go out sendRateOnSerialize times a second.</summary>
+    internal static void SerializeViews()
+    {
+        if (!InRoom(joinedRoom) || !messageQueueRunning || !PhotonCloud.HasRemoteClients(joinedRoom) || Time.realtimeSinceStartup < nextSerializeTime)
+        {
+            return;
+        }
+        nextSerializeTime = Time.realtimeSinceStartup + 1f / Math.Max(1, sendRateOnSerialize);
+        foreach (PhotonView view in UnityEngine.Object.FindObjectsOfType<PhotonView>())
+        {
+            if (view.isMine)
+            {
+                PhotonStream stream = new PhotonStream(true, null);
+                if (view.Serialize(stream))
+                {
+                    PhotonCloud.SendSerialized(joinedRoom, view.viewID, stream.ToArray());
+                }
+            }
+        }
+    }
+
+    #endregion
+
     #region Callbacks
 
     /// <summary>Server answers arrive on a later frame, through the PhotonHandler.</summary>
@@ -640,5 +747,6 @@ public class PhotonHandler : MonoBehaviour
     private void Update()
     {
         PhotonNetwork.DispatchPending();
+        PhotonNetwork.SerializeViews();
     }
 }

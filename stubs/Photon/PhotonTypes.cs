@@ -97,6 +97,11 @@ public class PhotonStream
         }
         return readIndex < data.Count ? data[readIndex++] : null;
     }
+
+    internal object[] ToArray()
+    {
+        return data.ToArray();
+    }
 }
 
 public struct PhotonMessageInfo

@@ -65,6 +65,10 @@ public class PhotonView : MonoBehaviour
         {
             parameters = new object[0];
         }
+        if (!PhotonNetwork.offlineMode)
+        {
+            PhotonNetwork.SendRpc(methodName, target, parameters);
+        }
         switch (target)
         {
             case PhotonTargets.All:
@@ -79,13 +83,13 @@ public class PhotonView : MonoBehaviour
                 }
                 break;
             default:
-                // Others / OthersBuffered: this client is the only one in the room.
+                // Others / OthersBuffered reach the other clients only.
                 break;
         }
     }
 
     /// <summary>Calls the [PunRPC] method of that name on every script of this GameObject; IEnumerator ones start as coroutines.</summary>
-    private void ExecuteRpc(string methodName, object[] parameters)
+    internal void ExecuteRpc(string methodName, object[] parameters)
     {
         bool found = false;
         foreach (MonoBehaviour mb in GetComponents<MonoBehaviour>())
@@ -120,6 +124,22 @@ public class PhotonView : MonoBehaviour
         {
             Debug.LogError("PhotonView " + viewIdField + " on \"" + name + "\" has no [PunRPC] method \"" + methodName + "\" taking " + parameters.Length + " matching argument(s).");
         }
+    }
+
+    /// <summary>Runs OnPhotonSerializeView of the view's observed scripts; false when it has none.</summary>
+    internal bool Serialize(PhotonStream stream)
+    {
+        bool observed = false;
+        foreach (MonoBehaviour mb in GetComponents<MonoBehaviour>())
+        {
+            IPunObservable observable = mb as IPunObservable;
+            if (observable != null && mb.enabled)
+            {
+                observed = true;
+                observable.OnPhotonSerializeView(stream, new PhotonMessageInfo());
+            }
+        }
+        return observed;
     }
 
     private static MethodInfo FindRpc(Type type, string methodName, object[] parameters)

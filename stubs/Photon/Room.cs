@@ -42,6 +42,7 @@ public class Room : RoomInfo
 {
     internal readonly List<PhotonPlayer> players = new List<PhotonPlayer>();
     internal readonly List<string> lobbyProperties = new List<string>();
+    internal readonly List<string> bufferedRpcs = new List<string>();
     internal int masterClientId;
     internal int lastActorId;
     private bool isVisible = true;
@@ -96,5 +97,10 @@ public class Room : RoomInfo
     {
         players.Remove(player);
         playerCount = players.Count;
+        // The server hands the master role to the longest-present player left.
+        if (player.ID == masterClientId && players.Count > 0)
+        {
+            masterClientId = players[0].ID;
+        }
     }
 }

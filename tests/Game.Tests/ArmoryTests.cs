@@ -40,15 +40,6 @@ namespace Game.Tests
             return Find<Text>(row + "Value").text;
         }
 
-        static string Log(Action action)
-        {
-            TextWriter old = Console.Error;
-            StringWriter log = new StringWriter();
-            Console.SetError(log);
-            try { action(); }
-            finally { Console.SetError(old); }
-            return log.ToString();
-        }
 
         // ------------------------------------------------------------------ J9
 
@@ -86,7 +77,7 @@ namespace Game.Tests
             Press("PrimaryTypeButton");
             Press("Primary11Button");
 
-            string log = Log(() => Press("BuyButton"));
+            string log = LogOf(() => Press("BuyButton"));
 
             Assert.Contains("AddCount", log);
             Assert.Equal(100, CurrencyExpManager.GetCurrencyCount());
@@ -153,7 +144,7 @@ namespace Game.Tests
             Press("SwipeRightButton");
             Assert.Equal("Desert", Find<Text>("ModNameText").text);
             Assert.Equal("CharacterMaterial_Desert", body.sharedMaterial.name);
-            string log = Log(() => Press("PurchaseButton"));
+            string log = LogOf(() => Press("PurchaseButton"));
 
             Assert.Contains("AddCount", log);
             Assert.Equal(100, CurrencyExpManager.GetCurrencyCount());

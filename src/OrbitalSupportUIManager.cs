@@ -1,0 +1,57 @@
+using UnityEngine;
+
+/// <summary>
+/// The orbital support screen (GameOrbitalSupportUI), opened by OrbitalSupportButtonHelper once its
+/// cooldown is over. Each strike button calls CallStrike with its index in strikePrefabs: the strike
+/// costs crystals, lands in front of the active player and restarts the support button's cooldown.
+/// </summary>
+public class OrbitalSupportUIManager : MonoBehaviour
+{
+    // Networked strike bullets (BulletAirStrike, BulletArtStrike) in Resources, spawned by name.
+    public GameObject[] strikePrefabs;
+    public int strikePrice = 1;
+    public float strikeDistance = 10f;
+
+    public void CallStrike(int strikeId)
+    {
+        GameManager gameManager = ObjectFinder.GetGameManager();
+        GameObject player = PlayerSpawner.myActivePlayer;
+
+        if (player == null || strikePrefabs == null || strikeId < 0 || strikeId >= strikePrefabs.Length)
+        {
+            return;
+        }
+
+        if (CurrencyExpManager.GetCurrencyCount() < strikePrice)
+        {
+            OrbitalSupportButtonHelper button = FindObjectOfType<OrbitalSupportButtonHelper>();
+            if (button != null)
+            {
+                button.VisualiseError();
+            }
+            gameManager.ChangeMode(UIScreen.UIScreenType.GameMainUI);
+            return;
+        }
+
+        CurrencyExpManager.ChangeCurrencyCount(-strikePrice);
+        NotificationsManager.ShowNotification(NotificationsManager.NotificationType.MinusCrystal, strikePrice.ToString());
+
+        // Level with the player, facing where the player faces.
+        Vector3 forward = player.transform.forward;
+        forward.y = 0f;
+        forward = forward.sqrMagnitude > 0f ? forward.normalized : Vector3.forward;
+        Vector3 position = player.transform.position + forward * strikeDistance;
+
+        GameObject strike = PhotonNetwork.Instantiate(strikePrefabs[strikeId].name, position, Quaternion.LookRotation(forward), 0);
+        NetworkAgent networkAgent = player.GetComponent<NetworkAgent>();
+        strike.GetComponent<Bullet>().SetBullet(networkAgent.PlayerId, networkAgent.TeamId, 0, 0, -1);
+
+        OrbitalSupportButtonHelper supportButton = FindObjectOfType<OrbitalSupportButtonHelper>();
+        if (supportButton != null)
+        {
+            supportButton.ResetCooldown();
+        }
+
+        gameManager.ChangeMode(UIScreen.UIScreenType.GameMainUI);
+    }
+}

@@ -1,0 +1,233 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    // J17 move, aim, shoot, reload, switch weapons; J18 damage, death, respawn; J23 AI enemies.
+    public class CombatTests : GameTest
+    {
+        /// <summary>Starts the first mission (Survive on game_level0) from the mission map, as a player does.</summary>
+        static void StartSurvive()
+        {
+            BootToMenu();
+            Find<Button>("PlayButton").onClick.Invoke();
+            Engine.Step(20);
+            Find<Button>("StartMissionButton").onClick.Invoke();
+            for (int i = 0; i < 300 && SceneManager.GetActiveScene().name != "game_level0"; i++)
+                Engine.Step();
+            Engine.Step(12);
+        }
+
+        static List<SearchableCharacter> Enemies()
+        {
+            return CharacterStats.searhableCharacters.FindAll(sc => sc.scTeamId == -777 && !sc.scIsPlayer);
+        }
+
+        static CharacterStats FirstEnemy()
+        {
+            for (int i = 0; i < 300 && Enemies().Count == 0; i++)
+                Engine.Step();
+            // Its parts start the frame after it is spawned.
+            Engine.Step();
+            return Enemies()[0].csCharacterStats;
+        }
+
+        static PointerEventData Pointer(Vector2 position)
+        {
+            return new PointerEventData(null) { position = position };
+        }
+
+        static WeaponSlot Slot(WeaponManager.WeaponType type)
+        {
+            return System.Array.Find(PlayerSpawner.myActivePlayer.GetComponents<WeaponSlot>(), s => s.weaponType == type);
+        }
+
+        /// <summary>Holds a finger on the fire area of the look pad for the given frames.</summary>
+        static void HoldFire(int frames)
+        {
+            MyTouchPad touchPad = Find<MyTouchPad>("TouchPadLook");
+            Vector2 fireArea = Find<RectTransform>("FireButton").position;
+            touchPad.OnPointerDown(Pointer(fireArea));
+            Engine.Step(frames);
+            touchPad.OnPointerUp(Pointer(fireArea));
+        }
+
+        [Fact]
+        public void DraggingTheJoystickMovesThePlayerAndTheFireAreaShootsTheEnemyInFront()
+        {
+            PlayerPrefs.SetInt("enableAutoFire", 0);
+            StartSurvive();
+            Transform player = PlayerSpawner.myActivePlayer.transform;
+            Vector3 start = player.position;
+
+            // Without a touch screen the joystick centres on the mouse; the finger drags one radius up.
+            JoystickAdvanced joystick = Find<JoystickAdvanced>("Joystick");
+            Vector2 press = Input.mousePosition;
+            joystick.OnPointerDown(Pointer(press));
+            joystick.OnDrag(Pointer(press + new Vector2(0f, 100f)));
+            Engine.Step(50);
+            joystick.OnPointerUp(Pointer(press + new Vector2(0f, 100f)));
+
+            Assert.True(player.position.z - start.z > 1f);
+            Assert.True(Mathf.Abs(player.position.x - start.x) < 0.1f);
+
+            CharacterStats enemy = FirstEnemy();
+            Assert.Equal(enemy.maxHealth, enemy.currentHealth);
+            enemy.transform.position = player.position + new Vector3(0f, 0f, 8f);
+
+            HoldFire(10);
+
+            Assert.True(enemy.currentHealth < enemy.maxHealth);
+            Assert.True(Slot(WeaponManager.WeaponType.Primary).ammoInClip < 30);
+
+            // A drag to the right on the look pad turns the aim (and the gun) to the right.
+            MyTouchPad lookPad = Find<MyTouchPad>("TouchPadLook");
+            lookPad.OnPointerDown(Pointer(press));
+            lookPad.OnDrag(Pointer(press + new Vector2(160f, 0f)));
+            Engine.Step(50);
+            lookPad.OnPointerUp(Pointer(press + new Vector2(160f, 0f)));
+            float gunYaw = PlayerSpawner.myActivePlayer.GetComponent<ComponentFinder>().WeaponPlatformHorizontal().eulerAngles.y;
+            Assert.InRange(gunYaw, 20f, 90f);
+            AssertNoErrors();
+        }
+
+        [Fact]
+        public void TheReloadButtonRefillsTheClipAfterTheReloadTimeAndTheWeaponAndZoomButtonsWork()
+        {
+            StartSurvive();
+            WeaponManager weaponManager = PlayerSpawner.myActivePlayer.GetComponent<WeaponManager>();
+            WeaponSlot primary = Slot(WeaponManager.WeaponType.Primary);
+            HoldFire(20);
+            float leftInClip = primary.ammoInClip;
+            Assert.True(leftInClip < 30);
+
+            Find<Button>("ReloadButton").onClick.Invoke();
+            Engine.Step(50);
+            Assert.Equal(leftInClip, primary.ammoInClip);
+            Engine.Step(30);
+            Assert.Equal(30, primary.ammoInClip);
+            Assert.Equal("30/ ∞ ", Find<Text>("AmmoText").text);
+
+            Find<Button>("WeaponSecondaryButton").onClick.Invoke();
+            Engine.Step();
+            Assert.Equal(0, weaponManager.ActiveWeaponNum);
+            Assert.Equal("Pistol", weaponManager.ActiveShooter.name);
+            Assert.False(primary.shooters[0].gameObject.activeSelf);
+
+            Find<Button>("ZoomButton").onClick.Invoke();
+            Assert.True(PlayerSpawner.myActivePlayer.GetComponent<ComponentFinder>().CameraPositionController().ConrolZoomed);
+            AssertNoErrors();
+        }
+
+        [Fact]
+        public void DamageFollowsTheArmourDeathLeavesABodyAndRespawnsRunOutIntoGameOver()
+        {
+            // Character 1 is the HeavyTrooper: 300 health, armour 0.8 against bullets, 0.6 against explosions.
+            PlayerPrefs.SetInt(ArmoryManager.characterPrefsKey, 1);
+            StartSurvive();
+            CharacterStats player = PlayerSpawner.myActivePlayer.GetComponent<CharacterStats>();
+
+            player.TakeDamage(Bullet.DamageType.Explosive, 100f, 1f, Vector3.zero, Vector3.zero, 0f, 0f, -777);
+            Assert.Equal(240f, player.currentHealth);
+            player.TakeDamage(Bullet.DamageType.Ballistic, 100f, 1f, Vector3.zero, Vector3.zero, 0f, 0f, -777);
+            Assert.Equal(160f, player.currentHealth);
+            Assert.Equal(160f / 300f, Find<Slider>("HealthBar").value, 3);
+
+            Vector3 deathPosition = player.transform.position;
+            player.TakeDamage(Bullet.DamageType.Ballistic, 10000f, 1f, Vector3.zero, Vector3.zero, 0f, 0f, -777);
+            Engine.Step(60);
+            Assert.True(player == null);
+            Assert.Contains(Object.FindObjectsOfType<DeadBodyLifetime>(), body => body.transform.position == deathPosition);
+            Assert.Equal(UIScreen.UIScreenType.GameRespawnUI, ActiveScreen());
+            // Survive's 3 s cooldown holds the respawn button.
+            Button respawn = Find<Button>("RespawnButton");
+            Assert.False(respawn.interactable);
+            Engine.Step(150);
+            Assert.True(respawn.interactable);
+
+            respawn.onClick.Invoke();
+            Engine.Step(20);
+            CharacterStats respawned = PlayerSpawner.myActivePlayer.GetComponent<CharacterStats>();
+            Assert.Equal(300f, respawned.currentHealth);
+            Assert.Equal(UIScreen.UIScreenType.GameMainUI, ActiveScreen());
+
+            // The second death is the last of Survive's two lives.
+            respawned.TakeDamage(Bullet.DamageType.Ballistic, 10000f, 1f, Vector3.zero, Vector3.zero, 0f, 0f, -777);
+            Engine.Step(60);
+            Assert.True(ObjectFinder.GetGameManager().GameIsOver);
+            Assert.Equal(UIScreen.UIScreenType.GameOverUI, ActiveScreen());
+            AssertNoErrors();
+        }
+
+        [Fact]
+        public void AnEnemySeesThePlayerComesIntoRangeAndShootsHim()
+        {
+            // The player holds his fire.
+            PlayerPrefs.SetInt("enableAutoFire", 0);
+            StartSurvive();
+            CharacterStats player = PlayerSpawner.myActivePlayer.GetComponent<CharacterStats>();
+            CharacterStats enemy = FirstEnemy();
+            float startDistance = Vector3.Distance(enemy.transform.position, player.transform.position);
+
+            Engine.Step(100);
+            Assert.True(Vector3.Distance(enemy.transform.position, player.transform.position) < startDistance - 3f);
+
+            for (int i = 0; i < 800 && player.currentHealth == player.maxHealth; i++)
+                Engine.Step();
+            Assert.True(player.currentHealth < player.maxHealth);
+            // The shooter aims at him from within its fire radius: 25 m to his near side.
+            Assert.Contains(Enemies(), sc => sc.GetComponent<NetworkAgent>().LookAtTargetId == player.MySearchableCharacter.characterId
+                && Vector3.Distance(sc.scTransform.position, player.transform.position) <= 25.5f);
+            AssertNoErrors();
+        }
+
+        [Fact]
+        public void ARocketKillsTheEnemyItHitsHurtsTheOneBesideByDistanceAndTheLauncherReloadsItself()
+        {
+            PlayerPrefs.SetInt("enableAutoFire", 0);
+            StartSurvive();
+            for (int i = 0; i < 300 && Enemies().Count < 2; i++)
+                Engine.Step();
+            Engine.Step();
+            CharacterStats hit = Enemies()[0].csCharacterStats, beside = Enemies()[1].csCharacterStats;
+            Find<Button>("WeaponSpecialButton").onClick.Invoke();
+            Engine.Step(5);
+            Assert.Equal(30, PlayerSpawner.myActivePlayer.GetComponent<WeaponManager>().ActiveWeaponNum);
+
+            Vector3 front = PlayerSpawner.myActivePlayer.transform.position + new Vector3(0f, 0f, 10f);
+            hit.transform.position = front;
+            beside.transform.position = front + new Vector3(3f, 0f, -2f);
+            HoldFire(3);
+
+            // 150 explosive damage on the 100 health of the one hit; less with the distance for the other.
+            Assert.True(hit == null);
+            Assert.InRange(beside.currentHealth, 1f, 99f);
+            WeaponSlot special = Slot(WeaponManager.WeaponType.Special);
+            Assert.Equal(0f, special.ammoInClip);
+            Engine.Step(80);
+            Assert.Equal(1f, special.ammoInClip);
+            Assert.Equal(9f, special.ammoTotal);
+            AssertNoErrors();
+        }
+
+        [Fact]
+        public void AHitBoxPassesDamageFromTheOtherTeamAndOnlyHealingFromItsOwn()
+        {
+            StartSurvive();
+            CharacterStats enemy = FirstEnemy();
+            DamageReciever hitBox = enemy.GetComponentInChildren<DamageReciever>();
+
+            Assert.False(hitBox.RecieveDamage(Bullet.DamageType.Ballistic, 30f, Vector3.zero, Vector3.zero, 0f, 0f, -777, -777));
+            Assert.Equal(100f, enemy.currentHealth);
+            Assert.True(hitBox.RecieveDamage(Bullet.DamageType.Ballistic, 30f, Vector3.zero, Vector3.zero, 0f, 0f, PlayerSpawner.TeamId, PlayerSpawner.PlayerId));
+            Assert.Equal(70f, enemy.currentHealth);
+            Assert.True(hitBox.RecieveDamage(Bullet.DamageType.Healing, -20f, Vector3.zero, Vector3.zero, 0f, 0f, -777, -777));
+            Assert.Equal(90f, enemy.currentHealth);
+            AssertNoErrors();
+        }
+    }
+}

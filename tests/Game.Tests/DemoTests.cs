@@ -1,0 +1,85 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    // J4 the menu's background demo battle.
+    public class DemoTests : GameTest
+    {
+        static List<SearchableCharacter> Enemies()
+        {
+            return CharacterStats.searhableCharacters.FindAll(sc => sc.scTeamId == -777);
+        }
+
+        [Fact]
+        public void TheMenuRunsAnAiCopyOfThePlayersCharacterAgainstUpToThreeEnemiesFromTheRespawnPoints()
+        {
+            PlayerPrefs.SetInt(ArmoryManager.characterPrefsKey, 1);
+            Scenes.RegisterAll();
+            UnityEngine.SceneManagement.SceneManager.LoadScene(Scenes.StartScene);
+            for (int i = 0; i < 500 && PlayerSpawner.myActivePlayer == null; i++)
+                Engine.Step();
+
+            GameObject demo = PlayerSpawner.myActivePlayer;
+            Assert.StartsWith("HeavyTrooper", demo.name);
+            Assert.Equal(GameObject.Find("PlayerSpawnPosPVE").transform.position, demo.transform.position);
+            Assert.True(demo.GetComponent<Ai>().enabled);
+            Assert.False(demo.GetComponent<PlayerController>().enabled);
+            Assert.Equal(PlayerSpawner.GameMode.Demo, PlayerSpawner.MyGameMode);
+            Assert.IsType<DirectorDemo>(ObjectFinder.GetDirector());
+            Assert.True(PhotonNetwork.offlineMode);
+            Assert.Equal("oflineRoom", PhotonNetwork.room.Name);
+
+            List<Vector3> respawns = new List<Vector3>();
+            foreach (GameObject point in GameObject.FindGameObjectsWithTag("Respawn"))
+                respawns.Add(point.transform.position);
+            HashSet<SearchableCharacter> seen = new HashSet<SearchableCharacter>();
+            bool damaged = false;
+            for (int i = 0; i < 1000 && !(damaged && seen.Count == 4); i++)
+            {
+                Engine.Step();
+                Assert.True(Enemies().Count <= 3);
+                foreach (SearchableCharacter enemy in Enemies())
+                {
+                    if (seen.Add(enemy))
+                        Assert.Contains(enemy.scTransform.position, respawns);
+                    damaged |= enemy.csCharacterStats.getHealth() < 1f;
+                }
+                damaged |= demo != null && demo.GetComponent<CharacterStats>().getHealth() < 1f;
+            }
+            // A fourth enemy comes only after one of the three has fallen.
+            Assert.True(damaged);
+            Assert.Equal(4, seen.Count);
+            // The demo stays in the background: the camera keeps the menu's view, and its kills earn nothing.
+            Vector3 center = GameObject.Find("CameraPositions/DefaultCenter").transform.position;
+            Assert.True(Vector3.Distance(center, Find<Camera>("GameCamera").transform.position) < 0.05f);
+            Assert.Equal(0, CurrencyExpManager.GetExperienceCount());
+            AssertNoErrors();
+        }
+
+        [Fact]
+        public void APrimaryWeaponChosenInTheArmoryArmsTheDemoCharacter()
+        {
+            BootToMenu();
+            CurrencyExpManager.ChangeCurrencyCount(1000);
+            Find<Button>("ArmoryButton").onClick.Invoke();
+            Engine.Step(20);
+            Find<Button>("PrimaryTypeButton").onClick.Invoke();
+            Engine.Step();
+            WeaponManager weapons = PlayerSpawner.myActivePlayer.GetComponent<WeaponManager>();
+            Assert.Equal(10, weapons.ActiveWeaponNum);
+
+            // The Carbine is bought, then equipped; the Assault Rifle is selected back.
+            Find<Button>("Primary11Button").onClick.Invoke();
+            Engine.Step();
+            Assert.Equal(10, weapons.ActiveWeaponNum);
+            Find<Button>("BuyButton").onClick.Invoke();
+            Assert.Equal(11, weapons.ActiveWeaponNum);
+            Find<Button>("Primary10Button").onClick.Invoke();
+            Assert.Equal(10, weapons.ActiveWeaponNum);
+            AssertNoErrors();
+        }
+    }
+}

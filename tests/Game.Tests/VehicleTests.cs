@@ -1,0 +1,111 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    // J21 vehicles: called in by the class ability, entered through its sphere and the vehicle button, driven, left.
+    public class VehicleTests : GameTest
+    {
+        static GameObject CallVehicle()
+        {
+            AbilityTests.StartSurvive();
+            Find<Button>("ClassAbilityButton").onClick.Invoke();
+            // Called in 9 m ahead after the 0.5 s activation.
+            Engine.Step(28);
+            return SearchableCharacter.GetSearchableCharacters(PlayerSpawner.PlayerId, false, SearchableCharacter.SearchableCharacterType.Vehicle)[0].gameObject;
+        }
+
+        static GameObject EnterButton()
+        {
+            return Find<VehicleButton>("VehicleButton").button.gameObject;
+        }
+
+        [Fact]
+        public void ThePlayerEntersTheVehicleByItsButtonDrivesItAndLeavesAtItsExitKeepingHealthAndAbilities()
+        {
+            GameObject vehicle = CallVehicle();
+            GameObject player = PlayerSpawner.myActivePlayer;
+            // Out of reach (4 m) the button is hidden; the vehicle, an ally under AI, comes to the player.
+            Assert.True(Vector3.Distance(vehicle.transform.position, player.transform.position) > 4f);
+            Assert.False(EnterButton().activeSelf);
+            Assert.True(vehicle.GetComponent<Ai>().enabled);
+
+            // Hurt, and one grenade thrown (3 → 2) before getting in.
+            CharacterStats playerStats = player.GetComponent<CharacterStats>();
+            playerStats.TakeDamage(Bullet.DamageType.Ballistic, 50f, 1f, Vector3.zero, Vector3.zero, 0f, 0f, -777);
+            float health = playerStats.currentHealth;
+            Find<Button>("GrenadeButton").onClick.Invoke();
+            Engine.Step(20);
+            for (int i = 0; i < 300 && !EnterButton().activeSelf; i++)
+                Engine.Step();
+            Assert.True(EnterButton().activeSelf);
+
+            EnterButton().GetComponent<Button>().onClick.Invoke();
+            Engine.Step(5);
+            Assert.Same(vehicle, PlayerSpawner.myActivePlayer);
+            Assert.True(player == null);
+            Assert.True(vehicle.GetComponent<PlayerController>().enabled);
+            Assert.False(vehicle.GetComponent<Ai>().enabled);
+            Assert.True(vehicle.GetComponent<NetworkAgent>().IsPlayer);
+            // The way out stays offered while driving; the ability buttons are gone with the trooper.
+            Assert.True(EnterButton().activeSelf);
+            Assert.Null(GameObject.Find("GrenadeButton"));
+            Assert.Equal(health, PlayerPrefs.GetFloat("TempPlayerHealth"));
+            Assert.Equal(2, PlayerPrefs.GetInt("WeapSpecAmmo3"));
+
+            // Driving: the joystick now moves the vehicle.
+            Vector3 start = vehicle.transform.position;
+            JoystickAdvanced joystick = Find<JoystickAdvanced>("Joystick");
+            Vector2 press = Input.mousePosition;
+            joystick.OnPointerDown(new PointerEventData(null) { position = press });
+            joystick.OnDrag(new PointerEventData(null) { position = press + new Vector2(0f, 100f) });
+            Engine.Step(50);
+            joystick.OnPointerUp(new PointerEventData(null) { position = press + new Vector2(0f, 100f) });
+            Assert.True(Vector3.Distance(start, vehicle.transform.position) > 1f);
+            Vector3 exit = vehicle.GetComponent<ComponentFinder>().vehicleExit.position;
+
+            EnterButton().GetComponent<Button>().onClick.Invoke();
+            Engine.Step(10);
+            GameObject trooper = PlayerSpawner.myActivePlayer;
+            Assert.NotSame(vehicle, trooper);
+            Assert.StartsWith("Trooper", trooper.name);
+            Assert.True(Vector3.Distance(exit, trooper.transform.position) < 0.01f);
+            Assert.True(vehicle.GetComponent<Ai>().enabled);
+            Assert.False(vehicle.GetComponent<PlayerController>().enabled);
+            Assert.Equal(health, trooper.GetComponent<CharacterStats>().currentHealth);
+            Assert.True(Find<WeaponSpecialButtonHelper>("GrenadeButton").isActiveAndEnabled);
+            trooper.GetComponent<AbilitiesManager>().SaveData();
+            Assert.Equal(2, PlayerPrefs.GetInt("WeapSpecAmmo3"));
+            AssertNoErrors();
+        }
+
+        [Fact]
+        public void OnlyTheLocalPlayersActiveCharacterInTheSphereShowsTheButton()
+        {
+            GameObject vehicle = CallVehicle();
+            ControlChangeSphere sphere = vehicle.GetComponentInChildren<ControlChangeSphere>();
+            Engine.Step(300);
+
+            // An enemy walking in changes nothing; the player walking out hides the button.
+            SearchableCharacter enemy = AbilityTests.Enemies()[0];
+            enemy.GetComponent<Ai>().enabled = false;
+            enemy.GetComponent<UnityEngine.AI.NavMeshAgent>().enabled = false;
+            GameObject player = PlayerSpawner.myActivePlayer;
+            player.transform.position = vehicle.transform.position + new Vector3(30f, 0f, 0f);
+            vehicle.GetComponent<Ai>().enabled = false;
+            vehicle.GetComponent<UnityEngine.AI.NavMeshAgent>().enabled = false;
+            Engine.Step(2);
+            Assert.False(EnterButton().activeSelf);
+            enemy.transform.position = sphere.transform.position;
+            Engine.Step(2);
+            Assert.False(EnterButton().activeSelf);
+
+            player.transform.position = sphere.transform.position + new Vector3(2f, 0f, 0f);
+            Engine.Step(2);
+            Assert.True(EnterButton().activeSelf);
+            AssertNoErrors();
+        }
+    }
+}
