@@ -11,6 +11,8 @@ public class OrbitalSupportUIManager : MonoBehaviour
     public GameObject[] strikePrefabs;
     public int strikePrice = 1;
     public float strikeDistance = 10f;
+    // The HUD button that opened this screen; its cooldown restarts with each strike.
+    public OrbitalSupportButtonHelper supportButton;
 
     public void CallStrike(int strikeId)
     {
@@ -24,17 +26,11 @@ public class OrbitalSupportUIManager : MonoBehaviour
 
         if (CurrencyExpManager.GetCurrencyCount() < strikePrice)
         {
-            OrbitalSupportButtonHelper button = FindObjectOfType<OrbitalSupportButtonHelper>();
-            if (button != null)
-            {
-                button.VisualiseError();
-            }
             gameManager.ChangeMode(UIScreen.UIScreenType.GameMainUI);
             return;
         }
 
         CurrencyExpManager.ChangeCurrencyCount(-strikePrice);
-        NotificationsManager.ShowNotification(NotificationsManager.NotificationType.MinusCrystal, strikePrice.ToString());
 
         // Level with the player, facing where the player faces.
         Vector3 forward = player.transform.forward;
@@ -46,7 +42,6 @@ public class OrbitalSupportUIManager : MonoBehaviour
         NetworkAgent networkAgent = player.GetComponent<NetworkAgent>();
         strike.GetComponent<Bullet>().SetBullet(networkAgent.PlayerId, networkAgent.TeamId, 0, 0, -1);
 
-        OrbitalSupportButtonHelper supportButton = FindObjectOfType<OrbitalSupportButtonHelper>();
         if (supportButton != null)
         {
             supportButton.ResetCooldown();

@@ -1,4 +1,4 @@
-// Stand-in for the Photon cloud (master and game servers): an in-process room list, no sockets, no addresses.
+// Stand-in for the Photon cloud (master and game servers): an in-process room list and other clients of a room, no sockets, no addresses.
 using System.Collections.Generic;
 
 public static class PhotonCloud

@@ -1,4 +1,4 @@
-// Stand-in for PUN classic's PhotonNetwork: real offline mode, and a single client of the in-process PhotonCloud online.
+// Stand-in for PUN classic's PhotonNetwork: real offline mode, and one client of the in-process PhotonCloud online (other clients: PhotonRemoteClient).
 using System;
 using System.Collections.Generic;
 using System.Reflection;

@@ -54,6 +54,8 @@ namespace Game.Tests
         [Fact]
         public void TheGrenadeButtonThrowsAGrenadeThatLandsExplodesAndDamagesAnEnemy()
         {
+            // The player holds fire: the hits are the grenade's.
+            PlayerPrefs.SetInt("enableAutoFire", 0);
             StartSurvive();
             // The grenade flies about 6 m ahead of the player (at z = -20, facing +z) and lands.
             CharacterStats enemy = EnemyAt(new Vector3(1f, 0f, -13f));
@@ -108,6 +110,8 @@ namespace Game.Tests
         [Fact]
         public void TheDroneButtonSpawnsASupportDroneThatFollowsThePlayerAndAttacksOnCommand()
         {
+            // The player holds fire: the hits are the drone's.
+            PlayerPrefs.SetInt("enableAutoFire", 0);
             StartSurvive();
             GameObject player = PlayerSpawner.myActivePlayer;
 
@@ -125,10 +129,14 @@ namespace Game.Tests
             Engine.Step(200);
             Assert.True(Vector3.Distance(drone.transform.position, player.transform.position) < 3f);
 
-            // The drone mode button sends it after the enemies.
+            // The drone mode button sends it after the enemies; it shoots the one it finds.
             Press("DroneModeButton");
             Assert.False(DroneModeControl.DefenceMode);
             Assert.False(drone.Protector);
+            CharacterStats enemy = EnemyAt(drone.transform.position + new Vector3(0f, 0f, 12f));
+            for (int i = 0; i < 300 && enemy != null && enemy.currentHealth == enemy.maxHealth; i++)
+                Engine.Step();
+            Assert.True(enemy == null || enemy.currentHealth < enemy.maxHealth);
             AssertNoErrors();
         }
 
@@ -185,9 +193,9 @@ namespace Game.Tests
         [Fact]
         public void OrbitalSupportIsReadyAfterAMinuteAndItsStrikeHitsEnemiesForACrystal()
         {
+            // The player holds fire: the hits are the strike's.
+            PlayerPrefs.SetInt("enableAutoFire", 0);
             StartSurvive();
-            CurrencyExpManager.ChangeCurrencyCount(2);
-            int crystals = CurrencyExpManager.GetCurrencyCount();
 
             // Not ready yet: the error flashes and the main screen stays.
             Press("OrbitalSupportButton");
@@ -206,14 +214,25 @@ namespace Game.Tests
             Engine.Step(20);
             Assert.Equal(UIScreen.UIScreenType.GameOrbitalSupportUI, ActiveScreen());
 
+            // Without a crystal no strike comes and the support stays ready.
+            Assert.Equal(0, CurrencyExpManager.GetCurrencyCount());
+            Press("AirStrikeButton");
+            Engine.Step(20);
+            Assert.Equal(UIScreen.UIScreenType.GameMainUI, ActiveScreen());
+            Assert.Null(Object.FindObjectOfType<BulletAirStrike>());
+            Press("OrbitalSupportButton");
+            Engine.Step(20);
+            Assert.Equal(UIScreen.UIScreenType.GameOrbitalSupportUI, ActiveScreen());
+
             // The air strike sweeps the ground from 10 m ahead of the player.
+            CurrencyExpManager.ChangeCurrencyCount(1);
             GameObject player = PlayerSpawner.myActivePlayer;
             CharacterStats enemy = EnemyAt(player.transform.position + player.transform.forward * 14f);
             float health = enemy.currentHealth;
             Press("AirStrikeButton");
             Engine.Step(20);
             Assert.Equal(UIScreen.UIScreenType.GameMainUI, ActiveScreen());
-            Assert.Equal(crystals - 1, CurrencyExpManager.GetCurrencyCount());
+            Assert.Equal(0, CurrencyExpManager.GetCurrencyCount());
             Engine.Step(200);
             Assert.True(enemy == null || enemy.currentHealth < health);
 

@@ -57,8 +57,9 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void DraggingTheJoystickMovesThePlayerAndTheFireAreaShootsTheEnemyInFront()
+        public void TheJoystickMovesThePlayerTheFireAreaShootsTheEnemyInFrontAndTheLookPadAims()
         {
+            // Auto fire off (a setting), so only the fire area shoots.
             PlayerPrefs.SetInt("enableAutoFire", 0);
             StartSurvive();
             Transform player = PlayerSpawner.myActivePlayer.transform;

@@ -255,7 +255,9 @@ namespace Game.Tests
                 Assert.Equal(1f, nearest, 3);
             }
 
-            // A broken crate drops two bonuses.
+            // A broken crate drops two bonuses (away from the player, who would pick them up).
+            Vector3 player = PlayerSpawner.myActivePlayer.transform.position;
+            crates.Sort((a, b) => Vector3.Distance(b.scTransform.position, player).CompareTo(Vector3.Distance(a.scTransform.position, player)));
             Kill(crates[0]);
             Engine.Step(5);
             Assert.Equal(2, Object.FindObjectsOfType<Bonus>().Length);
