@@ -473,6 +473,7 @@ namespace UnityEngine
             fixedAccumulator = 0f;
             Errors.Clear();
             Time.Reset();
+            Random.Reset();
             Input.Reset();
             SceneManager.Reset();
             Resources.Reset();

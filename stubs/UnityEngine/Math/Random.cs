@@ -7,6 +7,12 @@ namespace UnityEngine
     {
         static System.Random rng = new System.Random();
 
+        // Engine.Reset starts a fresh world with a fixed seed, so a reset world runs the same way each time.
+        internal static void Reset()
+        {
+            rng = new System.Random(0);
+        }
+
         // In [0, 1], both ends included.
         static float value { get { return (float)(rng.Next(0, 16777217) / 16777216.0); } }
 
