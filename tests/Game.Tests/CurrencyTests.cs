@@ -19,6 +19,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ACrystalNoticeShowsItsValueThenGoesAway()
+        {
+            BootToMenu();
+            Transform rows = Object.FindObjectOfType<NotificationsManager>().notificationsRowsPanel;
+
+            CurrencyExpManager.ChangeCurrencyCount(1);
+            Engine.Step();
+
+            Assert.Single(rows.GetComponentsInChildren<TimedNotificationPanel>());
+            Assert.Equal("+1", rows.GetComponentInChildren<TimedNotificationPanel>().varText.text);
+            Engine.Step(250);
+            Assert.Empty(rows.GetComponentsInChildren<TimedNotificationPanel>());
+        }
+
+        [Fact]
         public void SpendingMoreThanOwnedIsDropped()
         {
             BootToMenu();
