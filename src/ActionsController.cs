@@ -24,7 +24,7 @@ public class ActionsController : MonoBehaviour
         ClassAbility
     }
 
-    public float weaponChangeTime = 0.3f;
+    private float weaponChangeTime = 0.3f;
 
     [SerializeField]
     private ActionType currentAction = ActionType.None;
@@ -296,18 +296,13 @@ public class ActionsController : MonoBehaviour
     /// </summary>
     private void PlayRemoteAction(ActionType _actionType, float _actionTime)
     {
-        if (playerAnimationControl == null)
+        if (_actionType != ActionType.None)
         {
-            return;
+            MakeAction(_actionType, _actionTime);
         }
-
-        if (_actionType == ActionType.None)
+        else if (playerAnimationControl != null)
         {
             playerAnimationControl.CanselActions();
-        }
-        else
-        {
-            playerAnimationControl.MakeAction(_actionType, _actionTime);
         }
     }
 

@@ -1,4 +1,4 @@
-// AdManager (Appodeal rewarded video). Not ADManager.cs: file names differing only in case collide in the C# compiler.
+// AdManager (Appodeal rewarded video). Not ADManager.cs: file names differing only in case collide on case-insensitive file systems.
 using UnityEngine;
 using AppodealAds.Unity.Api;
 using AppodealAds.Unity.Common;

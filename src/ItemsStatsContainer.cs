@@ -190,13 +190,6 @@ public class ItemsStatsContainer : MonoBehaviour
         total.speedBonus += mod.speedBonus;
     }
 
-    private void ChangeModsStatsInstance(ItemUnlocksData.ModType modType, int modId)
-    {
-        previewActive = true;
-        previewModType = modType;
-        previewModId = modId;
-    }
-
     public static ItemStatsModel GetItemStats(ItemUnlocksData.ItemType type, int id)
     {
         return instance.GetItemStatsInstance(type, id);
@@ -208,33 +201,25 @@ public class ItemsStatsContainer : MonoBehaviour
     /// </summary>
     public static ItemStatsModel GetItemStats(ArmoryManager.ItemType type, int id)
     {
-        ItemUnlocksData.ItemType unlockItemType = ItemUnlocksData.ItemType.None;
-
         switch (type)
         {
             case ArmoryManager.ItemType.Primary:
             case ArmoryManager.ItemType.Secondary:
             case ArmoryManager.ItemType.Special:
-                unlockItemType = ItemUnlocksData.ItemType.Weapon;
-                break;
+                return GetItemStats(ItemUnlocksData.ItemType.Weapon, id);
             case ArmoryManager.ItemType.PlayerModel:
-                unlockItemType = ItemUnlocksData.ItemType.Character;
-                break;
+                return GetItemStats(ItemUnlocksData.ItemType.Character, id);
             case ArmoryManager.ItemType.SuppotDrone:
-                unlockItemType = ItemUnlocksData.ItemType.Drone;
-                break;
+                return GetItemStats(ItemUnlocksData.ItemType.Drone, id);
             case ArmoryManager.ItemType.Vehicle:
-                unlockItemType = ItemUnlocksData.ItemType.Vehicle;
-                break;
+                return GetItemStats(ItemUnlocksData.ItemType.Vehicle, id);
             case ArmoryManager.ItemType.SpecialAbility:
-                unlockItemType = ItemUnlocksData.ItemType.SpecialAbility;
-                break;
+                return GetItemStats(ItemUnlocksData.ItemType.SpecialAbility, id);
             case ArmoryManager.ItemType.Grenade:
-                unlockItemType = ItemUnlocksData.ItemType.Grenade;
-                break;
+                return GetItemStats(ItemUnlocksData.ItemType.Grenade, id);
         }
 
-        return instance.GetItemStatsInstance(unlockItemType, id);
+        return GetItemStats(ItemUnlocksData.ItemType.None, id);
     }
 
     public static ModStatsModel GetModsStats(ItemUnlocksData.ModType modType, int modId)
@@ -272,14 +257,16 @@ public class ItemsStatsContainer : MonoBehaviour
 
     public static void ChangeModsStats(ItemUnlocksData.ModType modType, int modId)
     {
-        instance.ChangeModsStatsInstance(modType, modId);
+        instance.previewActive = true;
+        instance.previewModType = modType;
+        instance.previewModId = modId;
     }
 
     /// <summary>
     /// Lazy singleton: an instance already in the scene is used first. Otherwise the
     /// "ItemsStatsContainer" prefab from Resources is spawned and kept across scene loads.
     /// </summary>
-    public static ItemsStatsContainer instance
+    private static ItemsStatsContainer instance
     {
         get
         {

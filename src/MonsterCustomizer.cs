@@ -6,8 +6,6 @@ using UnityEngine;
 /// </summary>
 public class MonsterCustomizer : MonoBehaviour
 {
-    public Renderer[] renderers;
-
     /// <summary>
     /// Indexed by Bullet.DamageType as int; a missing or null entry keeps the current look.
     /// </summary>
@@ -17,31 +15,21 @@ public class MonsterCustomizer : MonoBehaviour
     public Material deadBodyMaterial;
     public float deadBodySize = 1f;
 
+    private Renderer[] renderers;
     private Vector3 baseScale;
-    private bool initialized;
-
-    void Awake()
-    {
-        Initialize();
-    }
 
     /// <summary>
-    /// Also run by the setters, which CharacterStats may call before this object's Awake.
+    /// Run by the setters before their first change, so baseScale is the object's own scale.
     /// </summary>
     void Initialize()
     {
-        if (initialized)
+        if (renderers != null)
         {
             return;
         }
-        initialized = true;
 
         baseScale = transform.localScale;
-
-        if (renderers == null || renderers.Length == 0)
-        {
-            renderers = GetComponentsInChildren<Renderer>();
-        }
+        renderers = GetComponentsInChildren<Renderer>();
     }
 
     public void SetMonsterType(int damageType)

@@ -7,10 +7,10 @@ using UnityEngine;
 /// </summary>
 public class NetworkTransformAgent : Photon.PunBehaviour, IPunObservable
 {
-    public float positionLerpSpeed = 10f;
-    public float rotationLerpSpeed = 10f;
+    private float positionLerpSpeed = 10f;
+    private float rotationLerpSpeed = 10f;
     // A larger gap (respawn, teleport) is closed at once.
-    public float teleportDistance = 10f;
+    private float teleportDistance = 10f;
 
     [SerializeField]
     private float linearMovingSpeed;

@@ -11,14 +11,14 @@ using UnityEngine.SceneManagement;
 /// </summary>
 public static class ObjectFinder
 {
-	public const string CrystalCountTextName = "CrystalCountText";
-	public const string PlayerHealthSliderName = "PlayerHealthSlider";
-	public const string AllyBaseHealthSliderName = "AllyBaseHealthSlider";
-	public const string EnemyBaseHealthSliderName = "EnemyBaseHealthSlider";
-	public const string HealthBarCanvasName = "HealthBarCanvas";
-	public const string TextCanvasName = "TextCanvas";
+	private const string CrystalCountTextName = "CrystalCountText";
+	private const string PlayerHealthSliderName = "PlayerHealthSlider";
+	private const string AllyBaseHealthSliderName = "AllyBaseHealthSlider";
+	private const string EnemyBaseHealthSliderName = "EnemyBaseHealthSlider";
+	private const string HealthBarCanvasName = "HealthBarCanvas";
+	private const string TextCanvasName = "TextCanvas";
 	// The look touch pad feeds the axes PlayerController reads for looking around.
-	public const string LookAxisName = "HorizontalLook";
+	private const string LookAxisName = "HorizontalLook";
 
 	private static Text crystalCountText;
 	private static HealthSlider healthSlider;
@@ -80,38 +80,32 @@ public static class ObjectFinder
 
 	public static Text CrystalCountText()
 	{
-		if (crystalCountText == null) { crystalCountText = FindNamed<Text>(CrystalCountTextName); }
-		return crystalCountText;
+		return FoundNamed(ref crystalCountText, CrystalCountTextName);
 	}
 
 	public static HealthSlider GetHealthSlider()
 	{
-		if (healthSlider == null) { healthSlider = FindNamed<HealthSlider>(PlayerHealthSliderName); }
-		return healthSlider;
+		return FoundNamed(ref healthSlider, PlayerHealthSliderName);
 	}
 
 	public static HealthSlider GetAllyHealthSlidery()
 	{
-		if (allyHealthSlider == null) { allyHealthSlider = FindNamed<HealthSlider>(AllyBaseHealthSliderName); }
-		return allyHealthSlider;
+		return FoundNamed(ref allyHealthSlider, AllyBaseHealthSliderName);
 	}
 
 	public static HealthSlider GetEnemyBaseHealthSlider()
 	{
-		if (enemyBaseHealthSlider == null) { enemyBaseHealthSlider = FindNamed<HealthSlider>(EnemyBaseHealthSliderName); }
-		return enemyBaseHealthSlider;
+		return FoundNamed(ref enemyBaseHealthSlider, EnemyBaseHealthSliderName);
 	}
 
 	public static ArmoryManager GetArmorymanager()
 	{
-		if (armoryManager == null) { armoryManager = Object.FindObjectOfType<ArmoryManager>(); }
-		return armoryManager;
+		return Found(ref armoryManager);
 	}
 
 	public static ButtonsListener GetButtonsListener()
 	{
-		if (buttonsListener == null) { buttonsListener = Object.FindObjectOfType<ButtonsListener>(); }
-		return buttonsListener;
+		return Found(ref buttonsListener);
 	}
 
 	public static Camera GetCamera()
@@ -122,26 +116,22 @@ public static class ObjectFinder
 
 	public static Director GetDirector()
 	{
-		if (director == null) { director = Object.FindObjectOfType<Director>(); }
-		return director;
+		return Found(ref director);
 	}
 
 	public static DynamicCrosshair GetDynamiccCrosshair()
 	{
-		if (dynamicCrosshair == null) { dynamicCrosshair = Object.FindObjectOfType<DynamicCrosshair>(); }
-		return dynamicCrosshair;
+		return Found(ref dynamicCrosshair);
 	}
 
 	public static GameManager GetGameManager()
 	{
-		if (gameManager == null) { gameManager = Object.FindObjectOfType<GameManager>(); }
-		return gameManager;
+		return Found(ref gameManager);
 	}
 
 	public static MenuManager GetMenuManager()
 	{
-		if (menuManager == null) { menuManager = Object.FindObjectOfType<MenuManager>(); }
-		return menuManager;
+		return Found(ref menuManager);
 	}
 
 	/// <summary>
@@ -159,44 +149,37 @@ public static class ObjectFinder
 
 	public static MultiplayerUIManager GetMultiplayerUIManager()
 	{
-		if (multiplayerUIManager == null) { multiplayerUIManager = Object.FindObjectOfType<MultiplayerUIManager>(); }
-		return multiplayerUIManager;
+		return Found(ref multiplayerUIManager);
 	}
 
 	public static PlayerSpawner GetPlayerSpawner()
 	{
-		if (playerSpawner == null) { playerSpawner = Object.FindObjectOfType<PlayerSpawner>(); }
-		return playerSpawner;
+		return Found(ref playerSpawner);
 	}
 
 	public static Transform GetHealthBarCanvasTransform()
 	{
-		if (healthBarCanvasTransform == null) { healthBarCanvasTransform = FindNamed<Transform>(HealthBarCanvasName); }
-		return healthBarCanvasTransform;
+		return FoundNamed(ref healthBarCanvasTransform, HealthBarCanvasName);
 	}
 
 	public static Transform GetTextCanvasTransform()
 	{
-		if (textCanvasTransform == null) { textCanvasTransform = FindNamed<Transform>(TextCanvasName); }
-		return textCanvasTransform;
+		return FoundNamed(ref textCanvasTransform, TextCanvasName);
 	}
 
 	public static UIGameTimers GetUIGameTimers()
 	{
-		if (uiGameTimers == null) { uiGameTimers = Object.FindObjectOfType<UIGameTimers>(); }
-		return uiGameTimers;
+		return Found(ref uiGameTimers);
 	}
 
 	public static VehicleButton GetVehicleButton()
 	{
-		if (vehicleButton == null) { vehicleButton = Object.FindObjectOfType<VehicleButton>(); }
-		return vehicleButton;
+		return Found(ref vehicleButton);
 	}
 
 	public static WeaponSwipeManager GetWeaponSwipeManager()
 	{
-		if (weaponSwipeManager == null) { weaponSwipeManager = Object.FindObjectOfType<WeaponSwipeManager>(); }
-		return weaponSwipeManager;
+		return Found(ref weaponSwipeManager);
 	}
 
 	/// <summary>
@@ -215,8 +198,7 @@ public static class ObjectFinder
 	{
 		get
 		{
-			if (musicManager == null) { musicManager = Object.FindObjectOfType<MusicManager>(); }
-			return musicManager;
+			return Found(ref musicManager);
 		}
 	}
 
@@ -227,6 +209,21 @@ public static class ObjectFinder
 			if (touchPadLook == null) { touchPadLook = FindTouchPadLook(); }
 			return touchPadLook;
 		}
+	}
+
+	/// <summary>
+	/// The cached object, looked up again by type when it is missing or destroyed.
+	/// </summary>
+	private static T Found<T>(ref T cache) where T : Object
+	{
+		if (cache == null) { cache = Object.FindObjectOfType<T>(); }
+		return cache;
+	}
+
+	private static T FoundNamed<T>(ref T cache, string objectName) where T : Component
+	{
+		if (cache == null) { cache = FindNamed<T>(objectName); }
+		return cache;
 	}
 
 	private static T FindNamed<T>(string objectName) where T : Component

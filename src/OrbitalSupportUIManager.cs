@@ -9,8 +9,8 @@ public class OrbitalSupportUIManager : MonoBehaviour
 {
     // Networked strike bullets (BulletAirStrike, BulletArtStrike) in Resources, spawned by name.
     public GameObject[] strikePrefabs;
-    public int strikePrice = 1;
-    public float strikeDistance = 10f;
+    private int strikePrice = 1;
+    private float strikeDistance = 10f;
     // The HUD button that opened this screen; its cooldown restarts with each strike.
     public OrbitalSupportButtonHelper supportButton;
 

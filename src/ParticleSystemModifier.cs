@@ -13,20 +13,16 @@ public class ParticleSystemModifier : MonoBehaviour
 
     private Renderer[] renderers;
     private Vector3 baseScale;
-    private bool initialized;
 
-    void Awake()
-    {
-        Initialize();
-    }
-
+    /// <summary>
+    /// Run before the first change, so baseScale is the flash's own scale.
+    /// </summary>
     void Initialize()
     {
-        if (initialized)
+        if (renderers != null)
         {
             return;
         }
-        initialized = true;
 
         baseScale = transform.localScale;
         renderers = GetComponentsInChildren<Renderer>();

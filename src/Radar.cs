@@ -10,10 +10,9 @@ public class Radar : MonoBehaviour
     private static Radar instance;
 
     public RadarArrow arrowPrefab;
-    public Transform arrowsParent;
-    public Color allyColor = Color.green;
-    public Color enemyColor = Color.red;
-    public float maxDistance = 100f;
+    private Color allyColor = Color.green;
+    private Color enemyColor = Color.red;
+    private float maxDistance = 100f;
 
     private Transform player;
     private Transform heading;
@@ -23,10 +22,6 @@ public class Radar : MonoBehaviour
     void Awake()
     {
         instance = this;
-        if (arrowsParent == null)
-        {
-            arrowsParent = transform;
-        }
     }
 
     void OnDestroy()
@@ -88,7 +83,7 @@ public class Radar : MonoBehaviour
                 RadarArrow arrow = sc.ScRadarArrow;
                 if (arrow == null)
                 {
-                    arrow = Instantiate(arrowPrefab, arrowsParent);
+                    arrow = Instantiate(arrowPrefab, transform);
                     arrow.Target = sc;
                     sc.ScRadarArrow = arrow;
                     arrows.Add(arrow);

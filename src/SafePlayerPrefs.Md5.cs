@@ -6,7 +6,7 @@ public partial class SafePlayerPrefs
     /// <summary>
     /// Lower-case hex MD5 of the string's UTF-8 bytes.
     /// </summary>
-    public static string Md5Sum(string strToEncrypt)
+    private static string Md5Sum(string strToEncrypt)
     {
         byte[] bytes = Encoding.UTF8.GetBytes(strToEncrypt);
 

@@ -8,7 +8,7 @@ using System.Collections;
 /// </summary>
 public class TimedNotificationPanel : NotificationPanel
 {
-    public float fadeTime = 0.3f;
+    private float fadeTime = 0.3f;
 
     public override void ShowNotification(string value)
     {

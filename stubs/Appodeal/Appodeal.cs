@@ -18,11 +18,7 @@ namespace AppodealAds.Unity.Api
         public const int REWARDED_VIDEO = 2;
 
         // What the game asked of the SDK, for anyone (a test) to read.
-        public static bool locationPermissionCheckDisabled;
-        public static int autoCacheAdTypes;
-        public static string disabledNetwork;
         public static bool initialized;
-        public static string initializedAppKey;
         public static int initializedAdTypes;
         public static bool initializedWithConsent;
         public static IRewardedVideoAdListener rewardedVideoListener;
@@ -34,11 +30,7 @@ namespace AppodealAds.Unity.Api
         {
             UnityEngine.Engine.OnReset += () =>
             {
-                locationPermissionCheckDisabled = false;
-                autoCacheAdTypes = 0;
-                disabledNetwork = null;
                 initialized = false;
-                initializedAppKey = null;
                 initializedAdTypes = 0;
                 initializedWithConsent = false;
                 rewardedVideoListener = null;
@@ -46,25 +38,22 @@ namespace AppodealAds.Unity.Api
             };
         }
 
+        // Settings of ad loading, which never happens here.
         public static void disableLocationPermissionCheck()
         {
-            locationPermissionCheckDisabled = true;
         }
 
         public static void setAutoCache(int adTypes, bool autoCache)
         {
-            autoCacheAdTypes = autoCache ? autoCacheAdTypes | adTypes : autoCacheAdTypes & ~adTypes;
         }
 
         public static void disableNetwork(string network)
         {
-            disabledNetwork = network;
         }
 
         public static void initialize(string appKey, int adTypes, bool hasConsent)
         {
             initialized = true;
-            initializedAppKey = appKey;
             initializedAdTypes = adTypes;
             initializedWithConsent = hasConsent;
         }

@@ -42,7 +42,7 @@ namespace UnityStandardAssets.CrossPlatformInput
 
         public class VirtualAxis
         {
-            public string name { get; private set; }
+            public string name { get; }
             internal float value;
 
             public VirtualAxis(string name)

@@ -6,15 +6,12 @@ namespace Google.Developers
     /// <summary>Wraps a Java object; there is no Java VM here, so creating one fails.</summary>
     public class JavaObjWrapper
     {
-        private IntPtr raw;
-
         protected JavaObjWrapper()
         {
         }
 
         public JavaObjWrapper(IntPtr rawObject)
         {
-            raw = rawObject;
         }
 
         public void CreateInstance(string clazzName, params object[] args)

@@ -54,29 +54,27 @@ public class ObjectPool : MonoBehaviour
     internal static GameObject Spawn(GameObject prefab, Transform parent, Vector3 position, Quaternion rotation)
     {
         List<GameObject> list;
-        if (!pooledObjects.TryGetValue(prefab, out list))
-        {
-            GameObject plain = parent != null ? Instantiate(prefab, parent) : Instantiate(prefab, position, rotation);
-            Place(plain.transform, parent, position, rotation);
-            return plain;
-        }
+        bool pooled = pooledObjects.TryGetValue(prefab, out list);
         GameObject obj = null;
-        while (obj == null && list.Count > 0)
+        while (pooled && obj == null && list.Count > 0)
         {
             obj = list[list.Count - 1];
             list.RemoveAt(list.Count - 1);
         }
-        if (obj != null)
-        {
-            Place(obj.transform, parent, position, rotation);
-            obj.SetActive(true);
-        }
-        else
+        bool recycled = obj != null;
+        if (!recycled)
         {
             obj = parent != null ? Instantiate(prefab, parent) : Instantiate(prefab, position, rotation);
-            Place(obj.transform, parent, position, rotation);
         }
-        spawnedObjects[obj] = prefab;
+        Place(obj.transform, parent, position, rotation);
+        if (recycled)
+        {
+            obj.SetActive(true);
+        }
+        if (pooled)
+        {
+            spawnedObjects[obj] = prefab;
+        }
         return obj;
     }
 
@@ -98,13 +96,7 @@ public class ObjectPool : MonoBehaviour
         if (spawnedObjects.TryGetValue(obj, out prefab))
         {
             spawnedObjects.Remove(obj);
-            List<GameObject> list;
-            if (!pooledObjects.TryGetValue(prefab, out list))
-            {
-                list = new List<GameObject>();
-                pooledObjects.Add(prefab, list);
-            }
-            list.Add(obj);
+            pooledObjects[prefab].Add(obj);
             obj.transform.SetParent(Root, false);
             obj.SetActive(false);
         }

@@ -50,7 +50,7 @@ public static class PhotonCloud
         }
         foreach (PhotonRemoteClient client in remotes)
         {
-            if (client.room == room && client.player != sender && (target != PhotonTargets.MasterClient || room.masterClientId == client.player.ID))
+            if (client.room == room && client.player != sender)
             {
                 client.received.Add(rpc);
             }
@@ -140,10 +140,7 @@ public class PhotonRemoteClient
     public void Rpc(PhotonView view, string methodName, PhotonTargets target, params object[] parameters)
     {
         PhotonCloud.SendRpc(room, player, methodName, target, parameters);
-        if (target != PhotonTargets.MasterClient || room.masterClientId != player.ID)
-        {
-            PhotonNetwork.RemoteRpc(room, view, methodName, parameters);
-        }
+        PhotonNetwork.RemoteRpc(room, view, methodName, parameters);
     }
 
     /// <summary>This client's observed state of the view; the local client reads it with its next messages.</summary>

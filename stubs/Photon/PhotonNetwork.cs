@@ -201,13 +201,18 @@ public static class PhotonNetwork
             Enqueue(() => SendMonoMessage("OnFailedToConnectToPhoton", DisconnectCause.InvalidRegion));
             return false;
         }
+        ReachMaster();
+        return true;
+    }
+
+    private static void ReachMaster()
+    {
         state = ClientState.ConnectingToMasterserver;
         Enqueue(() =>
         {
             state = ClientState.ConnectedToMaster;
             SendMonoMessage("OnConnectedToMaster");
         });
-        return true;
     }
 
     public static bool JoinLobby()
@@ -363,12 +368,7 @@ public static class PhotonNetwork
             return false;
         }
         LeaveJoinedRoom();
-        state = ClientState.ConnectingToMasterserver;
-        Enqueue(() =>
-        {
-            state = ClientState.ConnectedToMaster;
-            SendMonoMessage("OnConnectedToMaster");
-        });
+        ReachMaster();
         return true;
     }
 
@@ -617,19 +617,15 @@ public static class PhotonNetwork
 
     internal static void RemoteRpc(Room r, PhotonView view, string methodName, object[] parameters)
     {
-        if (InRoom(r))
-        {
-            Enqueue(() =>
-            {
-                if (view != null)
-                {
-                    view.ExecuteRpc(methodName, parameters);
-                }
-            });
-        }
+        EnqueueForView(r, view, () => view.ExecuteRpc(methodName, parameters));
     }
 
     internal static void RemoteSerialize(Room r, PhotonView view, object[] data)
+    {
+        EnqueueForView(r, view, () => view.Serialize(new PhotonStream(false, data)));
+    }
+
+    private static void EnqueueForView(Room r, PhotonView view, Action action)
     {
         if (InRoom(r))
         {
@@ -637,7 +633,7 @@ public static class PhotonNetwork
             {
                 if (view != null)
                 {
-                    view.Serialize(new PhotonStream(false, data));
+                    action();
                 }
             });
         }

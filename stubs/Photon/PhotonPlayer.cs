@@ -29,21 +29,11 @@ public class PhotonPlayer
     public Hashtable CustomProperties { get { return customProperties; } }
 
     /// <summary>Merges the given properties; a null value removes its key. Applied at once: the cloud is in-process.</summary>
-    public void SetCustomProperties(Hashtable propertiesToSet, Hashtable expectedValues = null, bool webForward = false)
+    public void SetCustomProperties(Hashtable propertiesToSet)
     {
         if (propertiesToSet == null)
         {
             return;
-        }
-        if (expectedValues != null)
-        {
-            foreach (var expected in expectedValues)
-            {
-                if (!Equals(customProperties[expected.Key], expected.Value))
-                {
-                    return;
-                }
-            }
         }
         foreach (var entry in propertiesToSet)
         {

@@ -6,7 +6,6 @@ public enum PhotonTargets
 {
     All,
     Others,
-    MasterClient,
     AllBuffered,
     OthersBuffered,
     AllViaServer

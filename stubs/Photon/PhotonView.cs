@@ -76,12 +76,6 @@ public class PhotonView : MonoBehaviour
             case PhotonTargets.AllViaServer:
                 ExecuteRpc(methodName, parameters);
                 break;
-            case PhotonTargets.MasterClient:
-                if (PhotonNetwork.isMasterClient)
-                {
-                    ExecuteRpc(methodName, parameters);
-                }
-                break;
             default:
                 // Others / OthersBuffered reach the other clients only.
                 break;

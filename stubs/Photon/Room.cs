@@ -18,7 +18,7 @@ public class RoomInfo
     /// <summary>Lobby snapshot of a room: only its lobby-listed properties.</summary>
     internal RoomInfo(Room room) : this(room.Name)
     {
-        maxPlayers = room.maxPlayersByte;
+        maxPlayers = room.maxPlayers;
         isOpen = room.IsOpen;
         playerCount = room.PlayerCount;
         foreach (string key in room.lobbyProperties)
@@ -66,8 +66,6 @@ public class Room : RoomInfo
             }
         }
     }
-
-    internal byte maxPlayersByte { get { return maxPlayers; } }
 
     public new int MaxPlayers { get { return maxPlayers; } }
 

@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>Holds what the pointer last pointed at; no pointer input drives it in this port.</summary>
 public class InputToEvent : MonoBehaviour
 {
-    public static GameObject goPointedAt { get; private set; }
+    public static GameObject goPointedAt { get; }
     public static Vector3 inputHitPos;
 }
 

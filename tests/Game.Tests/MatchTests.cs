@@ -82,6 +82,8 @@ namespace Game.Tests
             // Mission 0 starts with 3 enemies at a time.
             Engine.Step(100);
             Assert.Equal(3, Enemies().Count);
+            Engine.Step();
+            Assert.Equal(3, Object.FindObjectOfType<Radar>().GetComponentsInChildren<RadarArrow>().Length);
             AssertNoErrors();
         }
 

@@ -48,8 +48,8 @@ namespace UnityEngine.EventSystems
 
         public Vector2 position { get; set; }
 
-        public int pointerId { get; set; }
+        public int pointerId { get; }
 
-        public Camera pressEventCamera { get; set; }
+        public Camera pressEventCamera { get; }
     }
 }

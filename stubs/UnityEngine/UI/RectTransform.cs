@@ -97,14 +97,10 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Sets sizeDelta so that the rectangle has the given size along the axis.</summary>
+        /// <summary>Sets sizeDelta so that the rectangle has the given width (Horizontal is the only axis callers use).</summary>
         public void SetSizeWithCurrentAnchors(Axis axis, float size)
         {
-            Vector2 parentSize = ParentSize();
-            if (axis == Axis.Horizontal)
-                m_SizeDelta.x = size - parentSize.x * (m_AnchorMax.x - m_AnchorMin.x);
-            else
-                m_SizeDelta.y = size - parentSize.y * (m_AnchorMax.y - m_AnchorMin.y);
+            m_SizeDelta.x = size - ParentSize().x * (m_AnchorMax.x - m_AnchorMin.x);
         }
 
         /// <summary>Whether a world-space point (screen pixels for an overlay canvas) lies in the rectangle.</summary>

@@ -6,10 +6,6 @@ using System.Reflection;
 namespace UnityEngine.Events
 {
     /// <summary>
-    /// Keeps the listeners added at run time. They are not serialized, so a cloned object gets an
-    /// event without them, as in Unity.
-    /// </summary>
-    /// <summary>
     /// A call bound in the scene or prefab (the inspector's On Click list): a public method of a
     /// component on the target GameObject, with no argument, one given as text, or the event's own
     /// (dynamic) argument.
@@ -46,6 +42,10 @@ namespace UnityEngine.Events
         }
     }
 
+    /// <summary>
+    /// Keeps the listeners added at run time. They are not serialized, so a cloned object gets an
+    /// event without them, as in Unity.
+    /// </summary>
     [Serializable]
     public abstract class UnityEventBase
     {
