@@ -25,7 +25,7 @@ public class ParticleSystemModifier : MonoBehaviour
         }
 
         baseScale = transform.localScale;
-        renderers = GetComponentsInChildren<Renderer>();
+        renderers = GetComponentsInChildren<Renderer>(true);
     }
 
     public void ApplyProperties(Bullet.DamageType damageType, float muzzleFlashScale)

@@ -65,6 +65,8 @@ public class RenderingObject : ScriptableObject
             return;
         }
 
+        // A renderer the skin does not control (the weapon) may have had its material changed since it was wrapped.
+        if (changedMaterial == null && !matManContollable) defaultMaterial = myRend.sharedMaterial;
         changedMaterial = mat;
         myRend.material = mat;
 

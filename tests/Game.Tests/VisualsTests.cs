@@ -1,0 +1,172 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Rendering;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    // The looks of the match: J18 monster damage types (MonsterCustomizer), J10/J17 ammo-type mod (WeaponCustomizer,
+    // ParticleSystemModifier), J19 the Cloak (InvisibilityField, CharacterCustomizer), J10 character camo in the match.
+    public class VisualsTests : GameTest
+    {
+        /// <summary>Starts a mission (0: Survive on game_level0) from the mission map, as a player does.</summary>
+        static void StartSurvive(int mission = 0)
+        {
+            BootToMenu();
+            Find<Button>("PlayButton").onClick.Invoke();
+            Engine.Step(20);
+            Find<Button>("LevelButton" + mission).onClick.Invoke();
+            Find<Button>("StartMissionButton").onClick.Invoke();
+            for (int i = 0; i < 300 && SceneManager.GetActiveScene().name != "game_level" + mission; i++)
+                Engine.Step();
+            Engine.Step(12);
+        }
+
+        static void Press(string buttonName)
+        {
+            Find<Button>(buttonName).onClick.Invoke();
+            Engine.Step();
+        }
+
+        /// <summary>Opens the armory's mod shop of the category and buys the first mod to the right on the tab.</summary>
+        static void BuyMod(string categoryButton, string tab)
+        {
+            BootToMenu();
+            CurrencyExpManager.ChangeCurrencyCount(1000);
+            Press("ArmoryButton");
+            Engine.Step(20);
+            Press(categoryButton);
+            Press("CustomizeButton");
+            Press(tab);
+            Press("SwipeRightButton");
+            Press("PurchaseButton");
+        }
+
+        static List<SearchableCharacter> Enemies()
+        {
+            return CharacterStats.searhableCharacters.FindAll(sc => sc.scTeamId == -777 && !sc.scIsPlayer);
+        }
+
+        static string Look(GameObject go)
+        {
+            return go.transform.Find("Body").GetComponent<Renderer>().sharedMaterial.name;
+        }
+
+        static GameObject BodyAt(Vector3 position)
+        {
+            return System.Array.Find(Object.FindObjectsOfType<DeadBodyLifetime>(), body => body.transform.position == position).gameObject;
+        }
+
+        static void Kill(CharacterStats stats)
+        {
+            stats.TakeDamage(Bullet.DamageType.Ballistic, 10000f, 1f, Vector3.zero, Vector3.zero, 0f, 0f, PlayerSpawner.PlayerId);
+            Engine.Step(5);
+        }
+
+        [Fact]
+        public void AFireMonsterWearsTheFireLookAndLeavesABodyOfTheSameLookAndSize()
+        {
+            // Mission 4 (Survive, open after missions 0 to 2) starts at enemy tier 2: its waves come from two spawn
+            // points, the first with plain monsters, the second with fire monsters.
+            for (int i = 0; i < 3; i++)
+                PlayerPrefs.SetInt("m" + i, 3);
+            StartSurvive(4);
+            SearchableCharacter fire = null, ballistic = null;
+            for (int i = 0; i < 600 && (fire == null || ballistic == null); i++)
+            {
+                Engine.Step();
+                fire = Enemies().Find(e => e.GetComponent<NetworkAgent>().DamageTypeId == (int)Bullet.DamageType.Fire);
+                ballistic = Enemies().Find(e => e.GetComponent<NetworkAgent>().DamageTypeId == (int)Bullet.DamageType.Ballistic);
+            }
+            Assert.Equal("Monster_Fire", Look(fire.gameObject));
+            Assert.Equal(Vector3.one * 1.2f, fire.transform.localScale);
+            Assert.Equal("Monster_Ballistic", Look(ballistic.gameObject));
+
+            Vector3 firePosition = fire.transform.position;
+            Kill(fire.csCharacterStats);
+            GameObject fireBody = BodyAt(firePosition);
+            Assert.Equal("Monster_Fire", Look(fireBody));
+            Assert.Equal(Vector3.one * 1.2f, fireBody.transform.localScale);
+
+            // A plain monster's body has the plain look, whatever body the pool gives it.
+            Vector3 ballisticPosition = ballistic.transform.position;
+            Kill(ballistic.csCharacterStats);
+            Assert.Equal("Monster_Ballistic", Look(BodyAt(ballisticPosition)));
+            Assert.Equal(Vector3.one, BodyAt(ballisticPosition).transform.localScale);
+            AssertNoErrors();
+        }
+
+        [Fact]
+        public void TheIncendiaryAmmoBoughtInTheArmoryFiresFireBulletsWithAFireTintedMuzzleFlash()
+        {
+            BuyMod("PrimaryTypeButton", "AmmoTab");
+            Assert.Equal(1, ItemUnlocksData.GetWeaponData(10).aa);
+
+            Engine.Reset();
+            StartSurvive();
+            ShooterBullet rifle = (ShooterBullet)PlayerSpawner.myActivePlayer.GetComponent<WeaponManager>().ActiveShooter;
+            Assert.Equal(10, rifle.weaponId);
+            Assert.Equal("BulletFire", rifle.bulletPrefab.name);
+            // The mod's +10% on the rifle's 30.
+            Assert.Equal(33f, rifle.damage, 3);
+            Assert.Equal(600f, rifle.fireRate);
+            Assert.Equal("MuzzleFlash_Fire", rifle.ShootParticles.GetComponent<Renderer>().sharedMaterial.name);
+            Assert.Equal(Vector3.one, rifle.ShootParticles.transform.localScale);
+            AssertNoErrors();
+        }
+
+        [Fact]
+        public void TheCloakHidesThePlayerAndHisWeaponThenShowsThemAgain()
+        {
+            // Special ability 1: the Cloak.
+            PlayerPrefs.SetInt(ArmoryManager.specialAbilityPrefsKey, 1);
+            StartSurvive();
+            GameObject player = PlayerSpawner.myActivePlayer;
+            AbilityActivator cloak = player.GetComponent<AbilitiesManager>().AbilitySpecial;
+            Assert.Equal("Ability1(Clone)", cloak.name);
+            Renderer body = player.transform.Find("Body").GetComponent<Renderer>();
+            Renderer weapon = player.GetComponent<WeaponManager>().ActiveShooter.GetComponent<Renderer>();
+
+            // Kills by the player charge it.
+            for (int i = 0; i < 200 && !cloak.ReadyToFire; i++)
+            {
+                foreach (SearchableCharacter enemy in Enemies())
+                    enemy.csCharacterStats.TakeDamage(Bullet.DamageType.Ballistic, 10000f, 1f, Vector3.zero, Vector3.zero, 0f, 0f, PlayerSpawner.PlayerId);
+                Engine.Step(10);
+            }
+            Find<Button>("UltimateButton").onClick.Invoke();
+            Engine.Step(40);
+            Assert.True(player.GetComponent<SearchableCharacter>().IsInvisible);
+            Assert.Equal("invisible", body.sharedMaterial.name);
+            Assert.Equal(ShadowCastingMode.Off, body.shadowCastingMode);
+            Assert.Equal("invisible", weapon.sharedMaterial.name);
+
+            // It lasts 5 s from the press.
+            Engine.Step(250);
+            Assert.False(player.GetComponent<SearchableCharacter>().IsInvisible);
+            Assert.Equal("CharacterMaterial_Factory", body.sharedMaterial.name);
+            Assert.Equal(ShadowCastingMode.On, body.shadowCastingMode);
+            Assert.Equal("WeaponMaterial_Factory", weapon.sharedMaterial.name);
+            AssertNoErrors();
+        }
+
+        [Fact]
+        public void TheCamoBoughtInTheArmoryShowsOnTheMatchCharacterAndOnHisBody()
+        {
+            BuyMod("CharacterTypeButton", "CharacterMaterialTab");
+            Assert.Equal(1, ItemUnlocksData.GetCharacterData(0).mt);
+
+            Engine.Reset();
+            StartSurvive();
+            GameObject player = PlayerSpawner.myActivePlayer;
+            Assert.Equal("CharacterMaterial_Desert", Look(player));
+
+            Vector3 deathPosition = player.transform.position;
+            Kill(player.GetComponent<CharacterStats>());
+            Assert.Equal("CharacterMaterial_Desert", Look(BodyAt(deathPosition)));
+            AssertNoErrors();
+        }
+    }
+}
