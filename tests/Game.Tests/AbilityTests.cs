@@ -10,25 +10,6 @@ namespace Game.Tests
     // J19 abilities (grenade, support drone, special ability) and J20 orbital support, in the offline Survive match.
     public class AbilityTests : GameTest
     {
-        /// <summary>Starts the first mission (Survive on game_level0) from the mission map, as a player does.</summary>
-        internal static void StartSurvive()
-        {
-            BootToMenu();
-            Find<Button>("PlayButton").onClick.Invoke();
-            Engine.Step(20);
-            Find<Button>("StartMissionButton").onClick.Invoke();
-            for (int i = 0; i < 300 && SceneManager.GetActiveScene().name != "game_level0"; i++)
-                Engine.Step();
-            Assert.Equal("game_level0", SceneManager.GetActiveScene().name);
-            // The player spawns two frames after GameManager's Start; its abilities bind their buttons a frame later.
-            Engine.Step(12);
-        }
-
-        internal static List<SearchableCharacter> Enemies()
-        {
-            return CharacterStats.searhableCharacters.FindAll(sc => sc.scTeamId == -777 && !sc.scIsPlayer);
-        }
-
         /// <summary>The first enemy of the wave, held still at the given place.</summary>
         static CharacterStats EnemyAt(Vector3 position)
         {
@@ -56,7 +37,7 @@ namespace Game.Tests
         {
             // The player holds fire: the hits are the grenade's.
             PlayerPrefs.SetInt("enableAutoFire", 0);
-            StartSurvive();
+            StartMission();
             // The grenade flies about 6 m ahead of the player (at z = -20, facing +z) and lands.
             CharacterStats enemy = EnemyAt(new Vector3(1f, 0f, -13f));
 
@@ -79,7 +60,7 @@ namespace Game.Tests
         [Fact]
         public void AnAbilityCountsItsAmmoAndWaitsForItsCooldown()
         {
-            StartSurvive();
+            StartMission();
             AbilityActivator grenade = Abilities().abilityGranade;
             WeaponSpecialButtonHelper button = Find<WeaponSpecialButtonHelper>("GrenadeButton");
             Assert.True(grenade.ReadyToFire);
@@ -112,7 +93,7 @@ namespace Game.Tests
         {
             // The player holds fire: the hits are the drone's.
             PlayerPrefs.SetInt("enableAutoFire", 0);
-            StartSurvive();
+            StartMission();
             GameObject player = PlayerSpawner.myActivePlayer;
 
             Press("DroneButton");
@@ -143,7 +124,7 @@ namespace Game.Tests
         [Fact]
         public void NoMoreDronesThanTheLimitStayOnTheField()
         {
-            StartSurvive();
+            StartMission();
             // Two drones at most: the third call removes the oldest. Cooldowns: 10 s, then 30 s on an empty slot.
             Press("DroneButton");
             Engine.Step(520);
@@ -160,7 +141,7 @@ namespace Game.Tests
         public void TheSpecialAbilityChargesFromKillsThenRaisesItsField()
         {
             // Special ability 0: the shield.
-            StartSurvive();
+            StartMission();
             AbilityActivator special = Abilities().AbilitySpecial;
             Assert.Equal("Ability0(Clone)", special.name);
             GameObject field = special.graphicsEffect;
@@ -195,7 +176,7 @@ namespace Game.Tests
         {
             // The player holds fire: the hits are the strike's.
             PlayerPrefs.SetInt("enableAutoFire", 0);
-            StartSurvive();
+            StartMission();
 
             // Not ready yet: the error flashes and the main screen stays.
             Press("OrbitalSupportButton");

@@ -10,23 +10,6 @@ namespace Game.Tests
     // J17 move, aim, shoot, reload, switch weapons; J18 damage, death, respawn; J23 AI enemies.
     public class CombatTests : GameTest
     {
-        /// <summary>Starts the first mission (Survive on game_level0) from the mission map, as a player does.</summary>
-        static void StartSurvive()
-        {
-            BootToMenu();
-            Find<Button>("PlayButton").onClick.Invoke();
-            Engine.Step(20);
-            Find<Button>("StartMissionButton").onClick.Invoke();
-            for (int i = 0; i < 300 && SceneManager.GetActiveScene().name != "game_level0"; i++)
-                Engine.Step();
-            Engine.Step(12);
-        }
-
-        static List<SearchableCharacter> Enemies()
-        {
-            return CharacterStats.searhableCharacters.FindAll(sc => sc.scTeamId == -777 && !sc.scIsPlayer);
-        }
-
         static CharacterStats FirstEnemy()
         {
             for (int i = 0; i < 300 && Enemies().Count == 0; i++)
@@ -61,7 +44,7 @@ namespace Game.Tests
         {
             // Auto fire off (a setting), so only the fire area shoots.
             PlayerPrefs.SetInt("enableAutoFire", 0);
-            StartSurvive();
+            StartMission();
             Transform player = PlayerSpawner.myActivePlayer.transform;
             Vector3 start = player.position;
 
@@ -99,7 +82,7 @@ namespace Game.Tests
         [Fact]
         public void TheReloadButtonRefillsTheClipAfterTheReloadTimeAndTheWeaponAndZoomButtonsWork()
         {
-            StartSurvive();
+            StartMission();
             WeaponManager weaponManager = PlayerSpawner.myActivePlayer.GetComponent<WeaponManager>();
             WeaponSlot primary = Slot(WeaponManager.WeaponType.Primary);
             HoldFire(20);
@@ -129,7 +112,7 @@ namespace Game.Tests
         {
             // Character 1 is the HeavyTrooper: 300 health, armour 0.8 against bullets, 0.6 against explosions.
             PlayerPrefs.SetInt(ArmoryManager.characterPrefsKey, 1);
-            StartSurvive();
+            StartMission();
             CharacterStats player = PlayerSpawner.myActivePlayer.GetComponent<CharacterStats>();
 
             player.TakeDamage(Bullet.DamageType.Explosive, 100f, 1f, Vector3.zero, Vector3.zero, 0f, 0f, -777);
@@ -169,7 +152,7 @@ namespace Game.Tests
         {
             // The player holds his fire.
             PlayerPrefs.SetInt("enableAutoFire", 0);
-            StartSurvive();
+            StartMission();
             CharacterStats player = PlayerSpawner.myActivePlayer.GetComponent<CharacterStats>();
             CharacterStats enemy = FirstEnemy();
             float startDistance = Vector3.Distance(enemy.transform.position, player.transform.position);
@@ -190,7 +173,7 @@ namespace Game.Tests
         public void ARocketKillsTheEnemyItHitsHurtsTheOneBesideByDistanceAndTheLauncherReloadsItself()
         {
             PlayerPrefs.SetInt("enableAutoFire", 0);
-            StartSurvive();
+            StartMission();
             for (int i = 0; i < 300 && Enemies().Count < 2; i++)
                 Engine.Step();
             Engine.Step();
@@ -218,7 +201,7 @@ namespace Game.Tests
         [Fact]
         public void AHitBoxPassesDamageFromTheOtherTeamAndOnlyHealingFromItsOwn()
         {
-            StartSurvive();
+            StartMission();
             CharacterStats enemy = FirstEnemy();
             DamageReciever hitBox = enemy.GetComponentInChildren<DamageReciever>();
 

@@ -8,11 +8,6 @@ namespace Game.Tests
     // J4 the menu's background demo battle.
     public class DemoTests : GameTest
     {
-        static List<SearchableCharacter> Enemies()
-        {
-            return CharacterStats.searhableCharacters.FindAll(sc => sc.scTeamId == -777);
-        }
-
         [Fact]
         public void TheMenuRunsAnAiCopyOfThePlayersCharacterAgainstUpToThreeEnemiesFromTheRespawnPoints()
         {

@@ -74,6 +74,36 @@ namespace Game.Tests
             return UnityEngine.Object.FindObjectOfType<MenuManager>();
         }
 
+        /// <summary>Runs frames until the scene is active; SceneLoader lets the next load in a frame after the switch.</summary>
+        protected static void RunUntilScene(string sceneName)
+        {
+            for (int i = 0; i < 400 && UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != sceneName; i++)
+                Engine.Step();
+            Assert.Equal(sceneName, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Engine.Step(2);
+        }
+
+        /// <summary>
+        /// Starts a mission from the mission map as a player does (0: Survive on game_level0). The
+        /// player spawns two frames after GameManager's Start; its abilities bind their buttons a frame later.
+        /// </summary>
+        protected static void StartMission(int mission = 0)
+        {
+            BootToMenu();
+            Find<UnityEngine.UI.Button>("PlayButton").onClick.Invoke();
+            Engine.Step(20);
+            Find<UnityEngine.UI.Button>("LevelButton" + mission).onClick.Invoke();
+            Find<UnityEngine.UI.Button>("StartMissionButton").onClick.Invoke();
+            RunUntilScene(MissionDataContainer.GetMissionData().sceneData.sceneName);
+            Engine.Step(10);
+        }
+
+        /// <summary>The wave's enemies: AI characters of the -777 team.</summary>
+        protected static List<SearchableCharacter> Enemies()
+        {
+            return CharacterStats.searhableCharacters.FindAll(sc => sc.scTeamId == -777 && !sc.scIsPlayer);
+        }
+
         /// <summary>The one full-screen UIScreen that is on (Empty while none or several are).</summary>
         protected static UIScreen.UIScreenType ActiveScreen()
         {

@@ -9,40 +9,13 @@ namespace Game.Tests
     // J14 match lifecycle, J15 Survive, J16 spawning the player.
     public class MatchTests : GameTest
     {
-        /// <summary>Starts the first mission (Survive on game_level0) from the mission map, as a player does.</summary>
-        static void StartSurvive()
-        {
-            BootToMenu();
-            Find<Button>("PlayButton").onClick.Invoke();
-            Engine.Step(20);
-            Find<Button>("StartMissionButton").onClick.Invoke();
-            RunUntilScene("game_level0");
-            // GameManager spawns the player two frames after its Start.
-            Engine.Step(10);
-        }
-
-        static void RunUntilScene(string sceneName)
-        {
-            for (int i = 0; i < 300 && SceneManager.GetActiveScene().name != sceneName; i++)
-                Engine.Step();
-            Assert.Equal(sceneName, SceneManager.GetActiveScene().name);
-            // SceneLoader ends its load (and lets the next one in) a frame after the switch.
-            Engine.Step(2);
-        }
-
-        /// <summary>The wave's enemies: AI characters of the -777 team.</summary>
-        static List<SearchableCharacter> Enemies()
-        {
-            return CharacterStats.searhableCharacters.FindAll(sc => sc.scTeamId == -777 && !sc.scIsPlayer);
-        }
-
         [Fact]
         public void StartingASurviveMissionSpawnsThePlayerAndTheDirectorAndShowsTheHud()
         {
             // The loadout chosen in the armory: character 1, primary weapon 11.
             PlayerPrefs.SetInt(ArmoryManager.characterPrefsKey, 1);
             PlayerPrefs.SetInt(ArmoryManager.primaryWeaponPrefsKey, 11);
-            StartSurvive();
+            StartMission();
 
             GameObject player = PlayerSpawner.myActivePlayer;
             Assert.NotNull(player);
@@ -63,7 +36,7 @@ namespace Game.Tests
         [Fact]
         public void TheFirstSurviveWaveSpawnsEnemiesAtTheRespawnPoints()
         {
-            StartSurvive();
+            StartMission();
             List<Vector3> respawns = new List<Vector3>();
             foreach (GameObject point in GameObject.FindGameObjectsWithTag("Respawn"))
                 respawns.Add(point.transform.position);
@@ -97,7 +70,7 @@ namespace Game.Tests
         [Fact]
         public void SurvivingPastTheLastWaveWinsAndLosingTheLastLifeEndsTheMatchWithItsStars()
         {
-            StartSurvive();
+            StartMission();
             GameManager gameManager = ObjectFinder.GetGameManager();
             // Mission 0 has 5 waves: the win is marked when wave 6 begins.
             for (int i = 0; i < 100 && !gameManager.Win; i++)
@@ -128,7 +101,7 @@ namespace Game.Tests
         [Fact]
         public void PauseStopsTimeOfflineAndResumeRestoresIt()
         {
-            StartSurvive();
+            StartMission();
 
             Find<Button>("PauseButton").onClick.Invoke();
             Engine.Step(20);
@@ -151,7 +124,7 @@ namespace Game.Tests
         [Fact]
         public void ExitReturnsToTheMenu()
         {
-            StartSurvive();
+            StartMission();
             Find<Button>("PauseButton").onClick.Invoke();
             Engine.Step(20);
 

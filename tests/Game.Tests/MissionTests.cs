@@ -17,15 +17,6 @@ namespace Game.Tests
             Assert.Equal(UIScreen.UIScreenType.MenuLevelSelectUI, ActiveScreen());
         }
 
-        static void RunUntilScene(string sceneName)
-        {
-            for (int i = 0; i < 300 && SceneManager.GetActiveScene().name != sceneName; i++)
-                Engine.Step();
-            Assert.Equal(sceneName, SceneManager.GetActiveScene().name);
-            // SceneLoader ends its load (and lets the next one in) a frame after the switch.
-            Engine.Step(2);
-        }
-
         static bool Selected(string levelButton)
         {
             LevelButton button = Find<LevelButton>(levelButton);

@@ -10,27 +10,12 @@ namespace Game.Tests
     // J15 modes: Defence, Coop Assault, Training, Deathmatch, and the Survive rating rule (J14 game over).
     public class ModesTests : GameTest
     {
-        /// <summary>Opens the mission map with missions 0 and 1 done, selects the mission and starts it.</summary>
-        static void StartMission(int id)
+        /// <summary>Starts the mission with missions 0 and 1 done, so the ones after them are open.</summary>
+        static void StartOpenMission(int id)
         {
             PlayerPrefs.SetInt("m0", 1);
             PlayerPrefs.SetInt("m1", 1);
-            BootToMenu();
-            Find<Button>("PlayButton").onClick.Invoke();
-            Engine.Step(20);
-            Find<Button>("LevelButton" + id).onClick.Invoke();
-            Find<Button>("StartMissionButton").onClick.Invoke();
-            RunUntilScene(MissionDataContainer.GetMissionData().sceneData.sceneName);
-            // GameManager spawns the player two frames after its Start.
-            Engine.Step(10);
-        }
-
-        static void RunUntilScene(string sceneName)
-        {
-            for (int i = 0; i < 300 && SceneManager.GetActiveScene().name != sceneName; i++)
-                Engine.Step();
-            Assert.Equal(sceneName, SceneManager.GetActiveScene().name);
-            Engine.Step(2);
+            StartMission(id);
         }
 
         /// <summary>The AI characters and bases of a team.</summary>
@@ -65,7 +50,7 @@ namespace Game.Tests
         [Fact]
         public void DefenceSpawnsTheAllyBaseAndSurvivingTheLastWaveWins()
         {
-            StartMission(1);
+            StartOpenMission(1);
             Assert.IsType<DirectorDefence>(ObjectFinder.GetDirector());
             SearchableCharacter allyBase = Base(0);
             Assert.Equal(GameObject.Find("BaseSpawnPos1").transform.position, allyBase.scTransform.position);
@@ -85,7 +70,7 @@ namespace Game.Tests
         [Fact]
         public void LosingTheBaseLosesADefenceMatch()
         {
-            StartMission(1);
+            StartOpenMission(1);
             Kill(Base(0));
             Engine.Step(10);
 
@@ -102,7 +87,7 @@ namespace Game.Tests
         [Fact]
         public void CoopAssaultSpawnsBothBasesAndDestroyingTheEnemyBaseWins()
         {
-            StartMission(2);
+            StartOpenMission(2);
             Assert.IsType<DirectorAssault>(ObjectFinder.GetDirector());
             Engine.Step(100);
             Assert.Equal(GameObject.Find("BaseSpawnPos1").transform.position, Base(0).scTransform.position);
@@ -129,7 +114,7 @@ namespace Game.Tests
         [Fact]
         public void TrainingSpawnsTargetsAgainstTheClockAndScoresStars()
         {
-            StartMission(3);
+            StartOpenMission(3);
             Assert.IsType<DirectorTraining>(ObjectFinder.GetDirector());
             Engine.Step(100);
             Assert.True(Find<Transform>("TimerPanel").gameObject.activeInHierarchy);
@@ -163,7 +148,7 @@ namespace Game.Tests
         [Fact]
         public void TrainingWithoutEnoughPointsIsLostWithoutStars()
         {
-            StartMission(3);
+            StartOpenMission(3);
             Engine.Step(6200);
 
             GameManager gameManager = ObjectFinder.GetGameManager();
@@ -177,7 +162,7 @@ namespace Game.Tests
         [Fact]
         public void SurviveStarsAreOnePlusOnePerFiveWavesPastTheLast()
         {
-            StartMission(0);
+            StartOpenMission(0);
             Director director = ObjectFinder.GetDirector();
             PlayerPrefs.SetInt("m0", 0);
             // Mission 0 has 5 waves: reaching the last one earns no star yet.

@@ -32,14 +32,6 @@ namespace Game.Tests
             return bot;
         }
 
-        protected static void RunUntilScene(string sceneName)
-        {
-            for (int i = 0; i < 400 && SceneManager.GetActiveScene().name != sceneName; i++)
-                Engine.Step();
-            Assert.Equal(sceneName, SceneManager.GetActiveScene().name);
-            Engine.Step(2);
-        }
-
         protected static void RunSeconds(float seconds)
         {
             Engine.Step((int)(seconds / Engine.FrameTime) + 1);

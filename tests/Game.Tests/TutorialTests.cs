@@ -34,7 +34,7 @@ namespace Game.Tests
         [Fact]
         public void TheHelpButtonShowsEachPromptInOrderThenTheMainScreenAndFinishedOnesStayDone()
         {
-            AbilityTests.StartSurvive();
+            StartMission();
             CurrencyExpManager.ChangeCurrencyCount(1);
 
             Press("TutorialButton");
@@ -61,7 +61,7 @@ namespace Game.Tests
         [Fact]
         public void WithoutCrystalsTheOrbitalSupportPromptIsSkippedUntilThereAreSome()
         {
-            AbilityTests.StartSurvive();
+            StartMission();
             Assert.Equal(0, CurrencyExpManager.GetCurrencyCount());
 
             Press("TutorialButton");

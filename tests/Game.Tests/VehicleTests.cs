@@ -10,7 +10,7 @@ namespace Game.Tests
     {
         static GameObject CallVehicle()
         {
-            AbilityTests.StartSurvive();
+            StartMission();
             Find<Button>("ClassAbilityButton").onClick.Invoke();
             // Called in 9 m ahead after the 0.5 s activation.
             Engine.Step(28);
@@ -89,7 +89,7 @@ namespace Game.Tests
             Engine.Step(300);
 
             // An enemy walking in changes nothing; the player walking out hides the button.
-            SearchableCharacter enemy = AbilityTests.Enemies()[0];
+            SearchableCharacter enemy = Enemies()[0];
             enemy.GetComponent<Ai>().enabled = false;
             enemy.GetComponent<UnityEngine.AI.NavMeshAgent>().enabled = false;
             GameObject player = PlayerSpawner.myActivePlayer;

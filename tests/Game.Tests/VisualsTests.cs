@@ -11,19 +11,6 @@ namespace Game.Tests
     // ParticleSystemModifier), J19 the Cloak (InvisibilityField, CharacterCustomizer), J10 character camo in the match.
     public class VisualsTests : GameTest
     {
-        /// <summary>Starts a mission (0: Survive on game_level0) from the mission map, as a player does.</summary>
-        static void StartSurvive(int mission = 0)
-        {
-            BootToMenu();
-            Find<Button>("PlayButton").onClick.Invoke();
-            Engine.Step(20);
-            Find<Button>("LevelButton" + mission).onClick.Invoke();
-            Find<Button>("StartMissionButton").onClick.Invoke();
-            for (int i = 0; i < 300 && SceneManager.GetActiveScene().name != "game_level" + mission; i++)
-                Engine.Step();
-            Engine.Step(12);
-        }
-
         static void Press(string buttonName)
         {
             Find<Button>(buttonName).onClick.Invoke();
@@ -42,11 +29,6 @@ namespace Game.Tests
             Press(tab);
             Press("SwipeRightButton");
             Press("PurchaseButton");
-        }
-
-        static List<SearchableCharacter> Enemies()
-        {
-            return CharacterStats.searhableCharacters.FindAll(sc => sc.scTeamId == -777 && !sc.scIsPlayer);
         }
 
         static string Look(GameObject go)
@@ -72,7 +54,7 @@ namespace Game.Tests
             // points, the first with plain monsters, the second with fire monsters.
             for (int i = 0; i < 3; i++)
                 PlayerPrefs.SetInt("m" + i, 3);
-            StartSurvive(4);
+            StartMission(4);
             SearchableCharacter fire = null, ballistic = null;
             for (int i = 0; i < 600 && (fire == null || ballistic == null); i++)
             {
@@ -105,7 +87,7 @@ namespace Game.Tests
             Assert.Equal(1, ItemUnlocksData.GetWeaponData(10).aa);
 
             Engine.Reset();
-            StartSurvive();
+            StartMission();
             ShooterBullet rifle = (ShooterBullet)PlayerSpawner.myActivePlayer.GetComponent<WeaponManager>().ActiveShooter;
             Assert.Equal(10, rifle.weaponId);
             Assert.Equal("BulletFire", rifle.bulletPrefab.name);
@@ -122,7 +104,7 @@ namespace Game.Tests
         {
             // Special ability 1: the Cloak.
             PlayerPrefs.SetInt(ArmoryManager.specialAbilityPrefsKey, 1);
-            StartSurvive();
+            StartMission();
             GameObject player = PlayerSpawner.myActivePlayer;
             AbilityActivator cloak = player.GetComponent<AbilitiesManager>().AbilitySpecial;
             Assert.Equal("Ability1(Clone)", cloak.name);
@@ -159,7 +141,7 @@ namespace Game.Tests
             Assert.Equal(1, ItemUnlocksData.GetCharacterData(0).mt);
 
             Engine.Reset();
-            StartSurvive();
+            StartMission();
             GameObject player = PlayerSpawner.myActivePlayer;
             Assert.Equal("CharacterMaterial_Desert", Look(player));
 
