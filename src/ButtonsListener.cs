@@ -260,12 +260,12 @@ public class ButtonsListener : MonoBehaviour
     }
 
     /// <summary>
-    /// Joins the six unlock strings, each followed by '|', so a trailing empty field always
-    /// remains; LoadData passes the same layout to ItemUnlocksData.LoadData.
+    /// Joins the six unlock strings after an empty slot 0, each followed by '|', so a trailing
+    /// empty field always remains; ItemUnlocksData.ReadCloudData skips slot 0 and reads slots 1..6.
     /// </summary>
     public void SaveData()
     {
-        StringBuilder stringBuilder = new StringBuilder();
+        StringBuilder stringBuilder = new StringBuilder("|");
 
         stringBuilder.Append(PlayerPrefs.GetString(ItemUnlocksData.wpPPKey)+"|");
         stringBuilder.Append(PlayerPrefs.GetString(ItemUnlocksData.drPPKey) + "|");

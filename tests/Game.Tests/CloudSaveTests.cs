@@ -1,0 +1,25 @@
+using Xunit;
+
+namespace Game.Tests
+{
+    // J8: the unlock data kept for the cloud save (ButtonsListener.SaveData / LoadData).
+    public class CloudSaveTests : GameTest
+    {
+        [Fact]
+        public void SavedUnlocksLoadBackIntoTheirOwnKinds()
+        {
+            StartMission();
+            ButtonsListener buttons = UnityEngine.Object.FindObjectOfType<ButtonsListener>();
+            ItemUnlocksData.UnlockItem(ItemUnlocksData.ItemType.Grenade, 1);
+            int[] abilities = { ItemUnlocksData.GetAbilityData(1).unl, ItemUnlocksData.GetAbilityData(2).unl };
+
+            buttons.SaveData();
+            buttons.LoadData();
+
+            Assert.Equal(2, ItemUnlocksData.GetGrenadeData(1).unl);
+            Assert.Equal(abilities, new[] { ItemUnlocksData.GetAbilityData(1).unl, ItemUnlocksData.GetAbilityData(2).unl });
+            Assert.Equal(2, ItemUnlocksData.GetWeaponData(10).unl);
+            AssertNoErrors();
+        }
+    }
+}
