@@ -62,9 +62,6 @@ public class JoystickAdvanced : MonoBehaviour, IPointerDownHandler, IPointerUpHa
         // half the border's scaled width: a width of 200 at a scale factor of 1.5 gives 150.
         joystickMoveRadius = joystickBorderTransform.rect.width * canvas.scaleFactor / 2;
         SetStaticJoystick(SettingsManager.enableStaticJoystick);
-
-        // The same handler is also added in Start.
-        SettingsManager.OnStaticJoystickSettingsChange += SetStaticJoystick;
     }
     void OnEnable()
     {

@@ -137,6 +137,8 @@ namespace Game.Tests
             Assert.Equal(1f, Time.timeScale);
             // Leaving before the last wave earns no stars.
             Assert.Equal(0, PlayerPrefs.GetInt("m0"));
+            // The match's joystick no longer listens to the settings (it subscribed twice, unsubscribed once).
+            Assert.Null(typeof(SettingsManager).GetField("OnStaticJoystickSettingsChange", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null));
             AssertNoErrors();
         }
     }
