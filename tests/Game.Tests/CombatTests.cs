@@ -180,14 +180,18 @@ namespace Game.Tests
             CharacterStats hit = Enemies()[0].csCharacterStats, beside = Enemies()[1].csCharacterStats;
             Find<Button>("WeaponSpecialButton").onClick.Invoke();
             Engine.Step(5);
-            Assert.Equal(30, PlayerSpawner.myActivePlayer.GetComponent<WeaponManager>().ActiveWeaponNum);
+            WeaponManager weapons = PlayerSpawner.myActivePlayer.GetComponent<WeaponManager>();
+            Assert.Equal(30, weapons.ActiveWeaponNum);
+            // The saved loadout fits the launcher with Explosive ammo: +30% damage on 150, -20% range on 60.
+            Assert.Equal(195f, weapons.ActiveShooter.damage, 3);
+            Assert.Equal(48f, weapons.ActiveShooter.distance, 3);
 
             Vector3 front = PlayerSpawner.myActivePlayer.transform.position + new Vector3(0f, 0f, 10f);
             hit.transform.position = front;
-            beside.transform.position = front + new Vector3(3f, 0f, -2f);
+            beside.transform.position = front + new Vector3(4f, 0f, -2f);
             HoldFire(3);
 
-            // 150 explosive damage on the 100 health of the one hit; less with the distance for the other.
+            // 195 explosive damage on the 100 health of the one hit; less with the distance for the other.
             Assert.True(hit == null);
             Assert.InRange(beside.currentHealth, 1f, 99f);
             WeaponSlot special = Slot(WeaponManager.WeaponType.Special);

@@ -8,7 +8,7 @@ using Xunit;
 namespace Game.Tests
 {
     // The looks of the match: J18 monster damage types (MonsterCustomizer), J10/J17 ammo-type mod (WeaponCustomizer,
-    // ParticleSystemModifier), J19 the Cloak (InvisibilityField, CharacterCustomizer), J10 character camo in the match.
+    // ParticleSystemModifier), J19 the Cloak (InvisibilityField, CharacterCustomizer), J10 character and drone camo in the match.
     public class VisualsTests : GameTest
     {
         static void Press(string buttonName)
@@ -148,6 +148,26 @@ namespace Game.Tests
             Vector3 deathPosition = player.transform.position;
             Kill(player.GetComponent<CharacterStats>());
             Assert.Equal("CharacterMaterial_Desert", Look(BodyAt(deathPosition)));
+            AssertNoErrors();
+        }
+
+        [Fact]
+        public void TheDroneCamoBoughtInTheArmoryShowsOnTheSupportDroneAndOnItsBody()
+        {
+            BuyMod("DroneTypeButton", "DroneMaterialTab");
+            Assert.Equal(1, ItemUnlocksData.GetDroneData(0).mt);
+
+            Engine.Reset();
+            PlayerPrefs.SetInt("enableAutoFire", 0);
+            StartMission();
+            Press("DroneButton");
+            Engine.Step(30);
+            GameObject drone = SearchableCharacter.GetSearchableCharacters(PlayerSpawner.PlayerId, false, SearchableCharacter.SearchableCharacterType.Drone)[0].gameObject;
+            Assert.Equal("DroneMaterial_Desert", Look(drone));
+
+            // The player holds fire, so the drone's is the only body.
+            Kill(drone.GetComponent<CharacterStats>());
+            Assert.Equal("DroneMaterial_Desert", Look(Object.FindObjectOfType<DeadBodyLifetime>().gameObject));
             AssertNoErrors();
         }
     }
