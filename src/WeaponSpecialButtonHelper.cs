@@ -42,6 +42,7 @@ public class WeaponSpecialButtonHelper : MonoBehaviour
 
 	public void SetText(string newText)
 	{
+		myText.text = newText;
 	}
 	public void SetItemImage(Sprite _sprite)
 	{

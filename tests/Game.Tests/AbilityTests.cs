@@ -70,6 +70,7 @@ namespace Game.Tests
             // Thrown: 3 → 2, and the 3 s cooldown shows on the button and refuses another throw.
             Assert.Single(Object.FindObjectsOfType<BulletSlowNetworked>());
             Assert.True(button.cooldownImage.enabled);
+            Assert.Equal("2", button.myText.text);
             Press("GrenadeButton");
             Engine.Step(20);
             Assert.Single(Object.FindObjectsOfType<BulletSlowNetworked>());
