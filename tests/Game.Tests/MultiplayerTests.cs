@@ -90,18 +90,13 @@ namespace Game.Tests
         {
             OpenMultiplayer();
             Press("CreateServerButton");
-            MultiplayerUIServerCreate create = Object.FindObjectOfType<MultiplayerUIServerCreate>();
             Find<InputField>("ServerNameInputField").onEndEdit.Invoke("Night Raid");
             Find<InputField>("ServerPasswordInputField").onEndEdit.Invoke("pw");
-            // Dropdown and slider changes reach their handlers as the scene wires them.
             Find<Dropdown>("ModeDropdown").value = 4; // Defence
-            create.ServerModeDropdownValChange();
             Find<Dropdown>("MapDropdown").value = 2; // third map: SceneLoader index 3
-            create.ServerMapDropdownValChange();
             Find<Dropdown>("DifficultyDropdown").value = 2; // Hard
-            create.ServerDifficultyDropdownValChange();
             Find<Slider>("PlayerCountSlider").value = 3;
-            create.ServerPlayerCountChange();
+            Assert.Equal("3", Find<Text>("PlayerCountText").text);
 
             Press("CreateRoomButton");
             Engine.Step(5);
@@ -122,7 +117,6 @@ namespace Game.Tests
             OpenMultiplayer();
             Press("CreateServerButton");
             Find<Dropdown>("ModeDropdown").value = 2; // Deathmatch
-            Object.FindObjectOfType<MultiplayerUIServerCreate>().ServerModeDropdownValChange();
 
             Assert.Equal(8, Find<Slider>("PlayerCountSlider").maxValue);
             Assert.False(Find<Dropdown>("DifficultyDropdown").interactable);

@@ -7,8 +7,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // J25: settings. The sliders, toggles and dropdowns call their SettingsManager handler when
-    // their value changes; a test sets the value, then calls the handler as that binding would.
+    // J25: settings. The sliders, toggles and dropdowns call their SettingsManager handler through
+    // the onValueChanged bindings of MenuSettingsUI; a test moves the control.
     public class SettingsTests : GameTest
     {
         static SettingsManager OpenSettings()
@@ -40,19 +40,12 @@ namespace Game.Tests
             try
             {
                 Find<Slider>("SoundsVolumeSlider").value = 0.5f;
-                settings.SetSoundsVolume();
                 Find<Slider>("MusicVolumeSlider").value = 0f;
-                settings.SetMusicVolume();
                 Find<Slider>("LookSensitivitySlider").value = 0.8f;
-                settings.SetSensitivity();
                 Find<Toggle>("AutoAimToggle").isOn = false;
-                settings.SetAutoAim();
                 Find<Toggle>("AutoFireToggle").isOn = false;
-                settings.SetAutoFire();
                 Find<Toggle>("StaticJoystickToggle").isOn = true;
-                settings.SetStaticJoystick();
                 Find<Dropdown>("GraphicsDropdown").value = 0;
-                settings.GraphicsDropdownValChange();
             }
             finally
             {
@@ -122,15 +115,13 @@ namespace Game.Tests
         [Fact]
         public void ChoosingARegionStoresItAsTheManualRegionAndTheLastEntryClearsIt()
         {
-            SettingsManager settings = OpenSettings();
+            OpenSettings();
             Dropdown region = Find<Dropdown>("RegionDropdown");
 
             region.value = 3;
-            settings.RegionDropdownValChange();
             Assert.Equal("ru", PlayerPrefs.GetString("PUNCloudManualRegion"));
 
             region.value = 8;
-            settings.RegionDropdownValChange();
             Assert.Equal("", PlayerPrefs.GetString("PUNCloudManualRegion", "unset"));
         }
 
@@ -138,14 +129,14 @@ namespace Game.Tests
         public void TheBestRegionIsMarkedAutoAndChoosingItStoresNoManualRegion()
         {
             PlayerPrefs.SetString("PUNCloudBestRegion", "asia");
-            SettingsManager settings = OpenSettings();
+            OpenSettings();
             Dropdown region = Find<Dropdown>("RegionDropdown");
 
             Assert.Equal(4, region.value);
             Assert.Equal("ASIA (AUTO)", region.captionText.text);
 
+            region.value = 0;
             region.value = 4;
-            settings.RegionDropdownValChange();
             Assert.Equal("", PlayerPrefs.GetString("PUNCloudManualRegion", "unset"));
         }
 

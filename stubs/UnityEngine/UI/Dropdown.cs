@@ -1,6 +1,7 @@
-// Stand-in for UnityEngine.UI's Dropdown (a list of options, the chosen index and the caption showing it).
+// Stand-in for UnityEngine.UI's Dropdown (a list of options, the chosen index and the caption showing it; a change raises onValueChanged).
 using System;
 using System.Collections.Generic;
+using UnityEngine.Events;
 
 namespace UnityEngine.UI
 {
@@ -18,9 +19,15 @@ namespace UnityEngine.UI
             }
         }
 
+        [Serializable]
+        public class DropdownEvent : UnityEvent<int>
+        {
+        }
+
         [SerializeField] private Text m_CaptionText;
         [SerializeField] private List<OptionData> m_Options = new List<OptionData>();
         [SerializeField] private int m_Value;
+        [SerializeField] private DropdownEvent m_OnValueChanged = new DropdownEvent();
 
         public Text captionText
         {
@@ -32,14 +39,17 @@ namespace UnityEngine.UI
             get { return m_Options; }
         }
 
-        /// <summary>Kept within the option indexes; the caption then shows the chosen option.</summary>
+        /// <summary>Kept within the option indexes; the caption then shows the chosen option; raises onValueChanged only when the index changes.</summary>
         public int value
         {
             get { return m_Value; }
             set
             {
+                int oldValue = m_Value;
                 m_Value = Mathf.Clamp(value, 0, Mathf.Max(0, m_Options.Count - 1));
                 ShowValue();
+                if (m_Value != oldValue)
+                    m_OnValueChanged.Invoke(m_Value);
             }
         }
 

@@ -1,8 +1,16 @@
-// Stand-in for UnityEngine.UI's Slider (a value kept between minValue and maxValue).
+// Stand-in for UnityEngine.UI's Slider (a value kept between minValue and maxValue; a change raises onValueChanged).
+using System;
+using UnityEngine.Events;
+
 namespace UnityEngine.UI
 {
     public class Slider : Selectable
     {
+        [Serializable]
+        public class SliderEvent : UnityEvent<float>
+        {
+        }
+
         public enum Direction
         {
             LeftToRight,
@@ -13,6 +21,7 @@ namespace UnityEngine.UI
         [SerializeField] private float m_MinValue = 0f;
         [SerializeField] private float m_MaxValue = 1f;
         [SerializeField] private float m_Value = 0f;
+        [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
 
         public Direction direction
         {
@@ -33,10 +42,18 @@ namespace UnityEngine.UI
             set { m_MaxValue = value; this.value = m_Value; }
         }
 
+        /// <summary>As a drag sets it: raises onValueChanged only when the clamped value differs.</summary>
         public float value
         {
             get { return m_Value; }
-            set { m_Value = Mathf.Clamp(value, m_MinValue, m_MaxValue); }
+            set
+            {
+                float newValue = Mathf.Clamp(value, m_MinValue, m_MaxValue);
+                if (m_Value == newValue)
+                    return;
+                m_Value = newValue;
+                m_OnValueChanged.Invoke(newValue);
+            }
         }
     }
 }

@@ -8,7 +8,8 @@ namespace UnityEngine.Events
     /// <summary>
     /// A call bound in the scene or prefab (the inspector's On Click list): a public method of a
     /// component on the target GameObject, with no argument, one given as text, or the event's own
-    /// (dynamic) argument.
+    /// (dynamic) argument. Without a text argument a method that takes none is called as is, one
+    /// that takes the event's arguments gets them.
     /// </summary>
     [Serializable]
     public class PersistentCall
@@ -26,9 +27,9 @@ namespace UnityEngine.Events
                 foreach (MethodInfo method in component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public))
                 {
                     ParameterInfo[] parameters = method.GetParameters();
-                    if (method.Name != methodName || parameters.Length != (argument == null ? dynamicArgs.Length : 1))
+                    if (method.Name != methodName || (argument != null ? parameters.Length != 1 : parameters.Length != dynamicArgs.Length && parameters.Length != 0))
                         continue;
-                    object[] args = argument == null ? dynamicArgs : new object[1];
+                    object[] args = argument != null ? new object[1] : parameters.Length == 0 ? new object[0] : dynamicArgs;
                     if (argument != null)
                     {
                         Type type = parameters[0].ParameterType;
