@@ -19,6 +19,8 @@ public static class Scenes
 	/// <summary>The game scene's HUD with its GameManager, and the per-scene network setup.</summary>
 	public const string GameManagerPrefab = "GameManager";
 	public const string PlayerSpawnerPrefab = "PlayerSpawner";
+	/// <summary>A map's lights, weather, water and ground with its GraphicsSettingsHelper (the settings find it in their Awake).</summary>
+	public const string MapEnvironmentPrefab = "MapEnvironment";
 	/// <summary>The menu's PlayerSpawner, set up for the background demo battle (DirectorDemo).</summary>
 	public const string MenuPlayerSpawnerPrefab = "MenuPlayerSpawner";
 
@@ -148,6 +150,7 @@ public static class Scenes
 			Point("RespawnPoint" + i, respawns[i]).tag = "Respawn";
 		}
 
+		UnityEngine.Object.Instantiate(Resources.Load<GameObject>(MapEnvironmentPrefab));
 		UnityEngine.Object.Instantiate(Resources.Load<GameObject>(GameManagerPrefab));
 		UnityEngine.Object.Instantiate(Resources.Load<GameObject>(PlayerSpawnerPrefab));
 	}

@@ -108,6 +108,35 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ATapOnTheWeaponPanelReloadsAndASwipeSwapsTheWeapon()
+        {
+            StartMission();
+            WeaponManager weaponManager = PlayerSpawner.myActivePlayer.GetComponent<WeaponManager>();
+            WeaponSwipeManager panel = Find<WeaponSwipeManager>("WeaponPanel");
+            HoldFire(20);
+            Assert.True(Slot(WeaponManager.WeaponType.Primary).ammoInClip < 30);
+
+            // Without a touch screen the press is at the mouse; the finger lifts where it went down.
+            Vector2 press = Input.mousePosition;
+            panel.OnPointerDown(Pointer(press));
+            Input.SimulateTouch(press);
+            Engine.Step();
+            panel.OnPointerUp(Pointer(press));
+            Engine.Step(80);
+            Assert.Equal(30, Slot(WeaponManager.WeaponType.Primary).ammoInClip);
+
+            // Lifted 200 px to the right: more than a third of the 300 px panel.
+            int primary = weaponManager.ActiveWeaponNum;
+            panel.OnPointerDown(Pointer(press));
+            Input.SimulateTouch(press + new Vector2(200f, 0f));
+            Engine.Step();
+            panel.OnPointerUp(Pointer(press + new Vector2(200f, 0f)));
+            Engine.Step(30);
+            Assert.NotEqual(primary, weaponManager.ActiveWeaponNum);
+            AssertNoErrors();
+        }
+
+        [Fact]
         public void DamageFollowsTheArmourDeathLeavesABodyAndRespawnsRunOutIntoGameOver()
         {
             // Character 1 is the HeavyTrooper: 300 health, armour 0.8 against bullets, 0.6 against explosions.

@@ -99,6 +99,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void OnATeamAssaultRespawnScreenTheSwitchButtonMovesThePlayerToTheOtherTeam()
+        {
+            // Alone in the room, the host is balanced from red onto blue at the start.
+            ModesTests.HostRoom(1, 4);
+            Assert.Equal(1, PlayerSpawner.TeamId);
+            KillPlayer();
+            Assert.Equal(UIScreen.UIScreenType.GameRespawnUI, ActiveScreen());
+
+            Button teamSwitch = Find<Button>("TeamSwitchButton");
+            teamSwitch.onClick.Invoke();
+            Engine.Step();
+
+            Assert.Equal(0, PlayerSpawner.TeamId);
+            Assert.Equal(0, PlayerSpawner.myScoreCounter.teamId);
+            // One switch per life: the button goes, and the respawn button takes the red team's colour.
+            Assert.False(teamSwitch.gameObject.activeSelf);
+            Assert.Equal(new Color(1f, 0.3f, 0.3f, 1f), Find<Image>("RespawnButton").color);
+            AssertNoErrors();
+        }
+
+        [Fact]
         public void PauseStopsTimeOfflineAndResumeRestoresIt()
         {
             StartMission();

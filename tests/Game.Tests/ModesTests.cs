@@ -180,7 +180,7 @@ namespace Game.Tests
         /// Hosts a room of the multiplayer screen's mode (0 Coop Assault, 1 Team Assault, 2 Deathmatch,
         /// 3 Team Deathmatch, 4 Defence) for the given player count, then respawns into its map.
         /// </summary>
-        static Director HostRoom(int mode, int players)
+        internal static Director HostRoom(int mode, int players)
         {
             BootToMenu();
             Find<Button>("MultiplayerButton").onClick.Invoke();

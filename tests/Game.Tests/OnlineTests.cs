@@ -79,6 +79,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AQuickChatButtonShowsItsLineHereAndSendsItToTheOtherPlayers()
+        {
+            PhotonRemoteClient bot = StartOnlineMatch();
+            Find<Button>("RespawnButton").onClick.Invoke();
+            Engine.Step(5);
+
+            Find<Button>("ChatAttackButton").onClick.Invoke();
+            Engine.Step();
+
+            ChatMessage line = Find<Transform>("Chat").GetComponentInChildren<ChatMessage>();
+            Assert.Equal("Ace", line.senderNameText.text);
+            Assert.Equal("ATTACK!", line.messageText.text);
+            Assert.Equal("msg_attack", line.messageImage.sprite.name);
+            Assert.Contains("ChatRPC(1, 0, 2)", bot.received);
+            AssertNoErrors();
+        }
+
+        [Fact]
         public void AClientThatJoinsLaterGetsTheCharactersHealthWithTheNextUpdate()
         {
             PhotonRemoteClient bot = StartOnlineMatch();

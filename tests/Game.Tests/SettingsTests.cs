@@ -168,5 +168,33 @@ namespace Game.Tests
 
             Assert.Null(GameObject.Find("GooglePlayPanel"));
         }
+
+        [Fact]
+        public void InAMissionThePauseScreenOpensTheSettingsWhoseGraphicsChoiceSwitchesTheMap()
+        {
+            StartMission();
+            GraphicsSettingsHelper map = Object.FindObjectOfType<GraphicsSettingsHelper>();
+            // Nothing stored: maximum, with shadows, weather and the high-settings water.
+            Assert.True(map.shadowsRecievers[0].receiveShadows && map.weatherManager.enabled && map.separateWeatherEffect.activeSelf);
+            Assert.True(map.highSettingsWater.activeSelf && !map.lowSettingsWater.activeSelf);
+
+            Input.SimulateKeyDown(KeyCode.Escape);
+            Engine.Step(20);
+            Find<Button>("SettingsButton").onClick.Invoke();
+            Engine.Step(20);
+            Assert.Equal(UIScreen.UIScreenType.MenuSettingsUI, ActiveScreen());
+            Assert.Equal(0f, Time.timeScale);
+
+            Find<Dropdown>("GraphicsDropdown").value = 0;
+            Object.FindObjectOfType<SettingsManager>().GraphicsDropdownValChange();
+            Assert.False(map.shadowsRecievers[0].receiveShadows || map.weatherManager.enabled || map.separateWeatherEffect.activeSelf);
+            Assert.True(!map.highSettingsWater.activeSelf && map.lowSettingsWater.activeSelf);
+
+            Input.SimulateKeyDown(KeyCode.Escape);
+            Engine.Step(20);
+            Assert.Equal(UIScreen.UIScreenType.GameMainUI, ActiveScreen());
+            Assert.Equal(1f, Time.timeScale);
+            AssertNoErrors();
+        }
     }
 }

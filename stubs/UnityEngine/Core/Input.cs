@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Input (no device here: buttons, axes, pointer and touches stay at rest; tests feed keys).
+// Stand-in for UnityEngine.Input (no device here: buttons, axes and pointer stay at rest; tests feed keys and touches).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -11,6 +11,11 @@ namespace UnityEngine
         /// <summary>The key counts as pressed down during the next frame.</summary>
         public static void SimulateKeyDown(KeyCode key) { pendingKeys.Add(key); }
 
+        private static readonly List<Touch> pendingTouches = new List<Touch>();
+
+        /// <summary>A finger at this screen position is in touches during the next frame.</summary>
+        public static void SimulateTouch(Vector2 position) { pendingTouches.Add(new Touch { position = position }); }
+
 
         public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
 
@@ -22,7 +27,7 @@ namespace UnityEngine
 
         public static Vector3 mousePosition { get; }
 
-        public static Touch[] touches { get; } = new Touch[0];
+        public static Touch[] touches { get; private set; } = new Touch[0];
 
         public static int touchCount { get { return touches.Length; } }
 
@@ -31,18 +36,22 @@ namespace UnityEngine
             keysDown.Clear();
             keysDown.UnionWith(pendingKeys);
             pendingKeys.Clear();
+            touches = pendingTouches.ToArray();
+            pendingTouches.Clear();
         }
 
         internal static void Reset()
         {
             pendingKeys.Clear();
             keysDown.Clear();
+            pendingTouches.Clear();
+            touches = new Touch[0];
         }
     }
 
     public struct Touch
     {
-        public Vector2 position { get; }
+        public Vector2 position { get; set; }
     }
 
     public enum KeyCode
