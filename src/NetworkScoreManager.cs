@@ -90,7 +90,7 @@ public class NetworkScoreManager : MonoBehaviour
             Director director = ObjectFinder.GetDirector();
             if (director != null)
             {
-                director.UpdateLeaderStats(sortedCounters[0].teamId, sortedCounters[0].score);
+                director.UpdateLeaderStats(sortedCounters[0].teamId, sortedCounters[0].kills);
             }
         }
     }

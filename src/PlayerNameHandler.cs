@@ -24,8 +24,8 @@ public class PlayerNameHandler : MonoBehaviour
         InputField inputField = GetComponent<InputField>();
         if(inputField != null)
         {
-            // With an InputField and no saved key the field is left as is, and the nickname is set
-            // from the still-empty name.
+            // With an InputField and no saved key the field is left as is, and the nickname is the
+            // default "Player".
             if (PlayerPrefs.HasKey(playerNamePrefKey))
             {
                 playerName = PlayerPrefs.GetString(playerNamePrefKey);
@@ -34,6 +34,10 @@ public class PlayerNameHandler : MonoBehaviour
                     playerName = "Player";
                 }
                 inputField.text = playerName;
+            }
+            else
+            {
+                playerName = "Player";
             }
         }
         else

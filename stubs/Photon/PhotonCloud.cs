@@ -6,8 +6,8 @@ public static class PhotonCloud
     private static readonly List<Room> rooms = new List<Room>();
     private static readonly List<PhotonRemoteClient> remotes = new List<PhotonRemoteClient>();
 
-    /// <summary>Opens a room, as a client's create request does (another client's room, when called directly). Null when the name is taken.</summary>
-    public static Room CreateRoom(string roomName, RoomOptions options)
+    /// <summary>Opens a room for the client whose create request it is, which joins it at once. Null when the name is taken.</summary>
+    internal static Room CreateRoom(string roomName, RoomOptions options)
     {
         if (string.IsNullOrEmpty(roomName))
         {
@@ -23,6 +23,13 @@ public static class PhotonCloud
         return room;
     }
 
+    /// <summary>Another client creates a room and joins it as its first player (its master). Null when the name is taken.</summary>
+    public static PhotonRemoteClient HostRoom(string roomName, RoomOptions options, string nickName)
+    {
+        Room room = CreateRoom(roomName, options);
+        return room != null ? JoinRemoteClient(room, nickName) : null;
+    }
+
     internal static Room FindRoom(string roomName)
     {
         return rooms.Find(r => r.Name == roomName);
@@ -33,20 +40,27 @@ public static class PhotonCloud
     {
         PhotonRemoteClient client = new PhotonRemoteClient(room, new PhotonPlayer(-1, nickName));
         room.AddPlayer(client.player);
-        client.received.AddRange(room.bufferedRpcs);
+        foreach (CachedEvent cached in room.cache)
+        {
+            if (cached.rpc != null)
+            {
+                client.received.Add(cached.rpc);
+            }
+        }
         remotes.Add(client);
         PhotonNetwork.RemotePlayerConnected(room, client.player);
         PhotonNetwork.RoomListChanged();
         return client;
     }
 
-    /// <summary>An RPC from a client of the room reaches the other clients it targets; buffered ones wait for later joiners.</summary>
-    internal static void SendRpc(Room room, PhotonPlayer sender, string methodName, PhotonTargets target, object[] parameters)
+    /// <summary>An RPC from a client of the room reaches the other clients it targets; buffered ones wait for later joiners. Returns what the local client runs.</summary>
+    internal static System.Action SendRpc(Room room, PhotonPlayer sender, int viewID, string methodName, PhotonTargets target, object[] parameters)
     {
         string rpc = methodName + "(" + string.Join(", ", parameters) + ")";
+        System.Action run = PhotonNetwork.RpcMessage(viewID, methodName, parameters);
         if (target == PhotonTargets.AllBuffered || target == PhotonTargets.OthersBuffered)
         {
-            room.bufferedRpcs.Add(rpc);
+            room.cache.Add(new CachedEvent { sender = sender.ID, viewIds = new[] { viewID }, rpc = rpc, replay = run });
         }
         foreach (PhotonRemoteClient client in remotes)
         {
@@ -55,6 +69,7 @@ public static class PhotonCloud
                 client.received.Add(rpc);
             }
         }
+        return run;
     }
 
     /// <summary>Observed state the sender wrote reaches the other clients of the room.</summary>
@@ -82,9 +97,10 @@ public static class PhotonCloud
         PhotonNetwork.RemotePlayerLeft(client.room, client.player, oldMaster != client.room.masterClientId);
     }
 
-    /// <summary>An empty room closes.</summary>
+    /// <summary>The leaver's cached events go, but for its scene objects; a room closes when its last player leaves.</summary>
     internal static void Leave(Room room, PhotonPlayer player)
     {
+        room.cache.RemoveAll(e => e.sender == player.ID && !e.sceneObject);
         room.RemovePlayer(player);
         if (room.PlayerCount == 0)
         {
@@ -130,23 +146,33 @@ public class PhotonRemoteClient
         this.player = player;
     }
 
-    /// <summary>This client network-instantiates a prefab; it appears at once on the local client, owned by this player.</summary>
-    public UnityEngine.GameObject Instantiate(string prefabName, UnityEngine.Vector3 position, UnityEngine.Quaternion rotation)
+    /// <summary>This client network-instantiates a prefab, owned by this player: the room caches it, the local client gets it with its next messages. Returns its view id.</summary>
+    public int Instantiate(string prefabName, UnityEngine.Vector3 position, UnityEngine.Quaternion rotation)
     {
-        return PhotonNetwork.RemoteInstantiate(player, prefabName, position, rotation);
+        return PhotonNetwork.RemoteInstantiate(room, player, player.ID, prefabName, position, rotation);
+    }
+
+    /// <summary>As master, this client instantiates a scene object: owned by the room, it stays cached when this client leaves.</summary>
+    public int InstantiateSceneObject(string prefabName, UnityEngine.Vector3 position, UnityEngine.Quaternion rotation)
+    {
+        if (room.masterClientId != player.ID)
+        {
+            UnityEngine.Debug.LogError("InstantiateSceneObject(" + prefabName + ") failed: only the master client may instantiate scene objects.");
+            return 0;
+        }
+        return PhotonNetwork.RemoteInstantiate(room, player, 0, prefabName, position, rotation);
     }
 
     /// <summary>This client calls an RPC on the view; the local client runs it with its next messages.</summary>
-    public void Rpc(PhotonView view, string methodName, PhotonTargets target, params object[] parameters)
+    public void Rpc(int viewID, string methodName, PhotonTargets target, params object[] parameters)
     {
-        PhotonCloud.SendRpc(room, player, methodName, target, parameters);
-        PhotonNetwork.RemoteRpc(room, view, methodName, parameters);
+        PhotonNetwork.RemoteMessage(room, PhotonCloud.SendRpc(room, player, viewID, methodName, target, parameters));
     }
 
     /// <summary>This client's observed state of the view; the local client reads it with its next messages.</summary>
-    public void Serialize(PhotonView view, params object[] data)
+    public void Serialize(int viewID, params object[] data)
     {
-        PhotonNetwork.RemoteSerialize(room, view, data);
+        PhotonNetwork.RemoteMessage(room, PhotonNetwork.SerializeMessage(viewID, data));
     }
 
     /// <summary>This client leaves: its objects go, and the master passes on if it was master.</summary>
@@ -154,4 +180,19 @@ public class PhotonRemoteClient
     {
         PhotonCloud.LeaveRemote(this);
     }
+}
+
+/// <summary>An event the room keeps for clients that join later: a network instantiation or a buffered RPC.</summary>
+internal class CachedEvent
+{
+    /// <summary>The actor that sent it.</summary>
+    internal int sender;
+    /// <summary>A scene object's instantiation, which the room keeps when its sender leaves.</summary>
+    internal bool sceneObject;
+    /// <summary>The views it makes or calls.</summary>
+    internal int[] viewIds;
+    /// <summary>A buffered RPC as other clients record it; null for an instantiation.</summary>
+    internal string rpc;
+    /// <summary>What a joining local client runs.</summary>
+    internal System.Action replay;
 }

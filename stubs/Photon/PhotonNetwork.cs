@@ -334,11 +334,16 @@ public static class PhotonNetwork
         return true;
     }
 
+    /// <summary>The room's cached events reach the joiner, in their order, as its first messages.</summary>
     private static void EnterRoom(Room target)
     {
         target.AddPlayer(localPlayer);
         joinedRoom = target;
         state = ClientState.Joined;
+        foreach (CachedEvent cached in target.cache)
+        {
+            Enqueue(cached.replay);
+        }
     }
 
     private static void EnterOfflineRoom(string roomName, RoomOptions roomOptions)
@@ -447,6 +452,21 @@ public static class PhotonNetwork
             Debug.LogError("Failed to instantiate " + prefabName + ": not in a room (" + connectionStateDetailed + ").");
             return null;
         }
+        int[] ids = AllocateViewIDs(prefabName, owner);
+        if (ids == null)
+        {
+            return null;
+        }
+        if (!offline)
+        {
+            joinedRoom.cache.Add(Instantiation(localPlayer.ID, prefabName, position, rotation, owner, ids));
+        }
+        return InstantiateWithIds(prefabName, position, rotation, owner, ids);
+    }
+
+    /// <summary>A view id for each PhotonView of the prefab; null (logged) when it is no network prefab.</summary>
+    private static int[] AllocateViewIDs(string prefabName, int owner)
+    {
         GameObject prefab = Resources.Load<GameObject>(prefabName);
         if (prefab == null)
         {
@@ -464,6 +484,22 @@ public static class PhotonNetwork
         for (int i = 0; i < ids.Length; i++)
         {
             ids[i] = AllocateViewID(owner);
+        }
+        return ids;
+    }
+
+    private static CachedEvent Instantiation(int sender, string prefabName, Vector3 position, Quaternion rotation, int owner, int[] ids)
+    {
+        return new CachedEvent { sender = sender, sceneObject = owner == 0, viewIds = ids, replay = () => InstantiateWithIds(prefabName, position, rotation, owner, ids) };
+    }
+
+    private static GameObject InstantiateWithIds(string prefabName, Vector3 position, Quaternion rotation, int owner, int[] ids)
+    {
+        GameObject prefab = Resources.Load<GameObject>(prefabName);
+        PhotonView[] prefabViews = prefab.GetComponentsInChildren<PhotonView>(true);
+        foreach (int id in ids)
+        {
+            usedViewIds.Add(id);
         }
 
         // The ids go on the prefab while it is cloned, so that the clone's Awake already sees its identity.
@@ -542,6 +578,14 @@ public static class PhotonNetwork
             Debug.LogError("PhotonNetwork.Destroy: \"" + targetGo.name + "\" is neither owned by this client nor is this client the master.");
             return;
         }
+        // The room forgets the object's instantiation and buffered RPCs.
+        if (!offline)
+        {
+            foreach (PhotonView v in targetGo.GetComponentsInChildren<PhotonView>(true))
+            {
+                joinedRoom.cache.RemoveAll(e => Array.IndexOf(e.viewIds, v.viewID) >= 0);
+            }
+        }
         instantiated.Remove(targetGo);
         UnityEngine.Object.Destroy(targetGo);
     }
@@ -562,6 +606,10 @@ public static class PhotonNetwork
             }
         }
         instantiated.Clear();
+        if (!offline)
+        {
+            joinedRoom.cache.Clear();
+        }
     }
 
     #endregion
@@ -610,38 +658,62 @@ public static class PhotonNetwork
         leaver.ID = -1;
     }
 
-    internal static GameObject RemoteInstantiate(PhotonPlayer owner, string prefabName, Vector3 position, Quaternion rotation)
+    /// <summary>Another client's network instantiation: the room caches it, and the local client gets it as a message when in the room.</summary>
+    internal static int RemoteInstantiate(Room r, PhotonPlayer sender, int owner, string prefabName, Vector3 position, Quaternion rotation)
     {
-        return DoInstantiate(prefabName, position, rotation, owner.ID);
+        int[] ids = AllocateViewIDs(prefabName, owner);
+        if (ids == null)
+        {
+            return 0;
+        }
+        CachedEvent instantiation = Instantiation(sender.ID, prefabName, position, rotation, owner, ids);
+        r.cache.Add(instantiation);
+        RemoteMessage(r, instantiation.replay);
+        return ids[0];
     }
 
-    internal static void RemoteRpc(Room r, PhotonView view, string methodName, object[] parameters)
-    {
-        EnqueueForView(r, view, () => view.ExecuteRpc(methodName, parameters));
-    }
-
-    internal static void RemoteSerialize(Room r, PhotonView view, object[] data)
-    {
-        EnqueueForView(r, view, () => view.Serialize(new PhotonStream(false, data)));
-    }
-
-    private static void EnqueueForView(Room r, PhotonView view, Action action)
+    /// <summary>A message from another client of the room reaches the local client when it is in that room.</summary>
+    internal static void RemoteMessage(Room r, Action message)
     {
         if (InRoom(r))
         {
-            Enqueue(() =>
-            {
-                if (view != null)
-                {
-                    action();
-                }
-            });
+            Enqueue(message);
         }
     }
 
-    internal static void SendRpc(string methodName, PhotonTargets target, object[] parameters)
+    /// <summary>An RPC as the local client runs it: on the view of that id, if it exists here.</summary>
+    internal static Action RpcMessage(int viewID, string methodName, object[] parameters)
     {
-        PhotonCloud.SendRpc(joinedRoom, localPlayer, methodName, target, parameters);
+        return () =>
+        {
+            PhotonView view = FindView(viewID);
+            if (view != null)
+            {
+                view.ExecuteRpc(methodName, parameters);
+            }
+        };
+    }
+
+    internal static Action SerializeMessage(int viewID, object[] data)
+    {
+        return () =>
+        {
+            PhotonView view = FindView(viewID);
+            if (view != null)
+            {
+                view.Serialize(new PhotonStream(false, data));
+            }
+        };
+    }
+
+    private static PhotonView FindView(int viewID)
+    {
+        return Array.Find(UnityEngine.Object.FindObjectsOfType<PhotonView>(), v => v.viewID == viewID);
+    }
+
+    internal static void SendRpc(int viewID, string methodName, PhotonTargets target, object[] parameters)
+    {
+        PhotonCloud.SendRpc(joinedRoom, localPlayer, viewID, methodName, target, parameters);
     }
 
     private static float nextSerializeTime;

@@ -67,7 +67,7 @@ public class PhotonView : MonoBehaviour
         }
         if (!PhotonNetwork.offlineMode)
         {
-            PhotonNetwork.SendRpc(methodName, target, parameters);
+            PhotonNetwork.SendRpc(viewIdField, methodName, target, parameters);
         }
         switch (target)
         {

@@ -42,7 +42,7 @@ public class Room : RoomInfo
 {
     internal readonly List<PhotonPlayer> players = new List<PhotonPlayer>();
     internal readonly List<string> lobbyProperties = new List<string>();
-    internal readonly List<string> bufferedRpcs = new List<string>();
+    internal readonly List<CachedEvent> cache = new List<CachedEvent>();
     internal int masterClientId;
     internal int lastActorId;
     private bool isVisible = true;

@@ -29,7 +29,7 @@ namespace Game.Tests
             return Object.FindObjectOfType<MultiplayerUIManager>();
         }
 
-        /// <summary>A room another client made, as that client's NetworkLauncher publishes it.</summary>
+        /// <summary>A room another client made and is in, as that client's NetworkLauncher publishes it.</summary>
         static void OtherClientsRoom(string roomName, string version, string serverName, string password)
         {
             Hashtable properties = new Hashtable();
@@ -39,12 +39,12 @@ namespace Game.Tests
             properties["map"] = "3";
             properties["mode"] = "3";
             properties["diff"] = "1";
-            PhotonCloud.CreateRoom(roomName, new RoomOptions
+            PhotonCloud.HostRoom(roomName, new RoomOptions
             {
                 MaxPlayers = 4,
                 CustomRoomProperties = properties,
                 CustomRoomPropertiesForLobby = new[] { "version", "pass", "name", "map", "mode", "diff" }
-            });
+            }, "Host");
         }
 
         static ServerListElementUI[] Rows()
@@ -138,12 +138,12 @@ namespace Game.Tests
             OpenMultiplayer();
             OtherClientsRoom("r1", "0", "Alpha", "");
             OtherClientsRoom("r2", "1", "Old Beta", "");
-            PhotonCloud.CreateRoom("bare", new RoomOptions { MaxPlayers = 4 });
+            PhotonCloud.HostRoom("bare", new RoomOptions { MaxPlayers = 4 }, "Host");
             Press("BrowseServersButton");
             Engine.Step(5);
 
             Assert.Equal(new[] { "Alpha", "Old Beta" }, Rows().Select(r => r.customRoomNameText.text).OrderBy(n => n));
-            Assert.Equal("0/4", Row("Alpha").playersText.text);
+            Assert.Equal("1/4", Row("Alpha").playersText.text);
             Assert.Equal(Row("Alpha").baseColor, Row("Alpha").backgroundImage.color);
             Assert.Equal(Row("Old Beta").inactiveColor, Row("Old Beta").backgroundImage.color);
 

@@ -1,6 +1,7 @@
 using System.Linq;
 using ExitGames.Client.Photon;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -10,26 +11,49 @@ namespace Game.Tests
     /// <summary>An online match as a player reaches it, with a second client ("Bot") in the room.</summary>
     public abstract class OnlineTest : GameTest
     {
-        /// <summary>Main menu → MULTIPLAYER → server list → joins an open Survive room on game_level2 (the joiner of an
-        /// empty room is its master); "Bot" joins while the map loads. Returns once the map has started.</summary>
-        protected static PhotonRemoteClient StartOnlineMatch()
+        /// <summary>Main menu (saved name "Ace") → MULTIPLAYER; "Host" runs room "r1" on game_level2 in the mode
+        /// (4 Survive, 1 Deathmatch), whose director it made as master.</summary>
+        protected static PhotonRemoteClient HostedMatch(string mode, string director)
         {
             PlayerPrefs.SetString("PlayerName", "Ace");
             BootToMenu();
             Find<Button>("MultiplayerButton").onClick.Invoke();
             Engine.Step(200);
-            Hashtable properties = new Hashtable { { "version", "0" }, { "pass", "" }, { "name", "Alpha" }, { "map", "3" }, { "mode", "4" }, { "diff", "1" } };
-            PhotonCloud.CreateRoom("r1", new RoomOptions { MaxPlayers = 4, CustomRoomProperties = properties,
-                CustomRoomPropertiesForLobby = new[] { "version", "pass", "name", "map", "mode", "diff" } });
+            Hashtable properties = new Hashtable { { "version", "0" }, { "pass", "" }, { "name", "Alpha" }, { "map", "3" }, { "mode", mode }, { "diff", "1" } };
+            PhotonRemoteClient host = PhotonCloud.HostRoom("r1", new RoomOptions { MaxPlayers = 4, CustomRoomProperties = properties,
+                CustomRoomPropertiesForLobby = new[] { "version", "pass", "name", "map", "mode", "diff" } }, "Host");
+            host.InstantiateSceneObject(director, Vector3.zero, Quaternion.identity);
+            return host;
+        }
+
+        /// <summary>Server list → the room's row; returns once its map has started.</summary>
+        protected static void JoinFromTheList()
+        {
             Find<Button>("BrowseServersButton").onClick.Invoke();
             Engine.Step(10);
             Find<Transform>("ServerList").GetComponentInChildren<ServerListElementUI>().GetComponent<Button>().onClick.Invoke();
-            for (int i = 0; i < 10 && !PhotonNetwork.inRoom; i++)
-                Engine.Step();
-            PhotonRemoteClient bot = PhotonCloud.JoinRemoteClient(PhotonNetwork.room, "Bot");
             RunUntilScene("game_level2");
             Engine.Step(10);
-            return bot;
+        }
+
+        /// <summary>Joins Host's match; Host then leaves, so this client is the master, and "Bot" joins.</summary>
+        protected static PhotonRemoteClient StartOnlineMatch(string mode = "4", string director = "DirectorSurvive")
+        {
+            PhotonRemoteClient host = HostedMatch(mode, director);
+            JoinFromTheList();
+            host.Leave();
+            Engine.Step(2);
+            return PhotonCloud.JoinRemoteClient(PhotonNetwork.room, "Bot");
+        }
+
+        /// <summary>Holds a finger on the fire area of the look pad for the given frames.</summary>
+        protected static void HoldFire(int frames)
+        {
+            MyTouchPad touchPad = Find<MyTouchPad>("TouchPadLook");
+            PointerEventData finger = new PointerEventData(null) { position = Find<RectTransform>("FireButton").position };
+            touchPad.OnPointerDown(finger);
+            Engine.Step(frames);
+            touchPad.OnPointerUp(finger);
         }
 
         protected static void RunSeconds(float seconds)
@@ -47,34 +71,82 @@ namespace Game.Tests
     public class OnlineTests : OnlineTest
     {
         [Fact]
-        public void JoiningARoomStartsTheMatchOnTheMasterAndTheRespawnButtonSpawnsThePlayer()
+        public void JoiningAnotherPlayersMatchGetsItsMapAndDirectorAndThePlayerRespawnsFiresAndScores()
         {
-            PhotonRemoteClient bot = StartOnlineMatch();
+            PlayerPrefs.SetInt("enableAutoFire", 0);
+            PhotonRemoteClient host = HostedMatch("1", "DirectorPVP");
+            // Host's counter and its buffered data, sent before this client joins.
+            int hostCounter = host.Instantiate("ScoreCounter", Vector3.zero, Quaternion.identity);
+            host.Rpc(hostCounter, "SetScoreCounterRPC", PhotonTargets.OthersBuffered, 3, host.player.ID, host.player.ID, "Host");
+            JoinFromTheList();
 
-            Assert.True(PhotonNetwork.isMasterClient && !PhotonNetwork.offlineMode);
-            Assert.True(PhotonNetwork.isMessageQueueRunning);
-            Assert.Contains("LoadMyScene(game_level2)", bot.received);
+            Assert.True(!PhotonNetwork.isMasterClient && PhotonNetwork.isMessageQueueRunning);
             Director director = ObjectFinder.GetDirector();
-            Assert.IsType<DirectorSurvive>(director);
-            Assert.True(director.photonView.isSceneView && director.photonView.isMine);
-            Assert.Equal(PlayerSpawner.GameMode.Survive, PlayerSpawner.MyGameMode);
-            // The counter carries the actor number and the nickname; the others get both, buffered.
-            NetworkScoreCounter counter = PlayerSpawner.myScoreCounter;
-            Assert.Equal(new object[] { 1, "Ace" }, new object[] { counter.playerId, counter.playerName });
-            Assert.Contains(bot.received, r => r.StartsWith("SetScoreCounterRPC(") && r.EndsWith(", 1, 0, Ace)"));
-            Assert.Equal(0, PhotonNetwork.player.GetScore());
-            Assert.Equal(new object[] { 0, 0, 0, 0 }, bot.serialized[counter.photonView.viewID]);
-            // A late joiner gets the buffered counter data, not the scene load.
-            PhotonRemoteClient late = PhotonCloud.JoinRemoteClient(PhotonNetwork.room, "Late");
-            Assert.Contains(late.received, r => r.StartsWith("SetScoreCounterRPC(") && r.EndsWith(", 1, 0, Ace)"));
-            Assert.DoesNotContain("LoadMyScene(game_level2)", late.received);
+            Assert.IsType<DirectorPVP>(director);
+            Assert.True(director.photonView.isSceneView && !director.photonView.isMine);
+            Assert.Equal(PlayerSpawner.GameMode.Deathmatch, PlayerSpawner.MyGameMode);
+            ScoreRow[] rows = Object.FindObjectOfType<NetworkScoreManager>().scoreRows;
+            Assert.Equal(new[] { "Ace", "Host" }, rows.Take(2).Select(r => r.nameText.text).OrderBy(n => n));
+            // The own counter carries the actor number and the nickname; Host gets both, buffered.
+            Assert.Contains(host.received, r => r.StartsWith("SetScoreCounterRPC(") && r.EndsWith(", 2, 2, Ace)"));
             Assert.Equal(UIScreen.UIScreenType.GameRespawnUI, ActiveScreen());
 
             Find<Button>("RespawnButton").onClick.Invoke();
             Engine.Step(5);
             Assert.Equal(UIScreen.UIScreenType.GameMainUI, ActiveScreen());
-            Assert.Equal(1, PlayerSpawner.myActivePlayer.GetComponent<NetworkAgent>().PlayerId);
-            Assert.True(PlayerSpawner.myActivePlayer.GetPhotonView().isMine);
+            Transform player = PlayerSpawner.myActivePlayer.transform;
+            Assert.Equal(2, player.GetComponent<NetworkAgent>().PlayerId);
+            // Host's character comes up in front of the player; the player fires, and Host's client reports the frag.
+            int hostCharacter = host.Instantiate("Trooper", player.position + player.forward * 8f, Quaternion.identity);
+            host.Rpc(hostCharacter, "SetCharacterRPC", PhotonTargets.AllBuffered, true, host.player.ID, host.player.ID, 0);
+            Engine.Step(2);
+            HoldFire(10);
+            Assert.Equal(true, host.serialized[player.gameObject.GetPhotonView().viewID][0]);
+            host.Rpc(hostCharacter, "CharacterDeath", PhotonTargets.All, PhotonNetwork.player.ID);
+            Engine.Step(2);
+            Assert.Equal(2000, PlayerSpawner.myScoreCounter.score);
+            Assert.Equal("2000", Find<Text>("MainScoreText").text);
+            AssertNoErrors();
+        }
+
+        [Fact]
+        public void ANewPlayerIsNamedPlayerWithItsNumberInTheMatchAndNamesItsRoomInTheList()
+        {
+            BootToMenu();
+            Find<Button>("MultiplayerButton").onClick.Invoke();
+            Engine.Step(200);
+            Find<Button>("CreateServerButton").onClick.Invoke();
+            Engine.Step(5);
+            Find<Button>("CreateRoomButton").onClick.Invoke();
+            Engine.Step(5);
+
+            Assert.Equal("Player", Assert.Single(PhotonCloud.GetLobbyList()).CustomProperties["name"]);
+            RunUntilScene(SceneLoader.GetSceneData(PhotonNetwork.room.CustomProperties["map"].ToString()).sceneName);
+            Engine.Step(10);
+            Assert.Equal("Player 1", PhotonNetwork.player.NickName);
+            Assert.Equal("Player 1", PlayerSpawner.myScoreCounter.playerName);
+            AssertNoErrors();
+        }
+
+        [Fact]
+        public void ThePlayerCanFireFromEveryRespawnPointFacingTheCentre()
+        {
+            PlayerPrefs.SetInt("enableAutoFire", 0);
+            StartOnlineMatch("1", "DirectorPVP");
+            Find<Button>("RespawnButton").onClick.Invoke();
+            Engine.Step(5);
+            Transform player = PlayerSpawner.myActivePlayer.transform;
+            WeaponSlot primary = System.Array.Find(player.GetComponents<WeaponSlot>(), s => s.weaponType == WeaponManager.WeaponType.Primary);
+
+            foreach (GameObject point in GameObject.FindGameObjectsWithTag("Respawn"))
+            {
+                player.position = point.transform.position;
+                player.rotation = point.transform.rotation;
+                Engine.Step(2);
+                float ammo = primary.ammoInClip;
+                HoldFire(5);
+                Assert.True(primary.ammoInClip < ammo, point.name);
+            }
             AssertNoErrors();
         }
 
@@ -205,7 +277,7 @@ namespace Game.Tests
             Object.FindObjectOfType<GameManager>().ReloadScene();
             Engine.Step(20);
             Assert.Single(PhotonCloud.GetLobbyList());
-            Assert.Equal(2, bot.received.Count(r => r == "LoadMyScene(game_level2)"));
+            Assert.Single(bot.received, r => r == "LoadMyScene(game_level2)");
             Assert.NotSame(director, ObjectFinder.GetDirector());
             Assert.Single(Object.FindObjectsOfType<Director>());
             AssertNoErrors();

@@ -8,10 +8,10 @@ namespace Game.Tests
     // J24 score, kill feed, chat, scoreboard, notifications (online, with a second client "Bot").
     public class ScoreTests : OnlineTest
     {
-        /// <summary>Bot's character, as its client spawns and sets it up (player 2, team 0).</summary>
-        static PhotonView BotCharacter(PhotonRemoteClient bot)
+        /// <summary>Bot's character, as its client spawns and sets it up (team 0). Returns its view id.</summary>
+        static int BotCharacter(PhotonRemoteClient bot)
         {
-            PhotonView view = bot.Instantiate("Trooper", new Vector3(5f, 0f, 0f), Quaternion.identity).GetPhotonView();
+            int view = bot.Instantiate("Trooper", new Vector3(5f, 0f, 0f), Quaternion.identity);
             bot.Rpc(view, "SetCharacterRPC", PhotonTargets.AllBuffered, true, bot.player.ID, 0, 0);
             Engine.Step(2);
             return view;
@@ -27,7 +27,7 @@ namespace Game.Tests
         {
             PhotonRemoteClient bot = StartOnlineMatch();
             Find<Button>("RespawnButton").onClick.Invoke();
-            PhotonView botCharacter = BotCharacter(bot);
+            int botCharacter = BotCharacter(bot);
 
             bot.Rpc(botCharacter, "CharacterDeath", PhotonTargets.All, PhotonNetwork.player.ID);
             Engine.Step(2);
@@ -44,6 +44,26 @@ namespace Game.Tests
             // The line fades after its life time.
             RunSeconds(3.1f);
             Assert.Empty(Panel("KillFeed").GetComponentsInChildren<KillMessage>());
+            AssertNoErrors();
+        }
+
+        [Fact]
+        public void ADeathmatchRunsUntilTheLeaderReachesTheFragLimit()
+        {
+            PhotonRemoteClient bot = StartOnlineMatch("1", "DirectorPVP");
+            Find<Button>("RespawnButton").onClick.Invoke();
+            Director director = ObjectFinder.GetDirector();
+
+            // A room of four: the limit is 4 × 2 = 8 frags.
+            for (int frag = 1; frag <= 8; frag++)
+            {
+                Assert.False(director.GameOver);
+                bot.Rpc(BotCharacter(bot), "CharacterDeath", PhotonTargets.All, PhotonNetwork.player.ID);
+                Engine.Step(2);
+            }
+            Assert.True(director.GameOver);
+            Assert.Equal(8, PlayerSpawner.myScoreCounter.kills);
+            Assert.Contains("GameOverRPC(True, " + PlayerSpawner.TeamId + ")", bot.received);
             AssertNoErrors();
         }
 
@@ -77,7 +97,7 @@ namespace Game.Tests
             Assert.Equal(new[] { "Ace", "ATTACK!" }, new[] { line.senderNameText.text, line.messageText.text });
             Assert.Equal(line.allyColor, line.senderNameText.color);
             Assert.Equal(line.messageIconAttack, line.messageImage.sprite);
-            Assert.Equal(new[] { "ChatRPC(1, 0, 2)" }, bot.received.Where(r => r.StartsWith("ChatRPC")));
+            Assert.Equal(new[] { "ChatRPC(2, 0, 2)" }, bot.received.Where(r => r.StartsWith("ChatRPC")));
 
             spawner.SendChatRPC((int)ChatMessage.ChatMessageType.EmoticonSad, true);
             Assert.Equal(2, Panel("Chat").GetComponentsInChildren<ChatMessage>().Length);
@@ -86,7 +106,7 @@ namespace Game.Tests
             // Bot's message, on another team: its nickname in the enemy colour. Lines go back to the pool after their time.
             RunSeconds(3.1f);
             Assert.Empty(Panel("Chat").GetComponentsInChildren<ChatMessage>());
-            bot.Rpc(spawner.photonView, "ChatRPC", PhotonTargets.Others, bot.player.ID, 1, (int)ChatMessage.ChatMessageType.Help);
+            bot.Rpc(spawner.photonView.viewID, "ChatRPC", PhotonTargets.Others, bot.player.ID, 1, (int)ChatMessage.ChatMessageType.Help);
             Engine.Step(2);
             line = Assert.Single(Panel("Chat").GetComponentsInChildren<ChatMessage>());
             Assert.Equal(new[] { "Bot", "NEED HELP!" }, new[] { line.senderNameText.text, line.messageText.text });
@@ -98,7 +118,7 @@ namespace Game.Tests
         public void TheScoreboardListsEveryPlayersCounterByScoreWithTheOwnRowHighlighted()
         {
             PhotonRemoteClient bot = StartOnlineMatch();
-            PhotonView botCounter = bot.Instantiate("ScoreCounter", Vector3.zero, Quaternion.identity).GetPhotonView();
+            int botCounter = bot.Instantiate("ScoreCounter", Vector3.zero, Quaternion.identity);
             bot.Rpc(botCounter, "SetScoreCounterRPC", PhotonTargets.OthersBuffered, 3, bot.player.ID, 0, "Bot");
             bot.Serialize(botCounter, 3, 500, 4, 1);
             Engine.Step(2);
@@ -131,7 +151,7 @@ namespace Game.Tests
             NotificationsManager notifications = Object.FindObjectOfType<NotificationsManager>();
             int before = notifications.notificationsRowsPanel.GetComponentsInChildren<NotificationPanel>().Length;
 
-            bot.Rpc(ObjectFinder.GetDirector().photonView, "DisplayNewWaweRPC", PhotonTargets.AllViaServer, 3, 10, false);
+            bot.Rpc(ObjectFinder.GetDirector().photonView.viewID, "DisplayNewWaweRPC", PhotonTargets.AllViaServer, 3, 10, false);
             Engine.Step(2);
 
             NotificationPanel[] panels = notifications.notificationsRowsPanel.GetComponentsInChildren<NotificationPanel>();

@@ -59,31 +59,36 @@ namespace UnityEngine
             return Physics.RayAabb(origin, dir, maxDistance, min, max, out distance, out normal);
         }
 
-        internal virtual bool OverlapsSphere(Vector3 center, float radius)
+        // The point of the shape nearest to p (here: of the world bounds).
+        internal virtual Vector3 ClosestPointOnShape(Vector3 p)
         {
             Vector3 min, max;
             GetWorldAabb(out min, out max);
-            return (Physics.ClampToBox(center, min, max) - center).sqrMagnitude <= radius * radius;
+            return Physics.ClampToBox(p, min, max);
+        }
+
+        internal virtual bool OverlapsSphere(Vector3 center, float radius)
+        {
+            return (ClosestPointOnShape(center) - center).sqrMagnitude <= radius * radius;
         }
 
         internal virtual bool OverlapsCapsule(Vector3 p1, Vector3 p2, float radius)
         {
-            Vector3 min, max;
-            GetWorldAabb(out min, out max);
-            // Alternate projections between the segment and the box converge to the closest pair.
-            Vector3 q = Physics.ClampToBox((p1 + p2) * 0.5f, min, max);
+            // Alternate projections between the segment and the shape converge to the closest pair.
+            Vector3 q = ClosestPointOnShape((p1 + p2) * 0.5f);
             Vector3 p = q;
             for (int i = 0; i < 16; i++)
             {
                 p = Physics.ClosestOnSegment(q, p1, p2);
-                Vector3 nq = Physics.ClampToBox(p, min, max);
+                Vector3 nq = ClosestPointOnShape(p);
                 if ((nq - q).sqrMagnitude < 1e-10f) { q = nq; break; }
                 q = nq;
             }
             return (p - q).sqrMagnitude <= radius * radius;
         }
 
-        // Contact test between two colliders: spheres are exact, other shapes use their bounds.
+        // Contact test between two colliders: spheres are exact, boxes too against spheres and boxes,
+        // other pairs use their bounds.
         internal virtual bool Touches(Collider other)
         {
             SphereCollider sphere = other as SphereCollider;
