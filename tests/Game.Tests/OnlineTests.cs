@@ -164,7 +164,7 @@ namespace Game.Tests
             Assert.Equal("Ace", line.senderNameText.text);
             Assert.Equal("ATTACK!", line.messageText.text);
             Assert.Equal("msg_attack", line.messageImage.sprite.name);
-            Assert.Contains("ChatRPC(1, 0, 2)", bot.received);
+            Assert.Contains("ChatRPC(2, 0, 2)", bot.received);
             AssertNoErrors();
         }
 
