@@ -173,14 +173,18 @@ namespace Game.Tests
             Engine.Step(20);
             Find<Button>("SettingsButton").onClick.Invoke();
             Engine.Step(20);
-            Assert.Equal(UIScreen.UIScreenType.MenuSettingsUI, ActiveScreen());
+            UISingleScreenBase settings = Find<UISingleScreenBase>("GameSettingsUI");
+            Assert.True(settings.ScreenActivated);
+            Assert.Equal(UIScreen.UIScreenType.GamePauseUI, ActiveScreen());
             Assert.Equal(0f, Time.timeScale);
 
             Find<Dropdown>("GraphicsDropdown").value = 0;
-            Object.FindObjectOfType<SettingsManager>().GraphicsDropdownValChange();
             Assert.False(map.shadowsRecievers[0].receiveShadows || map.weatherManager.enabled || map.separateWeatherEffect.activeSelf);
             Assert.True(!map.highSettingsWater.activeSelf && map.lowSettingsWater.activeSelf);
 
+            Find<Button>("CloseSettingsButton").onClick.Invoke();
+            Engine.Step(20);
+            Assert.False(settings.gameObject.activeSelf);
             Input.SimulateKeyDown(KeyCode.Escape);
             Engine.Step(20);
             Assert.Equal(UIScreen.UIScreenType.GameMainUI, ActiveScreen());

@@ -88,10 +88,6 @@ namespace UnityEngine
                 GameObject nested = BuildNode(ParseFile(file), parent, null, fills);
                 if (node.TryGetProperty("name", out v) && v.ValueKind == JsonValueKind.String) nested.name = v.GetString();
                 if (node.TryGetProperty("active", out v)) nested.m_ActiveSelf = v.ValueKind != JsonValueKind.False;
-                // Overrides of fields of the nested root's components, as a prefab instance keeps them.
-                if (node.TryGetProperty("components", out v) && v.ValueKind == JsonValueKind.Array)
-                    foreach (JsonElement ce in v.EnumerateArray())
-                        fills.Add(new Fill { component = nested.GetComponent(FindComponentType(ce.GetProperty("type").GetString())), fields = ce.GetProperty("fields").Clone(), scope = scope ?? nested });
                 return nested;
             }
             string name = node.TryGetProperty("name", out v) && v.ValueKind == JsonValueKind.String ? v.GetString() : "GameObject";
