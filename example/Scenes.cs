@@ -14,7 +14,9 @@ public static class Scenes
 	public const string Menu = "menu";
 	public const string GDPR = "GDPR";
 	public const string AppodealDemo = "AppodealDemo";
-	public const string MenuPrefab = "MainMenu";
+	/// <summary>The menu prefab MenuCreator instantiates: "MainMenu" (MenuManager) nested as "MainMenuUI", the
+	/// object the Android host answers with UnitySendMessage("MainMenuUI", "GetCount").</summary>
+	public const string MenuPrefab = "MenuRoot";
 	public const string GDPRPrefab = "GDPRConsent";
 	/// <summary>The game scene's HUD with its GameManager, and the per-scene network setup.</summary>
 	public const string GameManagerPrefab = "GameManager";
@@ -68,8 +70,8 @@ public static class Scenes
 
 	/// <summary>
 	/// The background demo battle: the demo's spawn point and "Respawn" points in front of the menu
-	/// camera, and the PlayerSpawner (demo mode in "menu"), which spawns DirectorDemo; once it has
-	/// started (offline room), the scene spawns the AI copy of the player's character, again after it falls.
+	/// camera, and the PlayerSpawner (demo mode in "menu"), which spawns DirectorDemo (it spawns the
+	/// AI copy of the player's character, again after it falls).
 	/// </summary>
 	private static void BuildMenuDemo()
 	{
@@ -79,28 +81,7 @@ public static class Scenes
 		{
 			Point("RespawnPoint" + i, respawns[i]).tag = "Respawn";
 		}
-		PlayerSpawner spawner = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(MenuPlayerSpawnerPrefab)).GetComponent<PlayerSpawner>();
-		spawner.StartCoroutine(SpawnDemoPlayer(spawner));
-	}
-
-	private static System.Collections.IEnumerator SpawnDemoPlayer(PlayerSpawner spawner)
-	{
-		// PlayerSpawner.Start creates the offline room and reads the mode first.
-		while (PlayerSpawner.Instance != spawner)
-		{
-			yield return null;
-		}
-		while (true)
-		{
-			spawner.PlayerSpawn();
-			// A fallen demo character comes back a few seconds later, while the demo's offline room
-			// lasts (the multiplayer screen goes online).
-			do
-			{
-				yield return new WaitForSeconds(3f);
-			}
-			while (PlayerSpawner.myActivePlayer != null || !PhotonNetwork.offlineMode);
-		}
+		UnityEngine.Object.Instantiate(Resources.Load<GameObject>(MenuPlayerSpawnerPrefab));
 	}
 
 	/// <summary>Consent dialog: GDPRmanager with its two pop-ups (GDPRconsentMain, GDPRconsentYes).</summary>

@@ -518,12 +518,13 @@ public class CharacterStats : MonoBehaviour
             }
         }
 
-        if (isPlayer && networkAgent.LocalControl && !demoMode)
+        if (isPlayer && networkAgent.LocalControl)
         {
             // This is invoked without a null check, so a subscriber must exist before the local
             // player dies.
             OnPlayerDestroyed();
-            GameCamera.ShowDeathEffect(lastPos);
+            // The menu demo leaves the camera on the menu's own positions.
+            if (!demoMode) GameCamera.ShowDeathEffect(lastPos);
         }
 
         if (searchableCharacterType == SearchableCharacter.SearchableCharacterType.Base && OnBaseDestroyed != null)

@@ -31,10 +31,11 @@ public class DirectorDemo : Director
     #region Place
 
     /// <summary>
-    /// Does not call the base method. It just starts the endless spawn loop.
+    /// Does not call the base method. It spawns the demo character and starts the endless spawn loop.
     /// </summary>
     public override void DirectorStart()
     {
+        ObjectFinder.GetPlayerSpawner().PlayerSpawn();
         StartCoroutine(BonusDispenserSpawnCor());
     }
 
@@ -86,9 +87,31 @@ public class DirectorDemo : Director
         cooldownWait = new WaitForSeconds(cooldownTime);
     }
 
+    // A fallen demo character comes back after the cooldown.
+    private void PlayerRespawn()
+    {
+        StartCoroutine(PlayerRespawnCor());
+    }
+
+    private IEnumerator PlayerRespawnCor()
+    {
+        yield return cooldownWait;
+        // Only while the demo's offline room lasts; the multiplayer screen goes online.
+        if (PhotonNetwork.offlineMode)
+        {
+            ObjectFinder.GetPlayerSpawner().PlayerSpawn();
+        }
+    }
+
+    private void OnEnable()
+    {
+        CharacterStats.OnPlayerDestroyed += PlayerRespawn;
+    }
+
     private void OnDisable()
     {
         StopAllCoroutines();
+        CharacterStats.OnPlayerDestroyed -= PlayerRespawn;
     }
     #endregion
 }

@@ -221,8 +221,7 @@ public class PlayerSpawner : Photon.PunBehaviour
         string value = PhotonNetwork.player.NickName;
         // The default name gets the player id appended, e.g. "Player 3", so default-named players
         // can be told apart.
-        // The menu demo leaves the player's name alone.
-        if (value == "Player" && !demo)
+        if (value == "Player")
         {
             value = "Player " + PlayerId;
             PhotonNetwork.player.NickName = value;

@@ -35,6 +35,12 @@ namespace Game.Tests
             return Find<RectTransform>(buttonName).anchoredPosition == Vector2.zero;
         }
 
+        /// <summary>The weapon in the armory preview character's hands.</summary>
+        static Shooter PreviewWeapon()
+        {
+            return Assert.Single(Find<WeaponManager>("CharacterModel0").ActiveShooters);
+        }
+
         static string Info(string row)
         {
             return Find<Text>(row + "Value").text;
@@ -67,6 +73,9 @@ namespace Game.Tests
             Assert.True(Shown("CustomizeButton"));
             Assert.False(Find<ArmoryItemButton>("Primary11Button").pricePanel.activeSelf);
             Assert.Equal("equipped", Find<Image>("Primary11Status").sprite.name);
+            // The preview character holds it.
+            Assert.Equal(11, PreviewWeapon().weaponId);
+            Assert.True(PreviewWeapon().gameObject.activeInHierarchy);
             AssertNoErrors();
         }
 
@@ -129,6 +138,13 @@ namespace Game.Tests
             Press("SwipeRightButton");
             Assert.Equal(0, ItemUnlocksData.GetWeaponData(10).ba);
             Assert.True(GameObject.Find("ModActivatedText").activeSelf);
+
+            // A bought material shows on the preview character's weapon.
+            Press("WeaponMaterialTab");
+            Press("SwipeRightButton");
+            Press("PurchaseButton");
+            Assert.Equal(1, ItemUnlocksData.GetWeaponData(10).mt);
+            Assert.Equal("WeaponMaterial_Desert", PreviewWeapon().GetComponent<WeaponCustomizer>().body.GetComponent<Renderer>().sharedMaterial.name);
             AssertNoErrors();
         }
 

@@ -9,7 +9,7 @@ namespace Game.Tests
     public class DemoTests : GameTest
     {
         [Fact]
-        public void TheMenuRunsAnAiCopyOfThePlayersCharacterAgainstUpToThreeEnemiesFromTheRespawnPoints()
+        public void TheMenuRunsAnAiCopyOfThePlayersCharacterThatFightsUpToThreeEnemiesFallsAndComesBack()
         {
             PlayerPrefs.SetInt(ArmoryManager.characterPrefsKey, 1);
             Scenes.RegisterAll();
@@ -18,8 +18,9 @@ namespace Game.Tests
                 Engine.Step();
 
             GameObject demo = PlayerSpawner.myActivePlayer;
+            Vector3 spawnPos = GameObject.Find("PlayerSpawnPosPVE").transform.position;
             Assert.StartsWith("HeavyTrooper", demo.name);
-            Assert.Equal(GameObject.Find("PlayerSpawnPosPVE").transform.position, demo.transform.position);
+            Assert.Equal(spawnPos, demo.transform.position);
             Assert.True(demo.GetComponent<Ai>().enabled);
             Assert.False(demo.GetComponent<PlayerController>().enabled);
             Assert.Equal(PlayerSpawner.GameMode.Demo, PlayerSpawner.MyGameMode);
@@ -31,22 +32,21 @@ namespace Game.Tests
             foreach (GameObject point in GameObject.FindGameObjectsWithTag("Respawn"))
                 respawns.Add(point.transform.position);
             HashSet<SearchableCharacter> seen = new HashSet<SearchableCharacter>();
-            bool damaged = false;
-            for (int i = 0; i < 1000 && !(damaged && seen.Count == 4); i++)
+            for (int i = 0; i < 3000 && demo != null; i++)
             {
                 Engine.Step();
                 Assert.True(Enemies().Count <= 3);
                 foreach (SearchableCharacter enemy in Enemies())
-                {
                     if (seen.Add(enemy))
                         Assert.Contains(enemy.scTransform.position, respawns);
-                    damaged |= enemy.csCharacterStats.getHealth() < 1f;
-                }
-                damaged |= demo != null && demo.GetComponent<CharacterStats>().getHealth() < 1f;
             }
-            // A fourth enemy comes only after one of the three has fallen.
-            Assert.True(damaged);
-            Assert.Equal(4, seen.Count);
+            // It fought (enemies fell and new ones came) and fell; it comes back at its spawn point.
+            Assert.True(demo == null);
+            Assert.True(seen.Count > 3);
+            for (int i = 0; i < 100 && PlayerSpawner.myActivePlayer == null; i++)
+                Engine.Step();
+            Assert.Equal(spawnPos, PlayerSpawner.myActivePlayer.transform.position);
+            Assert.True(PlayerSpawner.myActivePlayer.GetComponent<Ai>().enabled);
             // The demo stays in the background: the camera keeps the menu's view, and its kills earn nothing.
             Vector3 center = GameObject.Find("CameraPositions/DefaultCenter").transform.position;
             Assert.True(Vector3.Distance(center, Find<Camera>("GameCamera").transform.position) < 0.05f);

@@ -96,14 +96,14 @@ namespace Game.Tests
         // ------------------------------------------------------------------ J6
 
         [Fact]
-        public void GetCrystalsAsksTheHostForAVideoAndItsCallbackAddsACrystal()
+        public void GetCrystalsAsksTheHostForAVideoAndItsAnswerToMainMenuUIAddsACrystal()
         {
-            MenuManager menu = BootToMenu();
+            BootToMenu();
 
             // Off Android the host call has no Java VM to reach; ADManager swallows that.
-            Press("GetCrystalsButton");
-            // The host's answer to "AddCount" once the video has played.
-            menu.GetCount();
+            Assert.Contains("AddCount", LogOf(() => Press("GetCrystalsButton")));
+            // The host's answer once the video has played: UnitySendMessage("MainMenuUI", "GetCount", msg).
+            Engine.SendMessage(GameObject.Find("MainMenuUI"), "GetCount", "");
 
             Assert.Equal(1, CurrencyExpManager.GetCurrencyCount());
             Assert.Equal("1", Find<Text>("CrystalCountText").text);
@@ -111,39 +111,41 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AFinishedRewardedVideoAddsACrystal()
-        {
-            BootToMenu();
-
-            Appodeal.rewardedVideoListener.onRewardedVideoFinished(1, "crystal");
-
-            Assert.Equal(1, CurrencyExpManager.GetCurrencyCount());
-        }
-
-        [Fact]
-        public void WithNoVideoLoadedWatchingShowsTheNoAdScreenUntilOk()
+        public void GetCrystalsOpensTheVideoScreenWhoseWatchVideoShowsNoAdWithoutAVideoAndPaysAFinishedOne()
         {
             MenuManager menu = BootToMenu();
-            // Nothing in the game opens this pop-up (MenuManager.getCrystalsScreen is unused).
-            menu.getCrystalsScreen.ActivateScreen();
+            Press("GetCrystalsButton");
+            Engine.Step(20);
+            Assert.True(menu.getCrystalsScreen.ScreenActivated);
 
             Press("WatchVideoButton");
             Assert.Equal(UIScreen.UIScreenType.GameNoAdUI, ActiveScreen());
-
             Engine.Step(20);
             Press("NoAdOkButton");
             Assert.Equal(UIScreen.UIScreenType.MenuMainUI, ActiveScreen());
+
+            // A loaded video is shown; it pays only when the SDK reports it finished.
+            Appodeal.loadedAdTypes = Appodeal.REWARDED_VIDEO;
+            Press("WatchVideoButton");
+            Assert.False(Appodeal.isLoaded(Appodeal.REWARDED_VIDEO));
             Assert.Equal(0, CurrencyExpManager.GetCurrencyCount());
+            Appodeal.rewardedVideoListener.onRewardedVideoFinished(1, "crystal");
+            Assert.Equal(1, CurrencyExpManager.GetCurrencyCount());
+
+            Press("GetCrystalsCloseButton");
+            Engine.Step(20);
+            Assert.False(menu.getCrystalsScreen.gameObject.activeSelf);
+            AssertNoErrors();
         }
 
         [Fact]
-        public void ALoadedVideoIsShownAndSkippingItPaysNothing()
+        public void ASkippedVideoPaysNothing()
         {
-            MenuManager menu = BootToMenu();
+            BootToMenu();
+            Press("GetCrystalsButton");
             Appodeal.loadedAdTypes = Appodeal.REWARDED_VIDEO;
 
-            menu.ShowAd("rewarded_video");
-            Assert.False(Appodeal.isLoaded(Appodeal.REWARDED_VIDEO));
+            Press("WatchVideoButton");
             Appodeal.rewardedVideoListener.onRewardedVideoClosed(false);
 
             Assert.Equal(UIScreen.UIScreenType.MenuMainUI, ActiveScreen());

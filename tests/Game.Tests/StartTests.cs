@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // J1: boot and open the main menu; J5: the GDPR consent dialog.
+    // J1: boot and open the main menu; J5: the GDPR consent dialog (in the menu).
     public class StartTests : GameTest
     {
         [Fact]
@@ -58,51 +58,51 @@ namespace Game.Tests
             Assert.True(Appodeal.initialized);
         }
 
-        /// <summary>The consent scene with its dialog asked, as the scene does while no answer is stored.</summary>
-        static GDPRmanager AskConsent()
+        static void Press(string buttonName)
         {
-            Scenes.RegisterAll();
-            UnityEngine.SceneManagement.SceneManager.LoadScene(Scenes.GDPR);
-            Engine.Step();
-            GDPRmanager.instance.ShowGDPRconsentDialogInstance();
+            Find<Button>(buttonName).onClick.Invoke();
             Engine.Step(20);
-            Assert.True(GDPRmanager.instance.GDPRconsentMain.ScreenActivated);
-            return GDPRmanager.instance;
         }
 
         [Fact]
-        public void AcceptedConsentIsStoredAndTheNextBootStartsTheAdsWithIt()
+        public void ANewPlayerIsAskedOnGetCrystalsTheAnswerIsStoredAndTheNextBootStartsTheAdsWithIt()
         {
-            GDPRmanager gdpr = AskConsent();
+            BootToMenu();
+            Press("GetCrystalsButton");
+            GDPRmanager gdpr = GDPRmanager.instance;
+            Assert.True(gdpr.GDPRconsentMain.ScreenActivated);
 
-            Find<Button>("GDPRAcceptButton").onClick.Invoke();
-            Engine.Step(20);
-
+            Press("GDPRAcceptButton");
             Assert.False(gdpr.GDPRconsentMain.gameObject.activeSelf);
             Assert.True(gdpr.GDPRconsentYes.ScreenActivated);
             Assert.Equal(2, PlayerPrefs.GetInt(GDPRmanager.GDPRConsentKey));
+            Press("GDPRconsentYesOkButton");
+            Assert.False(gdpr.GDPRconsentYes.gameObject.activeSelf);
 
             Engine.Reset();
             BootToMenu();
             Assert.True(Appodeal.initializedWithConsent);
+            AssertNoErrors();
         }
 
         [Fact]
-        public void DeclinedConsentIsStoredAndOnlyAForcedDialogAsksAgain()
+        public void AnAnsweredPlayerIsNotAskedAgainButTheSettingsAsk()
         {
-            GDPRmanager gdpr = AskConsent();
+            BootToMenu();
+            Press("GetCrystalsButton");
+            GDPRmanager gdpr = GDPRmanager.instance;
 
-            string log = LogOf(() => Find<Button>("PrivacyPolicyButton").onClick.Invoke());
-            Find<Button>("GDPRDeclineButton").onClick.Invoke();
-            Engine.Step(20);
+            string log = LogOf(() => Press("PrivacyPolicyButton"));
+            Press("GDPRDeclineButton");
 
             Assert.Contains("Application.OpenURL: https://privacy.example/privacy-policy", log);
             Assert.False(gdpr.GDPRconsentMain.gameObject.activeSelf);
             Assert.False(gdpr.GDPRconsentYes.ScreenActivated);
             Assert.Equal(1, PlayerPrefs.GetInt(GDPRmanager.GDPRConsentKey));
-            gdpr.ShowGDPRconsentDialogInstance();
+            Press("GetCrystalsButton");
             Assert.False(gdpr.GDPRconsentMain.ScreenActivated);
-            GDPRmanager.ShowGDPRConcentDialog();
+            Press("SettingsButton");
+            Press("GDPRSettingsButton");
             Assert.True(gdpr.GDPRconsentMain.ScreenActivated);
         }
     }
