@@ -221,7 +221,8 @@ public class PlayerSpawner : Photon.PunBehaviour
         string value = PhotonNetwork.player.NickName;
         // The default name gets the player id appended, e.g. "Player 3", so default-named players
         // can be told apart.
-        if (value == "Player")
+        // The menu demo leaves the player's name alone.
+        if (value == "Player" && !demo)
         {
             value = "Player " + PlayerId;
             PhotonNetwork.player.NickName = value;
