@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -14,9 +13,9 @@ public static class Scenes
 	public const string Menu = "menu";
 	public const string GDPR = "GDPR";
 	public const string AppodealDemo = "AppodealDemo";
-	/// <summary>The menu prefab MenuCreator instantiates: "MainMenu" (MenuManager) nested as "MainMenuUI", the
-	/// object the Android host answers with UnitySendMessage("MainMenuUI", "GetCount").</summary>
-	public const string MenuPrefab = "MenuRoot";
+	public const string MenuPrefab = "MainMenu";
+	/// <summary>The menu scene's object with the MenuManager: the Android host answers it with UnitySendMessage("MainMenuUI", "GetCount").</summary>
+	public const string MenuObjectName = "MainMenuUI";
 	public const string GDPRPrefab = "GDPRConsent";
 	/// <summary>The game scene's HUD with its GameManager, and the per-scene network setup.</summary>
 	public const string GameManagerPrefab = "GameManager";
@@ -51,8 +50,8 @@ public static class Scenes
 	}
 
 	/// <summary>
-	/// Main menu: EventSystem, camera presets, the camera, the ad wrapper and the MenuCreator that
-	/// instantiates the menu prefab (MenuManager with its screens) in its Awake.
+	/// Main menu: EventSystem, camera presets, the camera, the ad wrapper and the menu prefab
+	/// (MenuManager with its screens) as the scene's "MainMenuUI" object.
 	/// </summary>
 	public static void BuildMenu()
 	{
@@ -66,7 +65,7 @@ public static class Scenes
 			Preset(CameraStaticPosition.CameraPosType.DefaultArmoryVehicle, new Vector3(0f, 3f, -8f), 15f));
 		BuildCamera();
 		new GameObject("AdManager").AddComponent<AdManager>();
-		AddConfigured<MenuCreator>(new GameObject("MenuCreator"), mc => mc.menuPrefab = Resources.Load<GameObject>(MenuPrefab));
+		UnityEngine.Object.Instantiate(Resources.Load<GameObject>(MenuPrefab)).name = MenuObjectName;
 		BuildMenuDemo();
 	}
 
@@ -187,18 +186,5 @@ public static class Scenes
 		GameObject go = new GameObject(name);
 		go.transform.position = position;
 		return go;
-	}
-
-	/// <summary>
-	/// Adds a component whose serialized fields must be set before its Awake, as a scene file
-	/// would: the object is built inactive and activated afterwards.
-	/// </summary>
-	private static T AddConfigured<T>(GameObject go, Action<T> configure) where T : Component
-	{
-		go.SetActive(false);
-		T component = go.AddComponent<T>();
-		configure(component);
-		go.SetActive(true);
-		return component;
 	}
 }

@@ -113,16 +113,16 @@ namespace Game.Tests
         [Fact]
         public void GetCrystalsOpensTheVideoScreenWhoseWatchVideoShowsNoAdWithoutAVideoAndPaysAFinishedOne()
         {
-            MenuManager menu = BootToMenu();
+            BootToMenu();
             Press("GetCrystalsButton");
             Engine.Step(20);
-            Assert.True(menu.getCrystalsScreen.ScreenActivated);
+            Assert.Equal(UIScreen.UIScreenType.GameGetCrystalsAdUI, ActiveScreen());
 
             Press("WatchVideoButton");
             Assert.Equal(UIScreen.UIScreenType.GameNoAdUI, ActiveScreen());
             Engine.Step(20);
             Press("NoAdOkButton");
-            Assert.Equal(UIScreen.UIScreenType.MenuMainUI, ActiveScreen());
+            Assert.Equal(UIScreen.UIScreenType.GameGetCrystalsAdUI, ActiveScreen());
 
             // A loaded video is shown; it pays only when the SDK reports it finished.
             Appodeal.loadedAdTypes = Appodeal.REWARDED_VIDEO;
@@ -133,8 +133,7 @@ namespace Game.Tests
             Assert.Equal(1, CurrencyExpManager.GetCurrencyCount());
 
             Press("GetCrystalsCloseButton");
-            Engine.Step(20);
-            Assert.False(menu.getCrystalsScreen.gameObject.activeSelf);
+            Assert.Equal(UIScreen.UIScreenType.MenuMainUI, ActiveScreen());
             AssertNoErrors();
         }
 

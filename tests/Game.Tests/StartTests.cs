@@ -99,8 +99,10 @@ namespace Game.Tests
             Assert.False(gdpr.GDPRconsentMain.gameObject.activeSelf);
             Assert.False(gdpr.GDPRconsentYes.ScreenActivated);
             Assert.Equal(1, PlayerPrefs.GetInt(GDPRmanager.GDPRConsentKey));
+            Press("GetCrystalsCloseButton");
             Press("GetCrystalsButton");
             Assert.False(gdpr.GDPRconsentMain.ScreenActivated);
+            Press("GetCrystalsCloseButton");
             Press("SettingsButton");
             Press("GDPRSettingsButton");
             Assert.True(gdpr.GDPRconsentMain.ScreenActivated);
