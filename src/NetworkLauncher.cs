@@ -106,7 +106,7 @@ public class NetworkLauncher : Photon.PunBehaviour
 
         RoomOptions roomOptions = new RoomOptions()
         {
-            MaxPlayers = (byte)Mathf.Clamp(maxPlayers, 0, 255),
+            MaxPlayers = (byte)maxPlayers,
             IsVisible = true,
             CustomRoomProperties = roomProperties,
             CustomRoomPropertiesForLobby = new string[] { versionKey, passwordKey, nameKey, mapKey, modeKey, difficultyKey }
@@ -231,18 +231,9 @@ public class NetworkLauncher : Photon.PunBehaviour
         }
         roomRequested = false;
 
-        object mapObj = PhotonNetwork.room.CustomProperties[mapKey];
-        object modeObj = PhotonNetwork.room.CustomProperties[modeKey];
-        SceneData sceneData = SceneLoader.GetSceneData(mapObj == null ? "0" : mapObj.ToString());
-        if (sceneData == null)
-        {
-            Debug.LogError("Room map is unknown: " + mapObj);
-            PhotonNetwork.LeaveRoom();
-            return;
-        }
-
+        SceneData sceneData = SceneLoader.GetSceneData(PhotonNetwork.room.CustomProperties[mapKey].ToString());
         PhotonNetwork.isMessageQueueRunning = false;
-        SceneLoader.LoadLevel(sceneData.sceneName, modeObj == null ? "0" : modeObj.ToString());
+        SceneLoader.LoadLevel(sceneData.sceneName, PhotonNetwork.room.CustomProperties[modeKey].ToString());
     }
 
     public override void OnPhotonCreateRoomFailed(object[] codeAndMsg)

@@ -26,10 +26,7 @@ public class NetworkMsgVisualizer : MonoBehaviour
     void Awake()
     {
         instance = this;
-        if (chatMessagePrefab != null)
-        {
-            chatMessagePrefab.CreatePool(2);
-        }
+        chatMessagePrefab.CreatePool(2);
     }
 
     void OnDestroy()
@@ -54,27 +51,16 @@ public class NetworkMsgVisualizer : MonoBehaviour
 
     public static void ShowKillMessage(int killerId, int killedPlayerId, int killedTeamId, KillMessage.KillMessageType type)
     {
-        if (Instance != null)
-        {
-            Instance.ShowKillMessageInstance(killerId, killedPlayerId, killedTeamId, type);
-        }
+        Instance.ShowKillMessageInstance(killerId, killedPlayerId, killedTeamId, type);
     }
 
     public static void ShowChatMessage(int playerId, int teamId, int messageType)
     {
-        if (Instance != null)
-        {
-            Instance.ShowChatMessageInstance(playerId, teamId, messageType);
-        }
+        Instance.ShowChatMessageInstance(playerId, teamId, messageType);
     }
 
     private void ShowKillMessageInstance(int killerId, int killedPlayerId, int killedTeamId, KillMessage.KillMessageType type)
     {
-        if (killMessagePrefab == null)
-        {
-            return;
-        }
-
         SenderType killerType;
         switch (type)
         {
@@ -113,11 +99,6 @@ public class NetworkMsgVisualizer : MonoBehaviour
 
     private void ShowChatMessageInstance(int playerId, int teamId, int messageType)
     {
-        if (chatMessagePrefab == null)
-        {
-            return;
-        }
-
         GameObject messageObj = chatMessagePrefab.Spawn(chatMessagesPanel);
         ChatMessage chatMessage = messageObj.GetComponent<ChatMessage>();
         chatMessage.Initialize(GetPlayerName(playerId), messageType, GetSenderType(teamId));

@@ -247,15 +247,11 @@ public static class ObjectFinder
 	}
 
 	/// <summary>
-	/// The touch pad that drives the look axes; the first touch pad when none is named for them.
+	/// The touch pad that drives the look axes.
 	/// </summary>
 	private static MyTouchPad FindTouchPadLook()
 	{
 		MyTouchPad[] touchPads = Object.FindObjectsOfType<MyTouchPad>();
-		if (touchPads == null || touchPads.Length == 0)
-		{
-			return null;
-		}
 		for (int i = 0; i < touchPads.Length; i++)
 		{
 			if (touchPads[i].horizontalAxisName == LookAxisName)
@@ -263,7 +259,7 @@ public static class ObjectFinder
 				return touchPads[i];
 			}
 		}
-		return touchPads[0];
+		return null;
 	}
 
 	private static bool AnyDestroyed(Object[] objects)

@@ -47,9 +47,4 @@ public class PhotonPlayer
             }
         }
     }
-
-    public override string ToString()
-    {
-        return "#" + actorId.ToString("00") + " '" + nickName + "'";
-    }
 }

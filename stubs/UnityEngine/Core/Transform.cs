@@ -1,10 +1,9 @@
 // Stand-in for UnityEngine.Transform (hierarchy with local and world position, rotation and scale).
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         [SerializeField] private Vector3 m_LocalPosition = Vector3.zero;
         [SerializeField] private Quaternion m_LocalRotation = Quaternion.identity;
@@ -226,11 +225,6 @@ namespace UnityEngine
             if (index < 0) index = 0;
             if (index > list.Count) index = list.Count;
             list.Insert(index, this);
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return new List<Transform>(m_Children).GetEnumerator();
         }
 
         // ---- movement ----
