@@ -7,6 +7,22 @@ using UnityEngine;
 /// </summary>
 public class AbilityActivatorField : AbilityActivator {
 
+    /// <summary>
+    /// A Bullet field serves its owner's team from the frame it is raised (HackField scans one
+    /// frame later). HealingField and HackField read their player id as the team they heal or
+    /// hack for, so the team goes in both places.
+    /// </summary>
+    public override void StartAction()
+    {
+        base.StartAction();
+
+        Bullet field = graphicsEffect.GetComponent<Bullet>();
+        if (field != null)
+        {
+            field.SetBullet(networkAgent.TeamId, networkAgent.TeamId, 0, 0, -1);
+        }
+    }
+
     public override void Fire()
     {
         base.Fire();

@@ -1193,6 +1193,8 @@ public class ItemUnlocksData : MonoBehaviour
         tempDataList.Add(new DroneDataModel(0, 2, 0, new int[19] { 2, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1 }));
         tempDataList.Add(new DroneDataModel(1, 0, 0, new int[19] { 2, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1 }));
         tempDataList.Add(new DroneDataModel(2, 0, 0, new int[19] { 2, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1 }));
+        tempDataList.Add(new DroneDataModel(3, 0, 0, new int[19] { 2, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1 }));
+        tempDataList.Add(new DroneDataModel(4, 0, 0, new int[19] { 2, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1 }));
 
         List<int> tempList = new List<int>();
 
@@ -1247,6 +1249,9 @@ public class ItemUnlocksData : MonoBehaviour
         tempDataList.Add(new AbilityDataModel(1, 0));
         tempDataList.Add(new AbilityDataModel(2, 0));
         tempDataList.Add(new AbilityDataModel(3, 0));
+        tempDataList.Add(new AbilityDataModel(4, 0));
+        tempDataList.Add(new AbilityDataModel(5, 0));
+        tempDataList.Add(new AbilityDataModel(6, 0));
 
         List<int> tempList = new List<int>();
 

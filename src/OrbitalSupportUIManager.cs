@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// The orbital support screen (GameOrbitalSupportUI), opened by OrbitalSupportButtonHelper once its
 /// cooldown is over. Each strike button calls CallStrike with its index in strikePrefabs: the strike
-/// costs crystals, lands in front of the active player and restarts the support button's cooldown.
+/// costs crystals, lands where the active player aims and restarts the support button's cooldown.
 /// </summary>
 public class OrbitalSupportUIManager : MonoBehaviour
 {
@@ -32,8 +32,8 @@ public class OrbitalSupportUIManager : MonoBehaviour
 
         CurrencyExpManager.ChangeCurrencyCount(-strikePrice);
 
-        // Level with the player, facing where the player faces.
-        Vector3 forward = player.transform.forward;
+        // Level with the player, toward where the player aims (the weapon platform follows the aim).
+        Vector3 forward = player.GetComponent<ComponentFinder>().WeaponPlatformHorizontal().forward;
         forward.y = 0f;
         forward = forward.sqrMagnitude > 0f ? forward.normalized : Vector3.forward;
         Vector3 position = player.transform.position + forward * strikeDistance;

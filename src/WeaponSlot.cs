@@ -93,11 +93,10 @@ public class WeaponSlot : MonoBehaviour
 	{if(ammoTotal == 999) return;
 		// PlayerPrefs.GetFloat returns 0 when the key was never saved.
 		ammoTotal = PlayerPrefs.GetFloat("AmmoTemp" + weaponType);
+		ammoInInventory = ammoTotal - ammoInClip;
 
-		if (slotEnabled && weaponUiManager != null)
-		{
-			weaponUiManager.SetText((int) Mathf.Ceil(ammoTotal));
-		}
+		// A zero change leaves the counts as they are and only refreshes the ammo text.
+		ChangeAmmo(0);
 	}
 
 	void Update()

@@ -10,18 +10,6 @@ namespace Game.Tests
     // J19 abilities (grenade, support drone, special ability) and J20 orbital support, in the offline Survive match.
     public class AbilityTests : GameTest
     {
-        /// <summary>The first enemy of the wave, held still at the given place.</summary>
-        static CharacterStats EnemyAt(Vector3 position)
-        {
-            for (int i = 0; i < 300 && Enemies().Count == 0; i++)
-                Engine.Step();
-            SearchableCharacter enemy = Enemies()[0];
-            enemy.GetComponent<Ai>().enabled = false;
-            enemy.GetComponent<NavMeshAgent>().enabled = false;
-            enemy.transform.position = position;
-            return enemy.csCharacterStats;
-        }
-
         static void Press(string button)
         {
             Find<Button>(button).onClick.Invoke();
@@ -32,28 +20,79 @@ namespace Game.Tests
             return PlayerSpawner.myActivePlayer.GetComponent<AbilitiesManager>();
         }
 
+        /// <summary>Kills the wave's enemies as the player until the special ability is charged.</summary>
+        static void ChargeSpecial()
+        {
+            for (int i = 0; i < 200 && !Abilities().AbilitySpecial.ReadyToFire; i++)
+            {
+                foreach (SearchableCharacter enemy in Enemies())
+                    enemy.csCharacterStats.TakeDamage(Bullet.DamageType.Ballistic, 10000f, 1f, Vector3.zero, Vector3.zero, 0f, 0f, PlayerSpawner.PlayerId);
+                Engine.Step(10);
+            }
+        }
+
         [Fact]
-        public void TheGrenadeButtonThrowsAGrenadeThatLandsExplodesAndDamagesAnEnemy()
+        public void TheGrenadeFliesWhereThePlayerAimsLandsExplodesAndDamagesAnEnemyThere()
         {
             // The player holds fire: the hits are the grenade's.
             PlayerPrefs.SetInt("enableAutoFire", 0);
             StartMission();
-            // The grenade flies about 6 m ahead of the player (at z = -20, facing +z) and lands.
-            CharacterStats enemy = EnemyAt(new Vector3(1f, 0f, -13f));
+            // The look pad turns the aim (and the weapon platform the abilities sit on) off the body's facing.
+            DragLookPad(new Vector2(160f, 0f));
+            Transform aim = PlayerSpawner.myActivePlayer.GetComponent<ComponentFinder>().WeaponPlatformHorizontal();
+            Assert.InRange(Vector3.Angle(Vector3.forward, aim.forward), 20f, 90f);
+            CharacterStats enemy = EnemyAt(aim.position + aim.forward * 7f);
 
             Press("GrenadeButton");
             Engine.Step(30);
             BulletSlowNetworked grenade = Object.FindObjectOfType<BulletSlowNetworked>();
-            Assert.NotNull(grenade);
             Assert.Equal(PlayerSpawner.PlayerId, grenade.PlayerId);
             Assert.Equal(100f, enemy.currentHealth);
 
+            // It lands about 6 m out along the aim.
             Engine.Step(60);
-            Assert.InRange(grenade.transform.position.y, 0f, 0.2f);
+            Vector3 landed = grenade.transform.position - aim.position;
+            Assert.InRange(landed.y, 0f, 0.2f);
+            Assert.InRange(Vector3.Angle(aim.forward, new Vector3(landed.x, 0f, landed.z)), 0f, 5f);
             Engine.Step(90);
             Assert.True(enemy.currentHealth < 100f);
             // Destroyed once its blast is over.
             Assert.Null(Object.FindObjectOfType<BulletSlowNetworked>());
+            AssertNoErrors();
+        }
+
+        [Fact]
+        public void AFrostHitSlowsAndAFireHitBurns()
+        {
+            // Bought in the armory: the Freeze Grenade and incendiary ammo for the rifle.
+            BuyInArmory("GrenadeTypeButton", "Grenade1Button", "BuyButton");
+            BuyInArmory("PrimaryTypeButton", "CustomizeButton", "AmmoTab", "SwipeRightButton", "PurchaseButton");
+            PlayerPrefs.SetInt("enableAutoFire", 0);
+            StartMission();
+            Vector3 player = PlayerSpawner.myActivePlayer.transform.position;
+
+            // The frost blast halves the speed of the enemy it catches.
+            CharacterStats frozen = EnemyAt(player + new Vector3(1f, 0f, 7f));
+            NavMeshAgent agent = frozen.GetComponent<NavMeshAgent>();
+            Press("GrenadeButton");
+            Engine.Step(130);
+            Assert.True(frozen.currentHealth < frozen.maxHealth);
+            Assert.Equal(frozen.GetComponent<Ai>().MaxSpeed / 2f, agent.speed);
+            Assert.NotNull(GameObject.Find("IceCube(Clone)"));
+            // After the 3 s frost, full speed again.
+            Engine.Step(150);
+            Assert.Equal(frozen.GetComponent<Ai>().MaxSpeed, agent.speed);
+
+            // A fire bullet sets the next enemy alight: it keeps losing health after the shot.
+            frozen.TakeDamage(Bullet.DamageType.Ballistic, 10000f, 1f, Vector3.zero, Vector3.zero, 0f, 0f, PlayerSpawner.PlayerId);
+            Engine.Step();
+            CharacterStats burning = EnemyAt(player + new Vector3(0f, 0f, 8f));
+            HoldFire(5);
+            float shot = burning.currentHealth;
+            Assert.True(shot < burning.maxHealth);
+            Assert.NotNull(GameObject.Find("FireEffect(Clone)"));
+            Engine.Step(100);
+            Assert.True(burning == null || burning.currentHealth < shot);
             AssertNoErrors();
         }
 
@@ -153,12 +192,7 @@ namespace Game.Tests
             Assert.False(field.activeSelf);
 
             // Kills by the player charge it.
-            for (int i = 0; i < 200 && !special.ReadyToFire; i++)
-            {
-                foreach (SearchableCharacter enemy in Enemies())
-                    enemy.csCharacterStats.TakeDamage(Bullet.DamageType.Ballistic, 10000f, 1f, Vector3.zero, Vector3.zero, 0f, 0f, PlayerSpawner.PlayerId);
-                Engine.Step(10);
-            }
+            ChargeSpecial();
             Assert.True(Time.time < 30f);
 
             Press("UltimateButton");
@@ -173,7 +207,29 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void OrbitalSupportIsReadyAfterAMinuteAndItsStrikeHitsEnemiesForACrystal()
+        public void TheFrostTheDamagingAndTheEnergyFieldAreBoughtInTheArmoryAndRaisedInTheMatch()
+        {
+            System.Type[] kinds = { typeof(FrozenField), typeof(DamagingForceField), typeof(ForceFieldNetworked) };
+            for (int i = 0; i < kinds.Length; i++)
+            {
+                // Special abilities 4, 5 and 6.
+                BuyInArmory("AbilityTypeButton", "Ability" + (4 + i) + "Button", "BuyButton");
+                StartMission();
+                GameObject field = Abilities().AbilitySpecial.graphicsEffect;
+                Assert.NotNull(field.GetComponent(kinds[i]));
+
+                ChargeSpecial();
+                Press("UltimateButton");
+                Engine.Step(30);
+                Assert.True(field.activeSelf);
+                Engine.Step(260);
+                Assert.False(field.activeSelf);
+                AssertNoErrors();
+            }
+        }
+
+        [Fact]
+        public void OrbitalSupportIsReadyAfterAMinuteAndItsStrikeHitsEnemiesWhereThePlayerAimsForACrystal()
         {
             // The player holds fire: the hits are the strike's.
             PlayerPrefs.SetInt("enableAutoFire", 0);
@@ -192,6 +248,8 @@ namespace Game.Tests
                     e.csCharacterStats.TakeDamage(Bullet.DamageType.Ballistic, 10000f, 1f, Vector3.zero, Vector3.zero, 0f, 0f, PlayerSpawner.PlayerId);
                 Engine.Step(50);
             }
+            // The player aims off to the left.
+            DragLookPad(new Vector2(-320f, 0f));
             Press("OrbitalSupportButton");
             Engine.Step(20);
             Assert.Equal(UIScreen.UIScreenType.GameOrbitalSupportUI, ActiveScreen());
@@ -206,12 +264,12 @@ namespace Game.Tests
             Engine.Step(20);
             Assert.Equal(UIScreen.UIScreenType.GameOrbitalSupportUI, ActiveScreen());
 
-            // The air strike sweeps the ground from 10 m ahead of the player.
+            // The artillery shells fall from 10 m out where the player aims.
             CurrencyExpManager.ChangeCurrencyCount(1);
-            GameObject player = PlayerSpawner.myActivePlayer;
-            CharacterStats enemy = EnemyAt(player.transform.position + player.transform.forward * 14f);
+            Transform aim = PlayerSpawner.myActivePlayer.GetComponent<ComponentFinder>().WeaponPlatformHorizontal();
+            CharacterStats enemy = EnemyAt(aim.position + aim.forward * 12f);
             float health = enemy.currentHealth;
-            Press("AirStrikeButton");
+            Press("ArtStrikeButton");
             Engine.Step(20);
             Assert.Equal(UIScreen.UIScreenType.GameMainUI, ActiveScreen());
             Assert.Equal(0, CurrencyExpManager.GetCurrencyCount());

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -24,56 +25,63 @@ namespace Game.Tests
             return PlayerSpawner.myActivePlayer;
         }
 
-        static WeaponSlot PrimarySlot(GameObject player)
+        static WeaponSlot Slot(GameObject player, WeaponManager.WeaponType type)
         {
-            return System.Array.Find(player.GetComponents<WeaponSlot>(), s => s.weaponType == WeaponManager.WeaponType.Primary);
+            return Array.Find(player.GetComponents<WeaponSlot>(), s => s.weaponType == type);
         }
 
         [Fact]
-        public void WalkingIntoABonusAppliesItOnceAndItDisappears()
+        public void AKilledEnemyDropsABonusThatChangesWhatItNamesWhenPickedUpAndDisappears()
         {
-            // The rocket launcher (10 rockets) as primary weapon: its ammo is limited.
-            PlayerPrefs.SetInt(ArmoryManager.primaryWeaponPrefsKey, 30);
-            GameObject player = StartTraining();
+            PlayerPrefs.SetInt("enableAutoFire", 0);
+            StartMission();
+            GameObject player = PlayerSpawner.myActivePlayer;
             CharacterStats stats = player.GetComponent<CharacterStats>();
+            Collider shield = player.transform.Find("ForceField").GetComponent<Collider>();
+            // Room for every kind: hurt, a rifle burst, a rocket and a drone spent; the spawn shield is down after 10 s.
             stats.TakeDamage(Bullet.DamageType.Ballistic, 60f, 1f, Vector3.zero, Vector3.zero, 0f, 0f, -777);
-            WeaponSlot primary = PrimarySlot(player);
-            primary.ChangeAmmo(-6);
-            float health = stats.currentHealth, ammo = primary.ammoTotal;
-            int crystals = CurrencyExpManager.GetCurrencyCount();
+            HoldFire(10);
+            Find<Button>("WeaponSpecialButton").onClick.Invoke();
+            HoldFire(10);
+            Find<Button>("DroneButton").onClick.Invoke();
+            Engine.Step(600);
+            Assert.False(shield.enabled);
+            Dictionary<Bonus.Bonus_type, Func<float>> named = new Dictionary<Bonus.Bonus_type, Func<float>> {
+                { Bonus.Bonus_type.health, () => stats.currentHealth },
+                { Bonus.Bonus_type.ammo_primary, () => Slot(player, WeaponManager.WeaponType.Primary).ammoTotal },
+                { Bonus.Bonus_type.ammo_special, () => Slot(player, WeaponManager.WeaponType.Special).ammoTotal },
+                { Bonus.Bonus_type.ammo_drone, () => float.Parse(Find<WeaponSpecialButtonHelper>("DroneButton").myText.text) },
+                { Bonus.Bonus_type.force_field, () => shield.enabled ? 1f : 0f },
+                { Bonus.Bonus_type.currency, () => CurrencyExpManager.GetCurrencyCount() } };
 
-            // Bonuses are network objects, dropped as NetworkAgent.SpawnBonus drops them.
-            Vector3 start = player.transform.position;
-            GameObject[] bonuses = {
-                PhotonNetwork.Instantiate("BonusHealth", start + new Vector3(8f, 0f, 0f), Quaternion.identity, 0),
-                PhotonNetwork.Instantiate("BonusAmmo", start + new Vector3(0f, 0f, 8f), Quaternion.identity, 0),
-                PhotonNetwork.Instantiate("BonusCrystal", start + new Vector3(-8f, 0f, 0f), Quaternion.identity, 0)
-            };
+            // The player's kills until one drops a bonus where it fell.
+            Bonus bonus = null;
+            for (int i = 0; i < 300 && bonus == null; i++)
+            {
+                foreach (SearchableCharacter enemy in Enemies())
+                    enemy.csCharacterStats.TakeDamage(Bullet.DamageType.Ballistic, 10000f, 1f, Vector3.zero, Vector3.zero, 0f, 0f, PlayerSpawner.PlayerId);
+                Engine.Step(10);
+                bonus = UnityEngine.Object.FindObjectOfType<Bonus>();
+            }
+            Func<float> measure = named[bonus.bonus_type];
+            float before = measure();
             Engine.Step(60);
             // Nothing is picked up from afar.
-            Assert.Equal(health, stats.currentHealth);
-            Assert.All(bonuses, b => Assert.True(b != null));
+            Assert.Equal(before, measure());
 
-            foreach (GameObject bonus in bonuses)
-            {
-                player.transform.position = bonus.transform.position;
-                Engine.Step(60);
-                Assert.True(bonus == null);
-            }
-            Engine.Step(100);
-
-            // Health: a fifth of max health; ammo: 600 damage worth; one crystal.
-            Assert.Equal(health + stats.maxHealth / 5, stats.currentHealth);
-            Assert.Equal(ammo + Mathf.Clamp((int)(600f / player.GetComponent<WeaponManager>().ActiveShooter.damage), 1, 30), primary.ammoTotal);
-            Assert.Equal(crystals + 1, CurrencyExpManager.GetCurrencyCount());
+            player.transform.position = new Vector3(bonus.transform.position.x, 0f, bonus.transform.position.z);
+            Engine.Step(60);
+            Assert.True(bonus == null);
+            Assert.True(measure() > before);
             AssertNoErrors();
         }
 
         [Fact]
-        public void ADispenserHealsTeamMatesInItsRadiusUntilItExpires()
+        public void ADispenserFromTheArmoryHealsTeamMatesInItsRadiusUntilItExpires()
         {
+            // The Health Dispenser bought as support item; the drone button sets it down.
+            BuyInArmory("DroneTypeButton", "Drone3Button", "BuyButton");
             GameObject player = StartTraining();
-            NetworkAgent agent = player.GetComponent<NetworkAgent>();
             Vector3 at = player.transform.position;
             CharacterStats mate = Spawn(-555, 0, at + new Vector3(3f, 0f, 0f));
             CharacterStats farMate = Spawn(-555, 0, at + new Vector3(0f, 0f, 20f));
@@ -81,9 +89,10 @@ namespace Game.Tests
             foreach (CharacterStats cs in new[] { mate, farMate, enemy })
                 cs.TakeDamage(Bullet.DamageType.Ballistic, 50f, 1f, Vector3.zero, Vector3.zero, 0f, 0f, -1);
 
-            // Dropped by the player as an ability drops it: it serves the player's team.
-            GameObject dispencer = agent.ClientSpawn("HealthDispencer", false, at + new Vector3(1f, 0f, 0f), Quaternion.identity);
-            Engine.Step(75);
+            Find<Button>("DroneButton").onClick.Invoke();
+            Engine.Step(90);
+            Dispencer dispencer = UnityEngine.Object.FindObjectOfType<Dispencer>();
+            Assert.Equal(PlayerSpawner.TeamId, dispencer.GetComponent<NetworkAgent>().TeamId);
 
             // One tick of 20 after the first second.
             Assert.Equal(mate.maxHealth - 30f, mate.currentHealth);

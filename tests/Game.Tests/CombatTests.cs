@@ -29,16 +29,6 @@ namespace Game.Tests
             return System.Array.Find(PlayerSpawner.myActivePlayer.GetComponents<WeaponSlot>(), s => s.weaponType == type);
         }
 
-        /// <summary>Holds a finger on the fire area of the look pad for the given frames.</summary>
-        static void HoldFire(int frames)
-        {
-            MyTouchPad touchPad = Find<MyTouchPad>("TouchPadLook");
-            Vector2 fireArea = Find<RectTransform>("FireButton").position;
-            touchPad.OnPointerDown(Pointer(fireArea));
-            Engine.Step(frames);
-            touchPad.OnPointerUp(Pointer(fireArea));
-        }
-
         [Fact]
         public void TheJoystickMovesThePlayerTheFireAreaShootsTheEnemyInFrontAndTheLookPadAims()
         {
@@ -94,7 +84,7 @@ namespace Game.Tests
             Assert.Equal(leftInClip, primary.ammoInClip);
             Engine.Step(30);
             Assert.Equal(30, primary.ammoInClip);
-            Assert.Equal("30/ ∞ ", Find<Text>("AmmoText").text);
+            Assert.Equal("30/" + (primary.ammoTotal - 30), Find<Text>("AmmoText").text);
 
             Find<Button>("WeaponSecondaryButton").onClick.Invoke();
             Engine.Step();

@@ -104,6 +104,18 @@ namespace Game.Tests
             return CharacterStats.searhableCharacters.FindAll(sc => sc.scTeamId == -777 && !sc.scIsPlayer);
         }
 
+        /// <summary>The wave's first enemy once there is one, its AI off, held still at the given place.</summary>
+        protected static CharacterStats EnemyAt(Vector3 position)
+        {
+            for (int i = 0; i < 300 && Enemies().Count == 0; i++)
+                Engine.Step();
+            SearchableCharacter enemy = Enemies()[0];
+            enemy.GetComponent<Ai>().enabled = false;
+            enemy.GetComponent<UnityEngine.AI.NavMeshAgent>().enabled = false;
+            enemy.transform.position = position;
+            return enemy.csCharacterStats;
+        }
+
         /// <summary>The one full-screen UIScreen that is on (Empty while none or several are).</summary>
         protected static UIScreen.UIScreenType ActiveScreen()
         {
@@ -118,6 +130,46 @@ namespace Game.Tests
                 }
             }
             return count == 1 ? active : UIScreen.UIScreenType.Empty;
+        }
+
+        /// <summary>Drags a finger across the look pad by the given pixels: right turns the aim right, down pitches it down.</summary>
+        protected static void DragLookPad(Vector2 delta)
+        {
+            MyTouchPad lookPad = Find<MyTouchPad>("TouchPadLook");
+            Vector2 press = Input.mousePosition;
+            lookPad.OnPointerDown(new UnityEngine.EventSystems.PointerEventData(null) { position = press });
+            lookPad.OnDrag(new UnityEngine.EventSystems.PointerEventData(null) { position = press + delta });
+            Engine.Step(50);
+            lookPad.OnPointerUp(new UnityEngine.EventSystems.PointerEventData(null) { position = press + delta });
+        }
+
+        /// <summary>Holds a finger on the fire area of the look pad for the given frames.</summary>
+        protected static void HoldFire(int frames)
+        {
+            MyTouchPad touchPad = Find<MyTouchPad>("TouchPadLook");
+            Vector2 fireArea = Find<RectTransform>("FireButton").position;
+            touchPad.OnPointerDown(new UnityEngine.EventSystems.PointerEventData(null) { position = fireArea });
+            Engine.Step(frames);
+            touchPad.OnPointerUp(new UnityEngine.EventSystems.PointerEventData(null) { position = fireArea });
+        }
+
+        /// <summary>
+        /// Boots with crystals and experience to spare, opens the armory and presses the buttons in
+        /// turn (a category, an item, Buy: bought and equipped). Later boots keep what was bought.
+        /// </summary>
+        protected static void BuyInArmory(params string[] buttons)
+        {
+            BootToMenu();
+            CurrencyExpManager.ChangeCurrencyCount(5000);
+            CurrencyExpManager.ChangeExperienceCount(100000);
+            Find<UnityEngine.UI.Button>("ArmoryButton").onClick.Invoke();
+            Engine.Step(20);
+            foreach (string button in buttons)
+            {
+                Find<UnityEngine.UI.Button>(button).onClick.Invoke();
+                Engine.Step();
+            }
+            Engine.Reset();
         }
 
         protected static T Find<T>(string name) where T : Component

@@ -50,7 +50,8 @@ namespace Game.Tests
 
             List<SearchableCharacter> enemies = Enemies();
             Assert.Single(enemies);
-            Assert.Contains(enemies[0].scTransform.position, respawns);
+            // Its BonusSpawner lifts it 1 m as it is enabled.
+            Assert.Contains(enemies[0].scTransform.position - Vector3.up, respawns);
             Assert.True(enemies[0].GetComponent<Ai>().enabled);
             // Mission 0 starts with 3 enemies at a time.
             Engine.Step(100);

@@ -11,10 +11,23 @@ namespace Game.Tests
         static GameObject CallVehicle()
         {
             StartMission();
+            // The player aims off the body's facing; the vehicle comes down 9 m out along the aim
+            // after the 0.5 s activation.
+            DragLookPad(new Vector2(160f, 0f));
+            Transform aim = PlayerSpawner.myActivePlayer.GetComponent<ComponentFinder>().WeaponPlatformHorizontal();
             Find<Button>("ClassAbilityButton").onClick.Invoke();
-            // Called in 9 m ahead after the 0.5 s activation.
             Engine.Step(28);
-            return SearchableCharacter.GetSearchableCharacters(PlayerSpawner.PlayerId, false, SearchableCharacter.SearchableCharacterType.Vehicle)[0].gameObject;
+            GameObject vehicle = SearchableCharacter.GetSearchableCharacters(PlayerSpawner.PlayerId, false, SearchableCharacter.SearchableCharacterType.Vehicle)[0].gameObject;
+            Assert.InRange(Vector3.Angle(aim.forward, vehicle.transform.position - aim.position), 0f, 5f);
+            return vehicle;
+        }
+
+        static void Enter()
+        {
+            for (int i = 0; i < 400 && !EnterButton().activeSelf; i++)
+                Engine.Step();
+            EnterButton().GetComponent<Button>().onClick.Invoke();
+            Engine.Step(5);
         }
 
         static GameObject EnterButton()
@@ -23,8 +36,9 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ThePlayerEntersTheVehicleByItsButtonDrivesItAndLeavesAtItsExitKeepingHealthAndAbilities()
+        public void ThePlayerEntersTheVehicleByItsButtonDrivesItAndLeavesAtItsExitKeepingHealthAmmoAndAbilities()
         {
+            PlayerPrefs.SetInt("enableAutoFire", 0);
             GameObject vehicle = CallVehicle();
             GameObject player = PlayerSpawner.myActivePlayer;
             // Out of reach (4 m) the button is hidden; the vehicle, an ally under AI, comes to the player.
@@ -38,12 +52,11 @@ namespace Game.Tests
             float health = playerStats.currentHealth;
             Find<Button>("GrenadeButton").onClick.Invoke();
             Engine.Step(20);
-            for (int i = 0; i < 300 && !EnterButton().activeSelf; i++)
-                Engine.Step();
-            Assert.True(EnterButton().activeSelf);
-
-            EnterButton().GetComponent<Button>().onClick.Invoke();
-            Engine.Step(5);
+            // A few rifle rounds spent.
+            HoldFire(10);
+            float ammo = System.Array.Find(player.GetComponents<WeaponSlot>(), s => s.weaponType == WeaponManager.WeaponType.Primary).ammoTotal;
+            Assert.True(ammo < 180f);
+            Enter();
             Assert.Same(vehicle, PlayerSpawner.myActivePlayer);
             Assert.True(player == null);
             Assert.True(vehicle.GetComponent<PlayerController>().enabled);
@@ -75,9 +88,33 @@ namespace Game.Tests
             Assert.True(vehicle.GetComponent<Ai>().enabled);
             Assert.False(vehicle.GetComponent<PlayerController>().enabled);
             Assert.Equal(health, trooper.GetComponent<CharacterStats>().currentHealth);
+            // The rifle's reserve is what was kept, beside a full clip.
+            Assert.Equal("30/" + (ammo - 30f), Find<Text>("AmmoText").text);
             Assert.True(Find<WeaponSpecialButtonHelper>("GrenadeButton").isActiveAndEnabled);
             trooper.GetComponent<AbilitiesManager>().SaveData();
             Assert.Equal(2, PlayerPrefs.GetInt("WeapSpecAmmo3"));
+            AssertNoErrors();
+        }
+
+        [Fact]
+        public void TheTanksGunLocksOnAnEnemyInSightAndFiresAtIt()
+        {
+            // The Tank; aim assist off (a setting), so the look stays where the player puts it.
+            PlayerPrefs.SetInt(ArmoryManager.vehiclePrefsKey, 1);
+            PlayerPrefs.SetInt("enableAutoAim", 0);
+            GameObject tank = CallVehicle();
+            Enter();
+            Assert.Same(tank, PlayerSpawner.myActivePlayer);
+
+            // The look dips a little onto an enemy 15 m out; the look ray passes the tank's own body.
+            DragLookPad(new Vector2(0f, -25f));
+            Vector3 sight = tank.GetComponent<ComponentFinder>().CameraPosition().position + tank.GetComponent<PlayerController>().LookControlVertical.forward * 15f;
+            CharacterStats enemy = EnemyAt(new Vector3(sight.x, 0f, sight.z));
+            Engine.Step(20);
+            Assert.Equal(enemy.MySearchableCharacter.characterId, tank.GetComponent<NetworkAgent>().LookAtTargetId);
+
+            HoldFire(50);
+            Assert.True(enemy == null || enemy.currentHealth < enemy.maxHealth);
             AssertNoErrors();
         }
 

@@ -191,14 +191,11 @@ namespace UnityEngine
             return ((long)lo << 32) | (uint)hi;
         }
 
-        // Colliders of one object, or of an object and its own child, do not touch each other.
+        // Colliders of one object and its children (a character's own colliders, one body as under
+        // one Rigidbody) do not touch each other.
         private static bool SameBranch(Transform a, Transform b)
         {
-            for (Transform t = a; t != null; t = t.parent)
-                if (t == b) return true;
-            for (Transform t = b; t != null; t = t.parent)
-                if (t == a) return true;
-            return false;
+            return a.root == b.root;
         }
 
         // Each side hears about the other; a collider is skipped once a handler has disabled it.
