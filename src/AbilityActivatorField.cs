@@ -9,8 +9,7 @@ public class AbilityActivatorField : AbilityActivator {
 
     /// <summary>
     /// A Bullet field serves its owner's team from the frame it is raised (HackField scans one
-    /// frame later). HealingField and HackField read their player id as the team they heal or
-    /// hack for, so the team goes in both places.
+    /// frame later).
     /// </summary>
     public override void StartAction()
     {
@@ -19,7 +18,7 @@ public class AbilityActivatorField : AbilityActivator {
         Bullet field = graphicsEffect.GetComponent<Bullet>();
         if (field != null)
         {
-            field.SetBullet(networkAgent.TeamId, networkAgent.TeamId, 0, 0, -1);
+            field.SetBullet(networkAgent.PlayerId, networkAgent.TeamId, 0, 0, -1);
         }
     }
 

@@ -41,7 +41,7 @@ public class HackField : Bullet
 		hackedSc.Clear();
 		for (int i = 0; i < searchableCharacters.Count; i++)
 		{
-			if (searchableCharacters[i].scTeamId != playerId && !searchableCharacters[i].scIsPlayer && Vector3.Distance(myTransform.position, searchableCharacters[i].scTransform.position) < hackDistance)
+			if (searchableCharacters[i].scTeamId != teamId && !searchableCharacters[i].scIsPlayer && Vector3.Distance(myTransform.position, searchableCharacters[i].scTransform.position) < hackDistance)
 			{
 				hackedSc.Add(searchableCharacters[i]);
 			}
@@ -62,7 +62,7 @@ public class HackField : Bullet
 					// Stronger actors stay hacked for less time: hackTime 15 with power 32 gives
 					// 15 / 32^0.15, about 9.5 seconds.
 					actHackTime = hackTime / Mathf.Pow(actorPower, 0.15f);
-					ai.Hack(playerId, actHackTime);
+					ai.Hack(teamId, actHackTime);
 					hackEffect = hitEffectPrefab.Spawn(hackedSc[i].scTransform.position, Quaternion.Euler(0f, Random.Range(0, 360), 0f));
 					hackEffectHE = hackEffect.GetComponent<HitEffect>();
 					if (hackEffectHE != null)

@@ -68,7 +68,7 @@ public class HealingField : Bullet
 		searchableCharacters = CharacterStats.searhableCharacters;
 		for (int i = 0; i < searchableCharacters.Count; i++)
 		{
-			if (searchableCharacters[i].scTeamId == playerId && Vector3.Distance(myTransform.position, searchableCharacters[i].scTransform.position) < healingDistance)
+			if (searchableCharacters[i].scTeamId == teamId && Vector3.Distance(myTransform.position, searchableCharacters[i].scTransform.position) < healingDistance)
 			{
 				cs = searchableCharacters[i].scTransform.GetComponent<CharacterStats>();
 				if (cs != null)

@@ -207,6 +207,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void OnlineTheHealingFieldHealsTheTeamOfItsOwnerWhoseIdIsNotHisTeam()
+        {
+            // Special ability 3 in a Defence room: the host is player 1 of team 0.
+            BuyInArmory("AbilityTypeButton", "Ability3Button", "BuyButton");
+            ModesTests.HostRoom(4, 4);
+            CharacterStats player = PlayerSpawner.myActivePlayer.GetComponent<CharacterStats>();
+            Assert.NotEqual(PlayerSpawner.PlayerId, PlayerSpawner.TeamId);
+            ChargeSpecial();
+            player.TakeDamage(Bullet.DamageType.Ballistic, 50f, 1f, Vector3.zero, Vector3.zero, 0f, 0f, -777);
+            float hurt = player.getHealth();
+
+            Press("UltimateButton");
+            Engine.Step(100);
+            Assert.True(player.getHealth() > hurt);
+            AssertNoErrors();
+        }
+
+        [Fact]
         public void TheFrostTheDamagingAndTheEnergyFieldAreBoughtInTheArmoryAndRaisedInTheMatch()
         {
             System.Type[] kinds = { typeof(FrozenField), typeof(DamagingForceField), typeof(ForceFieldNetworked) };

@@ -1,7 +1,6 @@
 using System.Linq;
 using ExitGames.Client.Photon;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -44,16 +43,6 @@ namespace Game.Tests
             host.Leave();
             Engine.Step(2);
             return PhotonCloud.JoinRemoteClient(PhotonNetwork.room, "Bot");
-        }
-
-        /// <summary>Holds a finger on the fire area of the look pad for the given frames.</summary>
-        protected static void HoldFire(int frames)
-        {
-            MyTouchPad touchPad = Find<MyTouchPad>("TouchPadLook");
-            PointerEventData finger = new PointerEventData(null) { position = Find<RectTransform>("FireButton").position };
-            touchPad.OnPointerDown(finger);
-            Engine.Step(frames);
-            touchPad.OnPointerUp(finger);
         }
 
         protected static void RunSeconds(float seconds)
