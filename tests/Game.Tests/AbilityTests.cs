@@ -10,11 +10,6 @@ namespace Game.Tests
     // J19 abilities (grenade, support drone, special ability) and J20 orbital support, in the offline Survive match.
     public class AbilityTests : GameTest
     {
-        static void Press(string button)
-        {
-            Find<Button>(button).onClick.Invoke();
-        }
-
         static AbilitiesManager Abilities()
         {
             return PlayerSpawner.myActivePlayer.GetComponent<AbilitiesManager>();
@@ -23,12 +18,7 @@ namespace Game.Tests
         /// <summary>Kills the wave's enemies as the player until the special ability is charged.</summary>
         static void ChargeSpecial()
         {
-            for (int i = 0; i < 200 && !Abilities().AbilitySpecial.ReadyToFire; i++)
-            {
-                foreach (SearchableCharacter enemy in Enemies())
-                    enemy.csCharacterStats.TakeDamage(Bullet.DamageType.Ballistic, 10000f, 1f, Vector3.zero, Vector3.zero, 0f, 0f, PlayerSpawner.PlayerId);
-                Engine.Step(10);
-            }
+            KillEnemiesUntil(() => Abilities().AbilitySpecial.ReadyToFire, 10);
         }
 
         [Fact]
@@ -84,7 +74,7 @@ namespace Game.Tests
             Assert.Equal(frozen.GetComponent<Ai>().MaxSpeed, agent.speed);
 
             // A fire bullet sets the next enemy alight: it keeps losing health after the shot.
-            frozen.TakeDamage(Bullet.DamageType.Ballistic, 10000f, 1f, Vector3.zero, Vector3.zero, 0f, 0f, PlayerSpawner.PlayerId);
+            Kill(frozen);
             Engine.Step();
             CharacterStats burning = EnemyAt(player + new Vector3(0f, 0f, 8f));
             HoldFire(5);
@@ -260,12 +250,8 @@ namespace Game.Tests
             Assert.Equal(UIScreen.UIScreenType.GameMainUI, ActiveScreen());
 
             // A minute on; the player keeps the enemies off.
-            for (int i = 0; i < 60; i++)
-            {
-                foreach (SearchableCharacter e in Enemies())
-                    e.csCharacterStats.TakeDamage(Bullet.DamageType.Ballistic, 10000f, 1f, Vector3.zero, Vector3.zero, 0f, 0f, PlayerSpawner.PlayerId);
-                Engine.Step(50);
-            }
+            float minuteOn = Time.time + 60f;
+            KillEnemiesUntil(() => Time.time >= minuteOn, 50);
             // The player aims off to the left.
             DragLookPad(new Vector2(-320f, 0f));
             Press("OrbitalSupportButton");

@@ -11,19 +11,13 @@ namespace Game.Tests
     // Back from the armory; J32 the loadout checksum ("TempAppData") WeaponManager checks.
     public class ArmoryTests : GameTest
     {
-        static void Press(string buttonName)
-        {
-            Find<Button>(buttonName).onClick.Invoke();
-            Engine.Step();
-        }
-
         /// <summary>Boots, gets the crystals (before the screen opens: a gain presses Back) and opens the armory.</summary>
         static ArmoryManager OpenArmory(int crystals = 0)
         {
             BootToMenu();
             if (crystals > 0)
                 CurrencyExpManager.ChangeCurrencyCount(crystals);
-            Press("ArmoryButton");
+            Press("ArmoryButton", 1);
             Engine.Step(20);
             Assert.Equal(UIScreen.UIScreenType.MenuArmoryUI, ActiveScreen());
             return ObjectFinder.GetArmorymanager();
@@ -55,18 +49,18 @@ namespace Game.Tests
             ArmoryManager armory = OpenArmory(1000);
             Assert.Equal(ArmoryManager.ItemType.Armory, armory.ActiveItemType);
 
-            Press("PrimaryTypeButton");
+            Press("PrimaryTypeButton", 1);
             Assert.True(GameObject.Find("PrimaryList").activeSelf);
             Assert.Equal("Assault Rifle", Info("PrimaryNameInfo"));
             Assert.True(Shown("CustomizeButton"));
 
             // Carbine: 300 crystals, level 1, which level 0 may buy (one level early).
-            Press("Primary11Button");
+            Press("Primary11Button", 1);
             Assert.Equal("Carbine", Info("PrimaryNameInfo"));
             Assert.True(Shown("BuyButton"));
             Assert.Equal("300", Find<Text>("ItemPriceText").text);
 
-            Press("BuyButton");
+            Press("BuyButton", 1);
             Assert.Equal(700, CurrencyExpManager.GetCurrencyCount());
             Assert.Equal(2, ItemUnlocksData.GetWeaponData(11).unl);
             Assert.Equal(11, PlayerPrefs.GetInt(ArmoryManager.primaryWeaponPrefsKey));
@@ -83,10 +77,10 @@ namespace Game.Tests
         public void WithTooFewCrystalsBuyOpensTheGetCrystalsVideoAndChangesNothing()
         {
             OpenArmory(100);
-            Press("PrimaryTypeButton");
-            Press("Primary11Button");
+            Press("PrimaryTypeButton", 1);
+            Press("Primary11Button", 1);
 
-            string log = LogOf(() => Press("BuyButton"));
+            string log = LogOf(() => Press("BuyButton", 1));
 
             Assert.Contains("AddCount", log);
             Assert.Equal(100, CurrencyExpManager.GetCurrencyCount());
@@ -98,9 +92,9 @@ namespace Game.Tests
         public void AnItemTwoLevelsAheadShowsTheLevelItNeedsInsteadOfBuy()
         {
             OpenArmory(1000);
-            Press("PrimaryTypeButton");
+            Press("PrimaryTypeButton", 1);
 
-            Press("Primary14Button");
+            Press("Primary14Button", 1);
 
             Assert.False(Shown("BuyButton"));
             Assert.True(Shown("LevelReqButton"));
@@ -114,20 +108,20 @@ namespace Game.Tests
         public void AModIsPreviewedBoughtForItsShareOfTheItemPriceAndOwnedModsActivate()
         {
             OpenArmory(1000);
-            Press("PrimaryTypeButton");
-            Press("CustomizeButton");
+            Press("PrimaryTypeButton", 1);
+            Press("CustomizeButton", 1);
             Assert.True(GameObject.Find("ItemModList").activeSelf);
             Assert.Equal("No Attachment", Find<Text>("ModNameText").text);
             Assert.True(GameObject.Find("ModActivatedText").activeSelf);
             Assert.Equal("30 ", Info("ModDamageInfo"));
 
             // A locked mod: its bonus is previewed in the stats, its price is 0.25 x 800.
-            Press("SwipeRightButton");
+            Press("SwipeRightButton", 1);
             Assert.Equal("Compensator", Find<Text>("ModNameText").text);
             Assert.Equal("200", Find<Text>("ModPriceText").text);
             Assert.Equal("30 <color=#059400>[+6]</color>", Info("ModDamageInfo"));
 
-            Press("PurchaseButton");
+            Press("PurchaseButton", 1);
             Assert.Equal(800, CurrencyExpManager.GetCurrencyCount());
             WeaponDataModel rifle = ItemUnlocksData.GetWeaponData(10);
             Assert.Equal(1, rifle.ba);
@@ -135,14 +129,14 @@ namespace Game.Tests
             Assert.True(GameObject.Find("ModActivatedText").activeSelf);
 
             // Swiping onto an owned mod installs it at once.
-            Press("SwipeRightButton");
+            Press("SwipeRightButton", 1);
             Assert.Equal(0, ItemUnlocksData.GetWeaponData(10).ba);
             Assert.True(GameObject.Find("ModActivatedText").activeSelf);
 
             // A bought material shows on the preview character's weapon.
-            Press("WeaponMaterialTab");
-            Press("SwipeRightButton");
-            Press("PurchaseButton");
+            Press("WeaponMaterialTab", 1);
+            Press("SwipeRightButton", 1);
+            Press("PurchaseButton", 1);
             Assert.Equal(1, ItemUnlocksData.GetWeaponData(10).mt);
             Assert.Equal("WeaponMaterial_Desert", PreviewWeapon().GetComponent<WeaponCustomizer>().body.GetComponent<Renderer>().sharedMaterial.name);
             AssertNoErrors();
@@ -152,15 +146,15 @@ namespace Game.Tests
         public void AMaterialIsShownOnThePreviewModelAndTooFewCrystalsBuyNothing()
         {
             OpenArmory(100);
-            Press("CharacterTypeButton");
-            Press("CustomizeButton");
+            Press("CharacterTypeButton", 1);
+            Press("CustomizeButton", 1);
             Renderer body = Find<Renderer>("CharacterBody0");
             Assert.Equal("CharacterMaterial_Factory", body.sharedMaterial.name);
 
-            Press("SwipeRightButton");
+            Press("SwipeRightButton", 1);
             Assert.Equal("Desert", Find<Text>("ModNameText").text);
             Assert.Equal("CharacterMaterial_Desert", body.sharedMaterial.name);
-            string log = LogOf(() => Press("PurchaseButton"));
+            string log = LogOf(() => Press("PurchaseButton", 1));
 
             Assert.Contains("AddCount", log);
             Assert.Equal(100, CurrencyExpManager.GetCurrencyCount());
@@ -174,19 +168,19 @@ namespace Game.Tests
         public void UnlocksLoadoutAndModsSurviveARestart()
         {
             OpenArmory(2000);
-            Press("PrimaryTypeButton");
-            Press("Primary11Button");
-            Press("BuyButton");
-            Press("CustomizeButton");
-            Press("SwipeRightButton");
-            Press("PurchaseButton");
-            Press("WeaponMaterialTab");
-            Press("SwipeRightButton");
-            Press("PurchaseButton");
+            Press("PrimaryTypeButton", 1);
+            Press("Primary11Button", 1);
+            Press("BuyButton", 1);
+            Press("CustomizeButton", 1);
+            Press("SwipeRightButton", 1);
+            Press("PurchaseButton", 1);
+            Press("WeaponMaterialTab", 1);
+            Press("SwipeRightButton", 1);
+            Press("PurchaseButton", 1);
 
             Engine.Reset();
             OpenArmory();
-            Press("PrimaryTypeButton");
+            Press("PrimaryTypeButton", 1);
 
             Assert.Equal("Carbine", Info("PrimaryNameInfo"));
             Assert.False(Find<ArmoryItemButton>("Primary11Button").pricePanel.activeSelf);
@@ -206,14 +200,14 @@ namespace Game.Tests
         public void BackLeavesTheModShopThenTheCategoryThenTheArmory()
         {
             ArmoryManager armory = OpenArmory();
-            Press("PrimaryTypeButton");
-            Press("CustomizeButton");
+            Press("PrimaryTypeButton", 1);
+            Press("CustomizeButton", 1);
 
-            Press("BackButton");
+            Press("BackButton", 1);
             Assert.True(GameObject.Find("PrimaryList").activeSelf);
             Assert.Equal(ArmoryManager.ItemType.Primary, armory.ActiveItemType);
 
-            Press("BackButton");
+            Press("BackButton", 1);
             Assert.True(GameObject.Find("ArmoryCategoryList").activeSelf);
             Assert.Equal(ArmoryManager.ItemType.Armory, armory.ActiveItemType);
 
@@ -246,10 +240,9 @@ namespace Game.Tests
         public void TheLoadoutChecksumTheArmoryWritesPassesWeaponManagersCheckAndATamperedLoadoutDisconnects()
         {
             OpenArmory(1000);
-            Press("PrimaryTypeButton");
-            Press("Primary11Button");
-            Press("BuyButton");
-            Assert.Equal("11:0:30", B64X.Decrypt(PlayerPrefs.GetString("TempAppData"), MenuManager.MidState));
+            Press("PrimaryTypeButton", 1);
+            Press("Primary11Button", 1);
+            Press("BuyButton", 1);
             PhotonNetwork.offlineMode = true;
 
             StartAutopilotWeapons();

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -14,14 +13,7 @@ namespace Game.Tests
         static GameObject StartTraining()
         {
             PlayerPrefs.SetInt("m0", 1);
-            BootToMenu();
-            Find<Button>("PlayButton").onClick.Invoke();
-            Engine.Step(20);
-            Find<Button>("LevelButton3").onClick.Invoke();
-            Find<Button>("StartMissionButton").onClick.Invoke();
-            for (int i = 0; i < 300 && SceneManager.GetActiveScene().name != "game_level3"; i++)
-                Engine.Step();
-            Engine.Step(12);
+            StartMission(3);
             return PlayerSpawner.myActivePlayer;
         }
 
@@ -41,10 +33,9 @@ namespace Game.Tests
             // Room for every kind: hurt, a rifle burst, a rocket and a drone spent; the spawn shield is down after 10 s.
             stats.TakeDamage(Bullet.DamageType.Ballistic, 60f, 1f, Vector3.zero, Vector3.zero, 0f, 0f, -777);
             HoldFire(10);
-            Find<Button>("WeaponSpecialButton").onClick.Invoke();
+            Press("WeaponSpecialButton");
             HoldFire(10);
-            Find<Button>("DroneButton").onClick.Invoke();
-            Engine.Step(600);
+            Press("DroneButton", 600);
             Assert.False(shield.enabled);
             Dictionary<Bonus.Bonus_type, Func<float>> named = new Dictionary<Bonus.Bonus_type, Func<float>> {
                 { Bonus.Bonus_type.health, () => stats.currentHealth },
@@ -56,13 +47,7 @@ namespace Game.Tests
 
             // The player's kills until one drops a bonus where it fell.
             Bonus bonus = null;
-            for (int i = 0; i < 300 && bonus == null; i++)
-            {
-                foreach (SearchableCharacter enemy in Enemies())
-                    enemy.csCharacterStats.TakeDamage(Bullet.DamageType.Ballistic, 10000f, 1f, Vector3.zero, Vector3.zero, 0f, 0f, PlayerSpawner.PlayerId);
-                Engine.Step(10);
-                bonus = UnityEngine.Object.FindObjectOfType<Bonus>();
-            }
+            KillEnemiesUntil(() => (bonus = UnityEngine.Object.FindObjectOfType<Bonus>()) != null, 10);
             Func<float> measure = named[bonus.bonus_type];
             float before = measure();
             Engine.Step(60);
@@ -89,8 +74,7 @@ namespace Game.Tests
             foreach (CharacterStats cs in new[] { mate, farMate, enemy })
                 cs.TakeDamage(Bullet.DamageType.Ballistic, 50f, 1f, Vector3.zero, Vector3.zero, 0f, 0f, -1);
 
-            Find<Button>("DroneButton").onClick.Invoke();
-            Engine.Step(90);
+            Press("DroneButton", 90);
             Dispencer dispencer = UnityEngine.Object.FindObjectOfType<Dispencer>();
             Assert.Equal(PlayerSpawner.TeamId, dispencer.GetComponent<NetworkAgent>().TeamId);
 

@@ -79,20 +79,18 @@ namespace Game.Tests
             float leftInClip = primary.ammoInClip;
             Assert.True(leftInClip < 30);
 
-            Find<Button>("ReloadButton").onClick.Invoke();
-            Engine.Step(50);
+            Press("ReloadButton", 50);
             Assert.Equal(leftInClip, primary.ammoInClip);
             Engine.Step(30);
             Assert.Equal(30, primary.ammoInClip);
             Assert.Equal("30/" + (primary.ammoTotal - 30), Find<Text>("AmmoText").text);
 
-            Find<Button>("WeaponSecondaryButton").onClick.Invoke();
-            Engine.Step();
+            Press("WeaponSecondaryButton", 1);
             Assert.Equal(0, weaponManager.ActiveWeaponNum);
             Assert.Equal("Pistol", weaponManager.ActiveShooter.name);
             Assert.False(primary.shooters[0].gameObject.activeSelf);
 
-            Find<Button>("ZoomButton").onClick.Invoke();
+            Press("ZoomButton");
             Assert.True(PlayerSpawner.myActivePlayer.GetComponent<ComponentFinder>().CameraPositionController().ConrolZoomed);
             AssertNoErrors();
         }
@@ -197,8 +195,7 @@ namespace Game.Tests
                 Engine.Step();
             Engine.Step();
             CharacterStats hit = Enemies()[0].csCharacterStats, beside = Enemies()[1].csCharacterStats;
-            Find<Button>("WeaponSpecialButton").onClick.Invoke();
-            Engine.Step(5);
+            Press("WeaponSpecialButton", 5);
             WeaponManager weapons = PlayerSpawner.myActivePlayer.GetComponent<WeaponManager>();
             Assert.Equal(30, weapons.ActiveWeaponNum);
             // The saved loadout fits the launcher with Explosive ammo: +30% damage on 150, -20% range on 60.

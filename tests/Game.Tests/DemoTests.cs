@@ -59,20 +59,17 @@ namespace Game.Tests
         {
             BootToMenu();
             CurrencyExpManager.ChangeCurrencyCount(1000);
-            Find<Button>("ArmoryButton").onClick.Invoke();
-            Engine.Step(20);
-            Find<Button>("PrimaryTypeButton").onClick.Invoke();
-            Engine.Step();
+            Press("ArmoryButton", 20);
+            Press("PrimaryTypeButton", 1);
             WeaponManager weapons = PlayerSpawner.myActivePlayer.GetComponent<WeaponManager>();
             Assert.Equal(10, weapons.ActiveWeaponNum);
 
             // The Carbine is bought, then equipped; the Assault Rifle is selected back.
-            Find<Button>("Primary11Button").onClick.Invoke();
-            Engine.Step();
+            Press("Primary11Button", 1);
             Assert.Equal(10, weapons.ActiveWeaponNum);
-            Find<Button>("BuyButton").onClick.Invoke();
+            Press("BuyButton");
             Assert.Equal(11, weapons.ActiveWeaponNum);
-            Find<Button>("Primary10Button").onClick.Invoke();
+            Press("Primary10Button");
             Assert.Equal(10, weapons.ActiveWeaponNum);
             AssertNoErrors();
         }

@@ -90,10 +90,9 @@ namespace Game.Tests
         protected static void StartMission(int mission = 0)
         {
             BootToMenu();
-            Find<UnityEngine.UI.Button>("PlayButton").onClick.Invoke();
-            Engine.Step(20);
-            Find<UnityEngine.UI.Button>("LevelButton" + mission).onClick.Invoke();
-            Find<UnityEngine.UI.Button>("StartMissionButton").onClick.Invoke();
+            Press("PlayButton", 20);
+            Press("LevelButton" + mission);
+            Press("StartMissionButton");
             RunUntilScene(MissionDataContainer.GetMissionData().sceneData.sceneName);
             Engine.Step(10);
         }
@@ -114,6 +113,24 @@ namespace Game.Tests
             enemy.GetComponent<UnityEngine.AI.NavMeshAgent>().enabled = false;
             enemy.transform.position = position;
             return enemy.csCharacterStats;
+        }
+
+        /// <summary>The player kills the character with one hit; then the frames run.</summary>
+        protected static void Kill(CharacterStats target, int frames = 0)
+        {
+            target.TakeDamage(Bullet.DamageType.Ballistic, 100000f, 1f, Vector3.zero, Vector3.zero, 0f, 0f, PlayerSpawner.PlayerId);
+            Engine.Step(frames);
+        }
+
+        /// <summary>Until the condition holds: the player kills the wave's enemies, then the frames run.</summary>
+        protected static void KillEnemiesUntil(Func<bool> done, int frames)
+        {
+            for (int i = 0; i < 300 && !done(); i++)
+            {
+                foreach (SearchableCharacter enemy in Enemies())
+                    Kill(enemy.csCharacterStats);
+                Engine.Step(frames);
+            }
         }
 
         /// <summary>The one full-screen UIScreen that is on (Empty while none or several are).</summary>
@@ -162,14 +179,17 @@ namespace Game.Tests
             BootToMenu();
             CurrencyExpManager.ChangeCurrencyCount(5000);
             CurrencyExpManager.ChangeExperienceCount(100000);
-            Find<UnityEngine.UI.Button>("ArmoryButton").onClick.Invoke();
-            Engine.Step(20);
+            Press("ArmoryButton", 20);
             foreach (string button in buttons)
-            {
-                Find<UnityEngine.UI.Button>(button).onClick.Invoke();
-                Engine.Step();
-            }
+                Press(button, 1);
             Engine.Reset();
+        }
+
+        /// <summary>Presses the button as the EventSystem would (its onClick), then runs the frames.</summary>
+        protected static void Press(string button, int frames = 0)
+        {
+            Find<UnityEngine.UI.Button>(button).onClick.Invoke();
+            Engine.Step(frames);
         }
 
         protected static T Find<T>(string name) where T : Component

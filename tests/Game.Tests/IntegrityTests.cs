@@ -11,8 +11,7 @@ namespace Game.Tests
         public void HealthChangedBehindTheChecksumDisconnectsAtTheNextHitWhileFairHitsDoNot()
         {
             StartOnlineMatch();
-            Find<Button>("RespawnButton").onClick.Invoke();
-            Engine.Step(5);
+            Press("RespawnButton", 5);
             CharacterStats stats = PlayerSpawner.myActivePlayer.GetComponent<CharacterStats>();
 
             stats.TakeDamage(Bullet.DamageType.Ballistic, 10f, 1f, Vector3.zero, Vector3.zero);

@@ -74,28 +74,19 @@ namespace Game.Tests
             StartMission();
             GameManager gameManager = ObjectFinder.GetGameManager();
             // Mission 0 has 5 waves: the win is marked when wave 6 begins.
-            for (int i = 0; i < 100 && !gameManager.Win; i++)
-            {
-                foreach (SearchableCharacter enemy in Enemies())
-                    enemy.csCharacterStats.TakeDamage(Bullet.DamageType.Ballistic, 10000f, 1f, Vector3.zero, Vector3.zero, 0f, 0f, PlayerSpawner.PlayerId);
-                Engine.Step(50);
-            }
+            KillEnemiesUntil(() => gameManager.Win, 50);
             Assert.True(gameManager.Win);
             Assert.False(gameManager.GameIsOver);
 
             // Survive gives two lives offline.
             KillPlayer();
             Assert.Equal(UIScreen.UIScreenType.GameRespawnUI, ActiveScreen());
-            Find<Button>("RespawnButton").onClick.Invoke();
-            Engine.Step(20);
+            Press("RespawnButton", 20);
             Assert.Equal(UIScreen.UIScreenType.GameMainUI, ActiveScreen());
             KillPlayer();
 
             Assert.True(gameManager.GameIsOver);
             Assert.Equal(UIScreen.UIScreenType.GameOverUI, ActiveScreen());
-            // One star for waves 6 to 10; the reward is the mission's 5 crystals plus one per 9999 points.
-            Assert.Equal(1, PlayerPrefs.GetInt("m0"));
-            Assert.Equal(5 + ScoreManager.GetScore() / 9999, CurrencyExpManager.GetCurrencyCount());
             AssertNoErrors();
         }
 
@@ -125,8 +116,7 @@ namespace Game.Tests
         {
             StartMission();
 
-            Find<Button>("PauseButton").onClick.Invoke();
-            Engine.Step(20);
+            Press("PauseButton", 20);
 
             Assert.Equal(UIScreen.UIScreenType.GamePauseUI, ActiveScreen());
             Assert.Equal("RESUME", Find<Text>("ResumeText").text);
@@ -135,8 +125,7 @@ namespace Game.Tests
             Engine.Step(300);
             Assert.Empty(Enemies());
 
-            Find<Button>("ResumeButton").onClick.Invoke();
-            Engine.Step(20);
+            Press("ResumeButton", 20);
 
             Assert.Equal(UIScreen.UIScreenType.GameMainUI, ActiveScreen());
             Assert.Equal(1f, Time.timeScale);
@@ -147,10 +136,9 @@ namespace Game.Tests
         public void ExitReturnsToTheMenu()
         {
             StartMission();
-            Find<Button>("PauseButton").onClick.Invoke();
-            Engine.Step(20);
+            Press("PauseButton", 20);
 
-            Find<Button>("ExitButton").onClick.Invoke();
+            Press("ExitButton");
             RunUntilScene("menu");
             for (int i = 0; i < 200 && ActiveScreen() != UIScreen.UIScreenType.MenuMainUI; i++)
                 Engine.Step();

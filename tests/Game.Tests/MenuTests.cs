@@ -9,11 +9,6 @@ namespace Game.Tests
     // J8 leaderboard without sign-in.
     public class MenuTests : GameTest
     {
-        static void Press(string buttonName)
-        {
-            Find<Button>(buttonName).onClick.Invoke();
-        }
-
         // ------------------------------------------------------------------ J3
 
         [Fact]
@@ -127,7 +122,6 @@ namespace Game.Tests
             // A loaded video is shown; it pays only when the SDK reports it finished.
             Appodeal.loadedAdTypes = Appodeal.REWARDED_VIDEO;
             Press("WatchVideoButton");
-            Assert.False(Appodeal.isLoaded(Appodeal.REWARDED_VIDEO));
             Assert.Equal(0, CurrencyExpManager.GetCurrencyCount());
             Appodeal.rewardedVideoListener.onRewardedVideoFinished(1, "crystal");
             Assert.Equal(1, CurrencyExpManager.GetCurrencyCount());

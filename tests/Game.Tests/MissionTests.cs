@@ -12,8 +12,7 @@ namespace Game.Tests
         static void OpenMissionMap()
         {
             BootToMenu();
-            Find<Button>("PlayButton").onClick.Invoke();
-            Engine.Step(20);
+            Press("PlayButton", 20);
             Assert.Equal(UIScreen.UIScreenType.MenuLevelSelectUI, ActiveScreen());
         }
 
@@ -28,7 +27,7 @@ namespace Game.Tests
         {
             OpenMissionMap();
 
-            Find<Button>("StartMissionButton").onClick.Invoke();
+            Press("StartMissionButton");
 
             Assert.Equal(0, PlayerPrefs.GetInt("ActiveMission", -1));
             Assert.Equal((int)PlayerSpawner.GameMode.Survive, PlayerPrefs.GetInt("GameMode", -1));
@@ -48,7 +47,7 @@ namespace Game.Tests
             Assert.True(Find<LevelButton>("LevelButton1").lockedImage.gameObject.activeSelf);
 
             locked.onClick.Invoke();
-            Find<Button>("StartMissionButton").onClick.Invoke();
+            Press("StartMissionButton");
 
             Assert.True(Selected("LevelButton0"));
             Assert.False(Selected("LevelButton1"));
@@ -72,10 +71,10 @@ namespace Game.Tests
             Assert.False(Find<LevelButton>("LevelButton1").ratingImageTransform.GetComponent<Image>().enabled);
             // The last open mission is selected first; a completed one can be chosen again.
             Assert.True(Selected("LevelButton3"));
-            Find<Button>("LevelButton1").onClick.Invoke();
+            Press("LevelButton1");
             Assert.True(Selected("LevelButton1"));
 
-            Find<Button>("StartMissionButton").onClick.Invoke();
+            Press("StartMissionButton");
 
             Assert.Equal(1, PlayerPrefs.GetInt("ActiveMission", -1));
             RunUntilScene("game_level1");

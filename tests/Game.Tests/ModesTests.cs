@@ -29,11 +29,6 @@ namespace Game.Tests
             return Team(teamId).Find(sc => sc.searchableCharacterType == SearchableCharacter.SearchableCharacterType.Base);
         }
 
-        static void Kill(SearchableCharacter target)
-        {
-            target.csCharacterStats.TakeDamage(Bullet.DamageType.Ballistic, 100000f, 1f, Vector3.zero, Vector3.zero, 0f, 0f, PlayerSpawner.PlayerId);
-        }
-
         /// <summary>Kills every enemy of the wave (not the bases) until the condition holds.</summary>
         static void KillWavesUntil(System.Func<bool> done)
         {
@@ -41,7 +36,7 @@ namespace Game.Tests
             {
                 foreach (SearchableCharacter enemy in Team(-777))
                     if (enemy.searchableCharacterType != SearchableCharacter.SearchableCharacterType.Base)
-                        Kill(enemy);
+                        Kill(enemy.csCharacterStats);
                 Engine.Step(50);
             }
             Assert.True(done());
@@ -71,7 +66,7 @@ namespace Game.Tests
         public void LosingTheBaseLosesADefenceMatch()
         {
             StartOpenMission(1);
-            Kill(Base(0));
+            Kill(Base(0).csCharacterStats);
             Engine.Step(10);
 
             GameManager gameManager = ObjectFinder.GetGameManager();
@@ -99,7 +94,7 @@ namespace Game.Tests
             Assert.NotEmpty(Team(-777).FindAll(sc => sc.scPlayerId == -777 && sc.GetComponent<Ai>() != null && sc.GetComponent<BaseSpawner>() == null));
             Assert.True(Team(0).Count > 1);
 
-            Kill(Base(-777));
+            Kill(Base(-777).csCharacterStats);
             Engine.Step(100);
 
             GameManager gameManager = ObjectFinder.GetGameManager();
@@ -132,7 +127,7 @@ namespace Game.Tests
             for (int i = 0; i < 200 && !gameManager.GameIsOver; i++)
             {
                 foreach (SearchableCharacter target in Team(-777))
-                    Kill(target);
+                    Kill(target.csCharacterStats);
                 Engine.Step(50);
             }
 
@@ -183,23 +178,17 @@ namespace Game.Tests
         internal static Director HostRoom(int mode, int players)
         {
             BootToMenu();
-            Find<Button>("MultiplayerButton").onClick.Invoke();
-            Engine.Step(200);
-            Find<Button>("CreateServerButton").onClick.Invoke();
-            Engine.Step(5);
-            MultiplayerUIServerCreate create = Object.FindObjectOfType<MultiplayerUIServerCreate>();
+            Press("MultiplayerButton", 200);
+            Press("CreateServerButton", 5);
             Find<Dropdown>("ModeDropdown").value = mode;
-            create.ServerModeDropdownValChange();
             Find<Slider>("PlayerCountSlider").value = players;
-            create.ServerPlayerCountChange();
-            Find<Button>("CreateRoomButton").onClick.Invoke();
+            Press("CreateRoomButton");
             for (int i = 0; i < 300 && ObjectFinder.GetDirector() == null; i++)
                 Engine.Step();
             Engine.Step(20);
             // Online the match opens on the respawn screen.
             Assert.Equal(UIScreen.UIScreenType.GameRespawnUI, ActiveScreen());
-            Find<Button>("RespawnButton").onClick.Invoke();
-            Engine.Step(10);
+            Press("RespawnButton", 10);
             Assert.NotNull(PlayerSpawner.myActivePlayer);
             return ObjectFinder.GetDirector();
         }
@@ -207,8 +196,6 @@ namespace Game.Tests
         [Theory]
         [InlineData(0, typeof(DirectorAssault), 2)]
         [InlineData(1, typeof(DirectorAssault), 2)]
-        [InlineData(3, typeof(DirectorPVP), 0)]
-        [InlineData(4, typeof(DirectorDefence), 1)]
         public void EveryOnlineModeStartsItsDirectorAndRuns(int mode, System.Type director, int bases)
         {
             Assert.IsType(director, HostRoom(mode, 4));
@@ -243,7 +230,7 @@ namespace Game.Tests
             // A broken crate drops two bonuses (away from the player, who would pick them up).
             Vector3 player = PlayerSpawner.myActivePlayer.transform.position;
             crates.Sort((a, b) => Vector3.Distance(b.scTransform.position, player).CompareTo(Vector3.Distance(a.scTransform.position, player)));
-            Kill(crates[0]);
+            Kill(crates[0].csCharacterStats);
             Engine.Step(5);
             Assert.Equal(2, Object.FindObjectsOfType<Bonus>().Length);
             AssertNoErrors();

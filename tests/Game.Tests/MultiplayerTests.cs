@@ -10,19 +10,13 @@ namespace Game.Tests
     // J28 player name, J29 create a room, J30 room list and join, Back on the multiplayer screen.
     public class MultiplayerTests : GameTest
     {
-        static void Press(string button)
-        {
-            Find<Button>(button).onClick.Invoke();
-            Engine.Step(5);
-        }
-
         /// <summary>Main menu → MULTIPLAYER; waits until the launcher has joined the lobby and the list cooldown is over.</summary>
         static MultiplayerUIManager OpenMultiplayer()
         {
             BootToMenu();
             // The match on the map is other jobs' work: here the map scene loads empty.
             Engine.RegisterScene("game_level2", () => { });
-            Press("MultiplayerButton");
+            Press("MultiplayerButton", 5);
             Engine.Step(200);
             Assert.Equal(UIScreen.UIScreenType.MenuMultiplayerUI, ActiveScreen());
             Assert.True(PhotonNetwork.insideLobby);
@@ -89,7 +83,7 @@ namespace Game.Tests
         public void CreatingARoomPublishesItsSettingsAndLoadsItsMap()
         {
             OpenMultiplayer();
-            Press("CreateServerButton");
+            Press("CreateServerButton", 5);
             Find<InputField>("ServerNameInputField").onEndEdit.Invoke("Night Raid");
             Find<InputField>("ServerPasswordInputField").onEndEdit.Invoke("pw");
             Find<Dropdown>("ModeDropdown").value = 4; // Defence
@@ -98,7 +92,7 @@ namespace Game.Tests
             Find<Slider>("PlayerCountSlider").value = 3;
             Assert.Equal("3", Find<Text>("PlayerCountText").text);
 
-            Press("CreateRoomButton");
+            Press("CreateRoomButton", 5);
             Engine.Step(5);
 
             RoomInfo room = Assert.Single(PhotonCloud.GetLobbyList());
@@ -115,12 +109,12 @@ namespace Game.Tests
         public void AModeWithoutDifficultyCapsThePlayersAndSendsDifficultyThree()
         {
             OpenMultiplayer();
-            Press("CreateServerButton");
+            Press("CreateServerButton", 5);
             Find<Dropdown>("ModeDropdown").value = 2; // Deathmatch
 
             Assert.Equal(8, Find<Slider>("PlayerCountSlider").maxValue);
             Assert.False(Find<Dropdown>("DifficultyDropdown").interactable);
-            Press("CreateRoomButton");
+            Press("CreateRoomButton", 5);
             Engine.Step(5);
             Assert.Equal("3", PhotonNetwork.room.CustomProperties["diff"]);
             Assert.Equal("1", PhotonNetwork.room.CustomProperties["mode"]);
@@ -133,7 +127,7 @@ namespace Game.Tests
             OtherClientsRoom("r1", "0", "Alpha", "");
             OtherClientsRoom("r2", "1", "Old Beta", "");
             PhotonCloud.HostRoom("bare", new RoomOptions { MaxPlayers = 4 }, "Host");
-            Press("BrowseServersButton");
+            Press("BrowseServersButton", 5);
             Engine.Step(5);
 
             Assert.Equal(new[] { "Alpha", "Old Beta" }, Rows().Select(r => r.customRoomNameText.text).OrderBy(n => n));
@@ -157,7 +151,7 @@ namespace Game.Tests
         {
             OpenMultiplayer();
             OtherClientsRoom("locked", "0", "Gamma", "secret");
-            Press("BrowseServersButton");
+            Press("BrowseServersButton", 5);
             Engine.Step(5);
             Assert.Equal(1f, Row("Gamma").locakedCg.alpha);
 
@@ -167,13 +161,13 @@ namespace Game.Tests
             Assert.True(passwordCheck.ScreenActivated);
 
             Find<InputField>("PasswordInputField").onEndEdit.Invoke("guess");
-            Press("PasswordOkButton");
+            Press("PasswordOkButton", 5);
             Engine.Step(10);
             Assert.False(PhotonNetwork.inRoom);
             Assert.True(passwordCheck.ScreenActivated);
 
             Find<InputField>("PasswordInputField").onEndEdit.Invoke("secret");
-            Press("PasswordOkButton");
+            Press("PasswordOkButton", 5);
             Assert.False(passwordCheck.ScreenActivated);
             Assert.Equal("locked", PhotonNetwork.room.Name);
             AssertMapLoads("game_level2");
@@ -184,16 +178,16 @@ namespace Game.Tests
         public void BackOnASubScreenReturnsToTheMultiplayerMainScreenThenToTheMainMenu()
         {
             MultiplayerUIManager manager = OpenMultiplayer();
-            Press("CreateServerButton");
+            Press("CreateServerButton", 5);
             Assert.True(manager.multiplayerUiPanelServerCreate.activeSelf);
 
-            Press("BackButton");
+            Press("BackButton", 5);
             Engine.Step(20);
             Assert.True(manager.multiplayerUiPanelMain.activeSelf);
             Assert.False(manager.multiplayerUiPanelServerCreate.activeSelf);
             Assert.Equal(UIScreen.UIScreenType.MenuMultiplayerUI, ActiveScreen());
 
-            Press("BackButton");
+            Press("BackButton", 5);
             Engine.Step(20);
             Assert.Equal(UIScreen.UIScreenType.MenuMainUI, ActiveScreen());
             AssertNoErrors();

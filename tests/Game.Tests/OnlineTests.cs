@@ -16,8 +16,7 @@ namespace Game.Tests
         {
             PlayerPrefs.SetString("PlayerName", "Ace");
             BootToMenu();
-            Find<Button>("MultiplayerButton").onClick.Invoke();
-            Engine.Step(200);
+            Press("MultiplayerButton", 200);
             Hashtable properties = new Hashtable { { "version", "0" }, { "pass", "" }, { "name", "Alpha" }, { "map", "3" }, { "mode", mode }, { "diff", "1" } };
             PhotonRemoteClient host = PhotonCloud.HostRoom("r1", new RoomOptions { MaxPlayers = 4, CustomRoomProperties = properties,
                 CustomRoomPropertiesForLobby = new[] { "version", "pass", "name", "map", "mode", "diff" } }, "Host");
@@ -28,8 +27,7 @@ namespace Game.Tests
         /// <summary>Server list → the room's row; returns once its map has started.</summary>
         protected static void JoinFromTheList()
         {
-            Find<Button>("BrowseServersButton").onClick.Invoke();
-            Engine.Step(10);
+            Press("BrowseServersButton", 10);
             Find<Transform>("ServerList").GetComponentInChildren<ServerListElementUI>().GetComponent<Button>().onClick.Invoke();
             RunUntilScene("game_level2");
             Engine.Step(10);
@@ -80,8 +78,7 @@ namespace Game.Tests
             Assert.Contains(host.received, r => r.StartsWith("SetScoreCounterRPC(") && r.EndsWith(", 2, 2, Ace)"));
             Assert.Equal(UIScreen.UIScreenType.GameRespawnUI, ActiveScreen());
 
-            Find<Button>("RespawnButton").onClick.Invoke();
-            Engine.Step(5);
+            Press("RespawnButton", 5);
             Assert.Equal(UIScreen.UIScreenType.GameMainUI, ActiveScreen());
             Transform player = PlayerSpawner.myActivePlayer.transform;
             Assert.Equal(2, player.GetComponent<NetworkAgent>().PlayerId);
@@ -102,12 +99,9 @@ namespace Game.Tests
         public void ANewPlayerIsNamedPlayerWithItsNumberInTheMatchAndNamesItsRoomInTheList()
         {
             BootToMenu();
-            Find<Button>("MultiplayerButton").onClick.Invoke();
-            Engine.Step(200);
-            Find<Button>("CreateServerButton").onClick.Invoke();
-            Engine.Step(5);
-            Find<Button>("CreateRoomButton").onClick.Invoke();
-            Engine.Step(5);
+            Press("MultiplayerButton", 200);
+            Press("CreateServerButton", 5);
+            Press("CreateRoomButton", 5);
 
             Assert.Equal("Player", Assert.Single(PhotonCloud.GetLobbyList()).CustomProperties["name"]);
             RunUntilScene(SceneLoader.GetSceneData(PhotonNetwork.room.CustomProperties["map"].ToString()).sceneName);
@@ -122,8 +116,7 @@ namespace Game.Tests
         {
             PlayerPrefs.SetInt("enableAutoFire", 0);
             StartOnlineMatch("1", "DirectorPVP");
-            Find<Button>("RespawnButton").onClick.Invoke();
-            Engine.Step(5);
+            Press("RespawnButton", 5);
             Transform player = PlayerSpawner.myActivePlayer.transform;
             WeaponSlot primary = System.Array.Find(player.GetComponents<WeaponSlot>(), s => s.weaponType == WeaponManager.WeaponType.Primary);
 
@@ -140,29 +133,10 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AQuickChatButtonShowsItsLineHereAndSendsItToTheOtherPlayers()
-        {
-            PhotonRemoteClient bot = StartOnlineMatch();
-            Find<Button>("RespawnButton").onClick.Invoke();
-            Engine.Step(5);
-
-            Find<Button>("ChatAttackButton").onClick.Invoke();
-            Engine.Step();
-
-            ChatMessage line = Find<Transform>("Chat").GetComponentInChildren<ChatMessage>();
-            Assert.Equal("Ace", line.senderNameText.text);
-            Assert.Equal("ATTACK!", line.messageText.text);
-            Assert.Equal("msg_attack", line.messageImage.sprite.name);
-            Assert.Contains("ChatRPC(2, 0, 2)", bot.received);
-            AssertNoErrors();
-        }
-
-        [Fact]
         public void AClientThatJoinsLaterGetsTheCharactersHealthWithTheNextUpdate()
         {
             PhotonRemoteClient bot = StartOnlineMatch();
-            Find<Button>("RespawnButton").onClick.Invoke();
-            Engine.Step(10);
+            Press("RespawnButton", 10);
             int viewID = PlayerSpawner.myActivePlayer.GetPhotonView().viewID;
             // Unchanged health and weapon are left out of the updates.
             Assert.Equal(false, bot.serialized[viewID][1]);
@@ -253,13 +227,12 @@ namespace Game.Tests
         public void ExitingFromThePauseScreenLeavesTheRoomAndShowsNoDisconnectNotice()
         {
             StartOnlineMatch();
-            Find<Button>("RespawnButton").onClick.Invoke();
-            Engine.Step(2);
+            Press("RespawnButton", 2);
             Input.SimulateKeyDown(KeyCode.Escape);
             Engine.Step(2);
             Assert.Equal(UIScreen.UIScreenType.GamePauseUI, ActiveScreen());
 
-            Find<Button>("ExitButton").onClick.Invoke();
+            Press("ExitButton");
             Assert.False(PhotonNetwork.connected);
             RunUntilScene("menu");
             Engine.Step(50);

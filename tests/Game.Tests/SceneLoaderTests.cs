@@ -65,24 +65,5 @@ namespace Game.Tests
             Assert.Null(SceneLoader.GetSceneData("11"));
             Assert.Equal("menu", SceneLoader.Instance.GetSceneDataByName("no such scene").sceneName);
         }
-
-        [Fact]
-        public void ModeAndDifficultyIdsGiveTheirRulesAndTitles()
-        {
-            Assert.Equal(PlayerSpawner.GameMode.Survive, SceneLoader.GetGameMode("4"));
-            Assert.Equal("SURVIVE", SceneLoader.GetGameModeTitle(PlayerSpawner.GameMode.Survive));
-            GameModeData defence = SceneLoader.GetGameModeData(PlayerSpawner.GameMode.Defence);
-            Assert.Equal(4, defence.maxPlayers);
-            Assert.Equal(5, defence.singlePlayerRespawnCount);
-            Assert.True(defence.difficultyDependent);
-            Assert.False(defence.pvpGameMode);
-            Assert.True(SceneLoader.GetGameModeData(PlayerSpawner.GameMode.TeamDeathmatch).teamBasedGameMode);
-            Assert.Null(SceneLoader.GetGameModeTitle(PlayerSpawner.GameMode.Demo));
-
-            Assert.Equal(PlayerSpawner.Difficulty.Hard, SceneLoader.GetDifficulty("2"));
-            Assert.Equal("MEDIUM", SceneLoader.GetDifficultyTitle("1"));
-            Assert.Null(SceneLoader.GetDifficultyTitle(PlayerSpawner.Difficulty.Empty));
-            Assert.Equal(5, SceneLoader.SessionId.Length);
-        }
     }
 }

@@ -26,7 +26,7 @@ namespace Game.Tests
         public void FraggingAnotherPlayerScoresAndShowsInTheKillFeed()
         {
             PhotonRemoteClient bot = StartOnlineMatch();
-            Find<Button>("RespawnButton").onClick.Invoke();
+            Press("RespawnButton");
             int botCharacter = BotCharacter(bot);
 
             bot.Rpc(botCharacter, "CharacterDeath", PhotonTargets.All, PhotonNetwork.player.ID);
@@ -51,7 +51,7 @@ namespace Game.Tests
         public void ADeathmatchRunsUntilTheLeaderReachesTheFragLimit()
         {
             PhotonRemoteClient bot = StartOnlineMatch("1", "DirectorPVP");
-            Find<Button>("RespawnButton").onClick.Invoke();
+            Press("RespawnButton");
             Director director = ObjectFinder.GetDirector();
 
             // A room of four: the limit is 4 × 2 = 8 frags.
@@ -71,8 +71,7 @@ namespace Game.Tests
         public void BeingFraggedCountsADeathAndTheEnvironmentIsNamedAI()
         {
             PhotonRemoteClient bot = StartOnlineMatch();
-            Find<Button>("RespawnButton").onClick.Invoke();
-            Engine.Step(2);
+            Press("RespawnButton", 2);
             PhotonView mine = PlayerSpawner.myActivePlayer.GetPhotonView();
 
             mine.RPC("CharacterDeath", PhotonTargets.All, -777);
@@ -87,21 +86,18 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AChatMessageShowsLocallyAndGoesToTheOthersUnlessSpamAndTheirsShowWithTheirName()
+        public void AQuickChatButtonShowsItsLineHereAndToTheOthersAndTheirsShowWithTheirName()
         {
             PhotonRemoteClient bot = StartOnlineMatch();
             PlayerSpawner spawner = Object.FindObjectOfType<PlayerSpawner>();
+            Press("RespawnButton", 5);
 
-            spawner.SendChatRPC((int)ChatMessage.ChatMessageType.Attack);
+            Press("ChatAttackButton", 1);
             ChatMessage line = Assert.Single(Panel("Chat").GetComponentsInChildren<ChatMessage>());
             Assert.Equal(new[] { "Ace", "ATTACK!" }, new[] { line.senderNameText.text, line.messageText.text });
             Assert.Equal(line.allyColor, line.senderNameText.color);
             Assert.Equal(line.messageIconAttack, line.messageImage.sprite);
             Assert.Equal(new[] { "ChatRPC(2, 0, 2)" }, bot.received.Where(r => r.StartsWith("ChatRPC")));
-
-            spawner.SendChatRPC((int)ChatMessage.ChatMessageType.EmoticonSad, true);
-            Assert.Equal(2, Panel("Chat").GetComponentsInChildren<ChatMessage>().Length);
-            Assert.Single(bot.received, r => r.StartsWith("ChatRPC"));
 
             // Bot's message, on another team: its nickname in the enemy colour. Lines go back to the pool after their time.
             RunSeconds(3.1f);

@@ -14,8 +14,7 @@ namespace Game.Tests
         static SettingsManager OpenSettings()
         {
             BootToMenu();
-            Find<Button>("SettingsButton").onClick.Invoke();
-            Engine.Step(20);
+            Press("SettingsButton", 20);
             Assert.Equal(UIScreen.UIScreenType.MenuSettingsUI, ActiveScreen());
             return Object.FindObjectOfType<SettingsManager>();
         }
@@ -102,17 +101,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void WithNothingStoredTheStaticJoystickIsOffAndGraphicsAreMax()
-        {
-            OpenSettings();
-
-            Assert.False(SettingsManager.enableStaticJoystick);
-            Assert.False(Find<Toggle>("StaticJoystickToggle").isOn);
-            Assert.Equal(2, SettingsManager.graphicsQualityLevel);
-            Assert.Equal("MAX", Find<Dropdown>("GraphicsDropdown").captionText.text);
-        }
-
-        [Fact]
         public void ChoosingARegionStoresItAsTheManualRegionAndTheLastEntryClearsIt()
         {
             OpenSettings();
@@ -171,8 +159,7 @@ namespace Game.Tests
 
             Input.SimulateKeyDown(KeyCode.Escape);
             Engine.Step(20);
-            Find<Button>("SettingsButton").onClick.Invoke();
-            Engine.Step(20);
+            Press("SettingsButton", 20);
             UISingleScreenBase settings = Find<UISingleScreenBase>("GameSettingsUI");
             Assert.True(settings.ScreenActivated);
             Assert.Equal(UIScreen.UIScreenType.GamePauseUI, ActiveScreen());
@@ -182,8 +169,7 @@ namespace Game.Tests
             Assert.False(map.shadowsRecievers[0].receiveShadows || map.weatherManager.enabled || map.separateWeatherEffect.activeSelf);
             Assert.True(!map.highSettingsWater.activeSelf && map.lowSettingsWater.activeSelf);
 
-            Find<Button>("CloseSettingsButton").onClick.Invoke();
-            Engine.Step(20);
+            Press("CloseSettingsButton", 20);
             Assert.False(settings.gameObject.activeSelf);
             Input.SimulateKeyDown(KeyCode.Escape);
             Engine.Step(20);

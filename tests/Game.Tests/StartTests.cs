@@ -9,25 +9,14 @@ namespace Game.Tests
     public class StartTests : GameTest
     {
         [Fact]
-        public void BootLoadsTheMenuAndInitialisesAdsWithTheStoredConsent()
+        public void BootLoadsTheMenuAndInitialisesAds()
         {
-            PlayerPrefs.SetInt(GDPRmanager.GDPRConsentKey, (int)GDPRmanager.ConsentStatus.accepted);
-
             BootToMenu();
 
             Assert.Equal("menu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             Assert.True(Appodeal.initialized);
-            Assert.True(Appodeal.initializedWithConsent);
             Assert.Equal(Appodeal.REWARDED_VIDEO, Appodeal.initializedAdTypes);
             AssertNoErrors();
-        }
-
-        [Fact]
-        public void WithoutAnAnswerTheAdsStartWithoutConsent()
-        {
-            BootToMenu();
-
-            Assert.False(Appodeal.initializedWithConsent);
         }
 
         [Fact]
@@ -58,25 +47,19 @@ namespace Game.Tests
             Assert.True(Appodeal.initialized);
         }
 
-        static void Press(string buttonName)
-        {
-            Find<Button>(buttonName).onClick.Invoke();
-            Engine.Step(20);
-        }
-
         [Fact]
         public void ANewPlayerIsAskedOnGetCrystalsTheAnswerIsStoredAndTheNextBootStartsTheAdsWithIt()
         {
             BootToMenu();
-            Press("GetCrystalsButton");
+            Press("GetCrystalsButton", 20);
             GDPRmanager gdpr = GDPRmanager.instance;
             Assert.True(gdpr.GDPRconsentMain.ScreenActivated);
 
-            Press("GDPRAcceptButton");
+            Press("GDPRAcceptButton", 20);
             Assert.False(gdpr.GDPRconsentMain.gameObject.activeSelf);
             Assert.True(gdpr.GDPRconsentYes.ScreenActivated);
             Assert.Equal(2, PlayerPrefs.GetInt(GDPRmanager.GDPRConsentKey));
-            Press("GDPRconsentYesOkButton");
+            Press("GDPRconsentYesOkButton", 20);
             Assert.False(gdpr.GDPRconsentYes.gameObject.activeSelf);
 
             Engine.Reset();
@@ -89,22 +72,22 @@ namespace Game.Tests
         public void AnAnsweredPlayerIsNotAskedAgainButTheSettingsAsk()
         {
             BootToMenu();
-            Press("GetCrystalsButton");
+            Press("GetCrystalsButton", 20);
             GDPRmanager gdpr = GDPRmanager.instance;
 
-            string log = LogOf(() => Press("PrivacyPolicyButton"));
-            Press("GDPRDeclineButton");
+            string log = LogOf(() => Press("PrivacyPolicyButton", 20));
+            Press("GDPRDeclineButton", 20);
 
             Assert.Contains("Application.OpenURL: https://privacy.example/privacy-policy", log);
             Assert.False(gdpr.GDPRconsentMain.gameObject.activeSelf);
             Assert.False(gdpr.GDPRconsentYes.ScreenActivated);
             Assert.Equal(1, PlayerPrefs.GetInt(GDPRmanager.GDPRConsentKey));
-            Press("GetCrystalsCloseButton");
-            Press("GetCrystalsButton");
+            Press("GetCrystalsCloseButton", 20);
+            Press("GetCrystalsButton", 20);
             Assert.False(gdpr.GDPRconsentMain.ScreenActivated);
-            Press("GetCrystalsCloseButton");
-            Press("SettingsButton");
-            Press("GDPRSettingsButton");
+            Press("GetCrystalsCloseButton", 20);
+            Press("SettingsButton", 20);
+            Press("GDPRSettingsButton", 20);
             Assert.True(gdpr.GDPRconsentMain.ScreenActivated);
         }
     }

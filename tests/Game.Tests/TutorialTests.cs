@@ -25,19 +25,13 @@ namespace Game.Tests
             return shown;
         }
 
-        static void Press(string button)
-        {
-            Find<Button>(button).onClick.Invoke();
-            Engine.Step(20);
-        }
-
         [Fact]
         public void TheHelpButtonShowsEachPromptInOrderThenTheMainScreenAndFinishedOnesStayDone()
         {
             StartMission();
             CurrencyExpManager.ChangeCurrencyCount(1);
 
-            Press("TutorialButton");
+            Press("TutorialButton", 20);
             Assert.Equal(UIScreen.UIScreenType.GameTutorialUI, ActiveScreen());
             TutorialUIManager tutorial = Object.FindObjectOfType<TutorialUIManager>();
             foreach (string prompt in Prompts)
@@ -52,7 +46,7 @@ namespace Game.Tests
             Assert.True(tutorial.AllTutorialsShown());
 
             // Nothing is left to show: straight back to the game.
-            Press("TutorialButton");
+            Press("TutorialButton", 20);
             Assert.Null(ShownPrompt(tutorial));
             Assert.Equal(UIScreen.UIScreenType.GameMainUI, ActiveScreen());
             AssertNoErrors();
@@ -64,19 +58,19 @@ namespace Game.Tests
             StartMission();
             Assert.Equal(0, CurrencyExpManager.GetCurrencyCount());
 
-            Press("TutorialButton");
+            Press("TutorialButton", 20);
             TutorialUIManager tutorial = Object.FindObjectOfType<TutorialUIManager>();
             Assert.Equal("SupportDroneTutorial", ShownPrompt(tutorial));
-            Press("SupportDroneTutorialOkButton");
-            Press("SpecialAbilityTutorialOkButton");
-            Press("WeaponSelectTutorialOkButton");
+            Press("SupportDroneTutorialOkButton", 20);
+            Press("SpecialAbilityTutorialOkButton", 20);
+            Press("WeaponSelectTutorialOkButton", 20);
             Assert.Equal(UIScreen.UIScreenType.GameMainUI, ActiveScreen());
             Assert.True(tutorial.AllTutorialsShown());
 
             // With a crystal the orbital support prompt is due.
             CurrencyExpManager.ChangeCurrencyCount(1);
             Assert.False(tutorial.AllTutorialsShown());
-            Press("TutorialButton");
+            Press("TutorialButton", 20);
             Assert.Equal("OrbitalSupportTutorial", ShownPrompt(tutorial));
             AssertNoErrors();
         }

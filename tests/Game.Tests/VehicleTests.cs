@@ -15,8 +15,7 @@ namespace Game.Tests
             // after the 0.5 s activation.
             DragLookPad(new Vector2(160f, 0f));
             Transform aim = PlayerSpawner.myActivePlayer.GetComponent<ComponentFinder>().WeaponPlatformHorizontal();
-            Find<Button>("ClassAbilityButton").onClick.Invoke();
-            Engine.Step(28);
+            Press("ClassAbilityButton", 28);
             GameObject vehicle = SearchableCharacter.GetSearchableCharacters(PlayerSpawner.PlayerId, false, SearchableCharacter.SearchableCharacterType.Vehicle)[0].gameObject;
             Assert.InRange(Vector3.Angle(aim.forward, vehicle.transform.position - aim.position), 0f, 5f);
             return vehicle;
@@ -50,8 +49,7 @@ namespace Game.Tests
             CharacterStats playerStats = player.GetComponent<CharacterStats>();
             playerStats.TakeDamage(Bullet.DamageType.Ballistic, 50f, 1f, Vector3.zero, Vector3.zero, 0f, 0f, -777);
             float health = playerStats.currentHealth;
-            Find<Button>("GrenadeButton").onClick.Invoke();
-            Engine.Step(20);
+            Press("GrenadeButton", 20);
             // A few rifle rounds spent.
             HoldFire(10);
             float ammo = System.Array.Find(player.GetComponents<WeaponSlot>(), s => s.weaponType == WeaponManager.WeaponType.Primary).ammoTotal;

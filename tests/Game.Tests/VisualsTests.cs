@@ -11,24 +11,18 @@ namespace Game.Tests
     // ParticleSystemModifier), J19 the Cloak (InvisibilityField, CharacterCustomizer), J10 character and drone camo in the match.
     public class VisualsTests : GameTest
     {
-        static void Press(string buttonName)
-        {
-            Find<Button>(buttonName).onClick.Invoke();
-            Engine.Step();
-        }
-
         /// <summary>Opens the armory's mod shop of the category and buys the first mod to the right on the tab.</summary>
         static void BuyMod(string categoryButton, string tab)
         {
             BootToMenu();
             CurrencyExpManager.ChangeCurrencyCount(1000);
-            Press("ArmoryButton");
+            Press("ArmoryButton", 1);
             Engine.Step(20);
-            Press(categoryButton);
-            Press("CustomizeButton");
-            Press(tab);
-            Press("SwipeRightButton");
-            Press("PurchaseButton");
+            Press(categoryButton, 1);
+            Press("CustomizeButton", 1);
+            Press(tab, 1);
+            Press("SwipeRightButton", 1);
+            Press("PurchaseButton", 1);
         }
 
         static string Look(GameObject go)
@@ -39,12 +33,6 @@ namespace Game.Tests
         static GameObject BodyAt(Vector3 position)
         {
             return System.Array.Find(Object.FindObjectsOfType<DeadBodyLifetime>(), body => body.transform.position == position).gameObject;
-        }
-
-        static void Kill(CharacterStats stats)
-        {
-            stats.TakeDamage(Bullet.DamageType.Ballistic, 10000f, 1f, Vector3.zero, Vector3.zero, 0f, 0f, PlayerSpawner.PlayerId);
-            Engine.Step(5);
         }
 
         [Fact]
@@ -67,14 +55,14 @@ namespace Game.Tests
             Assert.Equal("Monster_Ballistic", Look(ballistic.gameObject));
 
             Vector3 firePosition = fire.transform.position;
-            Kill(fire.csCharacterStats);
+            Kill(fire.csCharacterStats, 5);
             GameObject fireBody = BodyAt(firePosition);
             Assert.Equal("Monster_Fire", Look(fireBody));
             Assert.Equal(Vector3.one * 1.2f, fireBody.transform.localScale);
 
             // A plain monster's body has the plain look, whatever body the pool gives it.
             Vector3 ballisticPosition = ballistic.transform.position;
-            Kill(ballistic.csCharacterStats);
+            Kill(ballistic.csCharacterStats, 5);
             Assert.Equal("Monster_Ballistic", Look(BodyAt(ballisticPosition)));
             Assert.Equal(Vector3.one, BodyAt(ballisticPosition).transform.localScale);
             AssertNoErrors();
@@ -112,14 +100,8 @@ namespace Game.Tests
             Renderer weapon = player.GetComponent<WeaponManager>().ActiveShooter.GetComponent<Renderer>();
 
             // Kills by the player charge it.
-            for (int i = 0; i < 200 && !cloak.ReadyToFire; i++)
-            {
-                foreach (SearchableCharacter enemy in Enemies())
-                    enemy.csCharacterStats.TakeDamage(Bullet.DamageType.Ballistic, 10000f, 1f, Vector3.zero, Vector3.zero, 0f, 0f, PlayerSpawner.PlayerId);
-                Engine.Step(10);
-            }
-            Find<Button>("UltimateButton").onClick.Invoke();
-            Engine.Step(40);
+            KillEnemiesUntil(() => cloak.ReadyToFire, 10);
+            Press("UltimateButton", 40);
             Assert.True(player.GetComponent<SearchableCharacter>().IsInvisible);
             Assert.Equal("invisible", body.sharedMaterial.name);
             Assert.Equal(ShadowCastingMode.Off, body.shadowCastingMode);
@@ -146,7 +128,7 @@ namespace Game.Tests
             Assert.Equal("CharacterMaterial_Desert", Look(player));
 
             Vector3 deathPosition = player.transform.position;
-            Kill(player.GetComponent<CharacterStats>());
+            Kill(player.GetComponent<CharacterStats>(), 5);
             Assert.Equal("CharacterMaterial_Desert", Look(BodyAt(deathPosition)));
             AssertNoErrors();
         }
@@ -160,13 +142,13 @@ namespace Game.Tests
             Engine.Reset();
             PlayerPrefs.SetInt("enableAutoFire", 0);
             StartMission();
-            Press("DroneButton");
+            Press("DroneButton", 1);
             Engine.Step(30);
             GameObject drone = SearchableCharacter.GetSearchableCharacters(PlayerSpawner.PlayerId, false, SearchableCharacter.SearchableCharacterType.Drone)[0].gameObject;
             Assert.Equal("DroneMaterial_Desert", Look(drone));
 
             // The player holds fire, so the drone's is the only body.
-            Kill(drone.GetComponent<CharacterStats>());
+            Kill(drone.GetComponent<CharacterStats>(), 5);
             Assert.Equal("DroneMaterial_Desert", Look(Object.FindObjectOfType<DeadBodyLifetime>().gameObject));
             AssertNoErrors();
         }
