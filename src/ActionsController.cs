@@ -52,8 +52,7 @@ public class ActionsController : MonoBehaviour
     /// </summary>
     void Update()
     {
-        bool controlled = networkAgent != null && networkAgent.LocalControl
-            && playerController != null && playerController.isActiveAndEnabled
+        bool controlled = networkAgent.LocalControl && playerController.isActiveAndEnabled
             && gameObject == PlayerSpawner.myActivePlayer;
 
         if (controlled != subscribed)
@@ -110,7 +109,7 @@ public class ActionsController : MonoBehaviour
     /// </summary>
     public void PerfromAction(ActionType _actionType, bool _interrupt, float _actionTime, float _fireTime)
     {
-        if (networkAgent != null && !networkAgent.LocalControl)
+        if (!networkAgent.LocalControl)
         {
             PlayRemoteAction(_actionType, _actionTime);
             return;
@@ -157,11 +156,11 @@ public class ActionsController : MonoBehaviour
         switch (_actionType)
         {
             case ActionType.Reload:
-                return weaponManager != null && weaponManager.ReadyToReload();
+                return weaponManager.ReadyToReload();
             case ActionType.WeaponChange:
-                return weaponManager != null;
+                return true;
             default:
-                return abilitiesManager != null && abilitiesManager.ReadyToFire(_actionType);
+                return abilitiesManager.ReadyToFire(_actionType);
         }
     }
 
@@ -177,17 +176,11 @@ public class ActionsController : MonoBehaviour
         float passedTime = 0f;
         while (passedTime < reloadTime)
         {
-            if (weaponSwipeManager != null)
-            {
-                weaponSwipeManager.VisualiseReload(passedTime / reloadTime);
-            }
+            weaponSwipeManager.VisualiseReload(passedTime / reloadTime);
             passedTime += Time.deltaTime;
             yield return null;
         }
-        if (weaponSwipeManager != null)
-        {
-            weaponSwipeManager.VisualiseReload(1f);
-        }
+        weaponSwipeManager.VisualiseReload(1f);
 
         weaponManager.EndReloadActiveWeaponSlot();
         actionRunning = false;
@@ -261,11 +254,7 @@ public class ActionsController : MonoBehaviour
             case ActionType.Reload:
                 weaponManager.CancelActiveWEaponSlotReload();
                 weaponManager.ResetReloadAnimation();
-                WeaponSwipeManager weaponSwipeManager = ObjectFinder.GetWeaponSwipeManager();
-                if (weaponSwipeManager != null)
-                {
-                    weaponSwipeManager.VisualiseReload(1f);
-                }
+                ObjectFinder.GetWeaponSwipeManager().VisualiseReload(1f);
                 return;
 
             case ActionType.WeaponChange:
@@ -283,10 +272,7 @@ public class ActionsController : MonoBehaviour
                 break;
         }
 
-        if (playerAnimationControl != null)
-        {
-            playerAnimationControl.CanselActions();
-        }
+        playerAnimationControl.CanselActions();
         networkAgent.SendActionRPC(ActionType.None, 0f, 0f);
     }
 
@@ -300,7 +286,7 @@ public class ActionsController : MonoBehaviour
         {
             MakeAction(_actionType, _actionTime);
         }
-        else if (playerAnimationControl != null)
+        else
         {
             playerAnimationControl.CanselActions();
         }
@@ -308,10 +294,7 @@ public class ActionsController : MonoBehaviour
 
     private void MakeAction(ActionType _actionType, float _actionTime)
     {
-        if (playerAnimationControl != null)
-        {
-            playerAnimationControl.MakeAction(_actionType, _actionTime);
-        }
+        playerAnimationControl.MakeAction(_actionType, _actionTime);
     }
 
     void FindComponents()
@@ -321,10 +304,6 @@ public class ActionsController : MonoBehaviour
         networkAgent = GetComponent<NetworkAgent>();
         playerController = GetComponent<PlayerController>();
 
-        ComponentFinder componentFinder = GetComponent<ComponentFinder>();
-        if (componentFinder != null)
-        {
-            playerAnimationControl = componentFinder._PlayerAnimationControl();
-        }
+        playerAnimationControl = GetComponent<ComponentFinder>()._PlayerAnimationControl();
     }
 }

@@ -62,10 +62,7 @@ public class NetworkLauncher : Photon.PunBehaviour
     /// </summary>
     private void Connect()
     {
-        if (PhotonNetwork.offlineMode)
-        {
-            PhotonNetwork.offlineMode = false;
-        }
+        PhotonNetwork.offlineMode = false;
 
         if (connecting)
         {
@@ -136,7 +133,7 @@ public class NetworkLauncher : Photon.PunBehaviour
         {
             JoinSelectedRoom();
         }
-        else if (passwordCheck != null)
+        else
         {
             passwordCheck.ActivateScreen();
             // After activation, which clears the screen's stored password.
@@ -146,19 +143,12 @@ public class NetworkLauncher : Photon.PunBehaviour
 
     public void JoinRoomWithPassword()
     {
-        if (passwordCheck != null)
-        {
-            passwordCheck.DeactivateScreen();
-        }
+        passwordCheck.DeactivateScreen();
         JoinSelectedRoom();
     }
 
     private void JoinSelectedRoom()
     {
-        if (string.IsNullOrEmpty(selectedRoomName))
-        {
-            return;
-        }
         pendingRoomName = selectedRoomName;
         pendingCreate = false;
         pendingJoin = true;
@@ -213,7 +203,7 @@ public class NetworkLauncher : Photon.PunBehaviour
     public override void OnReceivedRoomListUpdate()
     {
         ServerListUI serverListUI = GetComponent<ServerListUI>();
-        if (serverListUI != null && serverListUI.isActiveAndEnabled)
+        if (serverListUI.isActiveAndEnabled)
         {
             serverListUI.PopulateServerList();
         }

@@ -126,21 +126,11 @@ public class NetworkScoreCounter : Photon.PunBehaviour, IPunObservable
         }
         else
         {
-            int newRank = (int)stream.ReceiveNext();
-            int newScore = (int)stream.ReceiveNext();
-            int newKills = (int)stream.ReceiveNext();
-            int newDeaths = (int)stream.ReceiveNext();
-
-            bool changed = newRank != playerRank || newScore != score || newKills != kills || newDeaths != deaths;
-            playerRank = newRank;
-            score = newScore;
-            kills = newKills;
-            deaths = newDeaths;
-
-            if (changed)
-            {
-                NetworkScoreManager.UpdateScores();
-            }
+            playerRank = (int)stream.ReceiveNext();
+            score = (int)stream.ReceiveNext();
+            kills = (int)stream.ReceiveNext();
+            deaths = (int)stream.ReceiveNext();
+            NetworkScoreManager.UpdateScores();
         }
     }
 }

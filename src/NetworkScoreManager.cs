@@ -25,7 +25,7 @@ public class NetworkScoreManager : MonoBehaviour
             {
                 return 1;
             }
-            return Mathf.Max(1, PhotonNetwork.playerList.Length);
+            return PhotonNetwork.playerList.Length;
         }
     }
 
@@ -62,25 +62,18 @@ public class NetworkScoreManager : MonoBehaviour
         }
         sortedCounters.Sort();
 
-        if (scoreRows != null)
+        for (int i = 0; i < scoreRows.Length; i++)
         {
-            for (int i = 0; i < scoreRows.Length; i++)
+            ScoreRow row = scoreRows[i];
+            if (i < sortedCounters.Count)
             {
-                ScoreRow row = scoreRows[i];
-                if (row == null)
-                {
-                    continue;
-                }
-                if (i < sortedCounters.Count)
-                {
-                    ScoreCounterSortable s = sortedCounters[i];
-                    row.gameObject.SetActive(true);
-                    row.UpdateScoreRow(s.playerId == PlayerSpawner.PlayerId, (i + 1).ToString(), s.playerName, s.score.ToString(), s.kills.ToString(), s.deaths.ToString(), s.playerRank);
-                }
-                else
-                {
-                    row.gameObject.SetActive(false);
-                }
+                ScoreCounterSortable s = sortedCounters[i];
+                row.gameObject.SetActive(true);
+                row.UpdateScoreRow(s.playerId == PlayerSpawner.PlayerId, (i + 1).ToString(), s.playerName, s.score.ToString(), s.kills.ToString(), s.deaths.ToString(), s.playerRank);
+            }
+            else
+            {
+                row.gameObject.SetActive(false);
             }
         }
 

@@ -233,17 +233,12 @@ public static class ObjectFinder
 	}
 
 	/// <summary>
-	/// The GameCamera's own camera, else any camera in the scene.
+	/// The GameCamera's own camera.
 	/// </summary>
 	private static Camera FindCamera()
 	{
 		GameCamera gc = Object.FindObjectOfType<GameCamera>();
-		Camera cam = gc != null ? gc.GetComponent<Camera>() : null;
-		if (cam == null)
-		{
-			cam = Object.FindObjectOfType<Camera>();
-		}
-		return cam;
+		return gc != null ? gc.GetComponent<Camera>() : null;
 	}
 
 	/// <summary>
