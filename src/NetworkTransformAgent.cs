@@ -47,21 +47,9 @@ public class NetworkTransformAgent : Photon.PunBehaviour, IPunObservable
         networkPoseReceived = false;
     }
 
-    private bool LocalControl
-    {
-        get
-        {
-            if (networkAgent != null)
-            {
-                return networkAgent.LocalControl;
-            }
-            return photonView.isMine;
-        }
-    }
-
     void Update()
     {
-        if (!LocalControl && networkPoseReceived)
+        if (!networkAgent.LocalControl && networkPoseReceived)
         {
             networkPosition += networkVelocity * Time.deltaTime;
 

@@ -19,7 +19,7 @@ public class OrbitalSupportUIManager : MonoBehaviour
         GameManager gameManager = ObjectFinder.GetGameManager();
         GameObject player = PlayerSpawner.myActivePlayer;
 
-        if (player == null || strikePrefabs == null || strikeId < 0 || strikeId >= strikePrefabs.Length)
+        if (player == null)
         {
             return;
         }
@@ -35,17 +35,14 @@ public class OrbitalSupportUIManager : MonoBehaviour
         // Level with the player, toward where the player aims (the weapon platform follows the aim).
         Vector3 forward = player.GetComponent<ComponentFinder>().WeaponPlatformHorizontal().forward;
         forward.y = 0f;
-        forward = forward.sqrMagnitude > 0f ? forward.normalized : Vector3.forward;
+        forward = forward.normalized;
         Vector3 position = player.transform.position + forward * strikeDistance;
 
         GameObject strike = PhotonNetwork.Instantiate(strikePrefabs[strikeId].name, position, Quaternion.LookRotation(forward), 0);
         NetworkAgent networkAgent = player.GetComponent<NetworkAgent>();
         strike.GetComponent<Bullet>().SetBullet(networkAgent.PlayerId, networkAgent.TeamId, 0, 0, -1);
 
-        if (supportButton != null)
-        {
-            supportButton.ResetCooldown();
-        }
+        supportButton.ResetCooldown();
 
         gameManager.ChangeMode(UIScreen.UIScreenType.GameMainUI);
     }

@@ -51,8 +51,8 @@ public class Radar : MonoBehaviour
     {
         player = newPlayer;
         heading = newPlayer;
-        ComponentFinder componentFinder = newPlayer != null ? newPlayer.GetComponent<ComponentFinder>() : null;
-        if (componentFinder != null && componentFinder.LookControlHorizontal != null)
+        ComponentFinder componentFinder = newPlayer.GetComponent<ComponentFinder>();
+        if (componentFinder.LookControlHorizontal != null)
         {
             heading = componentFinder.LookControlHorizontal;
         }
@@ -62,7 +62,7 @@ public class Radar : MonoBehaviour
     {
         shownArrows.Clear();
 
-        if (player != null && arrowPrefab != null)
+        if (player != null)
         {
             List<SearchableCharacter> characters = CharacterStats.searhableCharacters;
             for (int i = 0; i < characters.Count; i++)

@@ -14,10 +14,7 @@ public class TimedNotificationPanel : NotificationPanel
     {
         base.ShowNotification(value);
 
-        if (varText != null && value != null)
-        {
-            varText.text = value;
-        }
+        varText.text = value;
 
         StartCoroutine(ShowCor());
     }
@@ -39,15 +36,12 @@ public class TimedNotificationPanel : NotificationPanel
     IEnumerator Fade(float from, float to)
     {
         float startTime = Time.realtimeSinceStartup;
-        while (cg != null && Time.realtimeSinceStartup < startTime + fadeTime)
+        while (Time.realtimeSinceStartup < startTime + fadeTime)
         {
             cg.alpha = Mathf.Lerp(from, to, (Time.realtimeSinceStartup - startTime) / fadeTime);
             yield return null;
         }
 
-        if (cg != null)
-        {
-            cg.alpha = to;
-        }
+        cg.alpha = to;
     }
 }

@@ -15,10 +15,7 @@ public class VehicleButton : MonoBehaviour
 
     void Awake()
     {
-        if (button != null)
-        {
-            button.onClick.AddListener(OnClick);
-        }
+        button.onClick.AddListener(OnClick);
         SetButtonVisible(false);
     }
 
@@ -62,10 +59,6 @@ public class VehicleButton : MonoBehaviour
     private void OnClick()
     {
         PlayerSpawner playerSpawner = ObjectFinder.GetPlayerSpawner();
-        if (playerSpawner == null)
-        {
-            return;
-        }
 
         if (drivenVehicle != null)
         {
@@ -84,7 +77,7 @@ public class VehicleButton : MonoBehaviour
 
     private void SetButtonVisible(bool visible)
     {
-        if (button != null && button.gameObject.activeSelf != visible)
+        if (button.gameObject.activeSelf != visible)
         {
             button.gameObject.SetActive(visible);
         }

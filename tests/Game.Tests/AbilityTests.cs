@@ -154,7 +154,8 @@ namespace Game.Tests
         [Fact]
         public void NoMoreDronesThanTheLimitStayOnTheField()
         {
-            StartMission();
+            // Nothing shoots back in Training while the cooldowns run.
+            StartTraining();
             // Two drones at most: the third call removes the oldest. Cooldowns: 10 s, then 30 s on an empty slot.
             Press("DroneButton");
             Engine.Step(520);

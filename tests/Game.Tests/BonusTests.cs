@@ -9,14 +9,6 @@ namespace Game.Tests
     // J22 bonuses and dispensers.
     public class BonusTests : GameTest
     {
-        /// <summary>Starts the Training mission (mission 3: still targets, nothing shoots back).</summary>
-        static GameObject StartTraining()
-        {
-            PlayerPrefs.SetInt("m0", 1);
-            StartMission(3);
-            return PlayerSpawner.myActivePlayer;
-        }
-
         static WeaponSlot Slot(GameObject player, WeaponManager.WeaponType type)
         {
             return Array.Find(player.GetComponents<WeaponSlot>(), s => s.weaponType == type);

@@ -97,6 +97,14 @@ namespace Game.Tests
             Engine.Step(10);
         }
 
+        /// <summary>Starts the Training mission (mission 3: still targets, nothing shoots back).</summary>
+        protected static GameObject StartTraining()
+        {
+            PlayerPrefs.SetInt("m0", 1);
+            StartMission(3);
+            return PlayerSpawner.myActivePlayer;
+        }
+
         /// <summary>The wave's enemies: AI characters of the -777 team.</summary>
         protected static List<SearchableCharacter> Enemies()
         {
