@@ -50,11 +50,16 @@ namespace Game.Tests
 
             List<SearchableCharacter> enemies = Enemies();
             Assert.Single(enemies);
-            // Its BonusSpawner lifts it 1 m as it is enabled.
-            Assert.Contains(enemies[0].scTransform.position - Vector3.up, respawns);
+            // Its BonusSpawner lifts it 1 m as it is enabled; its NavMeshAgent keeps it on the ground.
+            Engine.Step();
+            Transform enemy = enemies[0].scTransform;
+            Assert.Contains(enemy.position, respawns);
+            Vector3 spawnedAt = enemy.position;
             Assert.True(enemies[0].GetComponent<Ai>().enabled);
             // Mission 0 starts with 3 enemies at a time.
             Engine.Step(100);
+            Assert.Equal(0f, enemy.position.y, 3);
+            Assert.True(Vector3.Distance(spawnedAt, enemy.position) > 1f);
             Assert.Equal(3, Enemies().Count);
             Engine.Step();
             Assert.Equal(3, Object.FindObjectOfType<Radar>().GetComponentsInChildren<RadarArrow>().Length);

@@ -236,6 +236,32 @@ namespace Game.Tests
             AssertNoErrors();
         }
 
+        [Fact]
+        public void BesideABonusCrateThePlayerFiresOnlyOnceHisGunFacesAwayFromIt()
+        {
+            PlayerPrefs.SetInt("enableAutoFire", 0);
+            PlayerPrefs.SetInt("enableAutoAim", 0);
+            HostRoom(2, 4); // Deathmatch
+            Engine.Step(300);
+            Transform crate = Team(-999)[0].scTransform;
+            Transform player = PlayerSpawner.myActivePlayer.transform;
+            Transform gun = player.GetComponent<ComponentFinder>().WeaponPlatformVertical();
+            WeaponSlot primary = System.Array.Find(player.GetComponents<WeaponSlot>(), s => s.weaponType == WeaponManager.WeaponType.Primary);
+            float clip = primary.ammoInClip;
+
+            // The gun's muzzle pushed into the crate (raised a metre by its BonusSpawner): no shot.
+            player.position = crate.position + Vector3.down - gun.forward * 1.2f - gun.right * 0.3f;
+            Engine.Step(2);
+            HoldFire(20);
+            Assert.Equal(clip, primary.ammoInClip);
+
+            // Turned away from it, standing where he was, he fires.
+            DragLookPad(new Vector2(800f, 0f));
+            HoldFire(20);
+            Assert.True(primary.ammoInClip < clip);
+            AssertNoErrors();
+        }
+
         /// <summary>The director's wave number, as its inspector shows it.</summary>
         static int Wave(Director director)
         {

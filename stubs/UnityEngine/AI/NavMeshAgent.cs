@@ -47,8 +47,9 @@ namespace UnityEngine.AI
         private void Update()
         {
             Vector3 position = transform.position;
+            // A transform moved by code keeps the agent on its surface, as Unity keeps it on the NavMesh.
             if (position != m_LastPlaced)
-                m_SurfacePosition = position - Vector3.up * m_BaseOffset;
+                m_SurfacePosition = new Vector3(position.x, m_SurfacePosition.y, position.z);
             if (m_HasPath && !m_IsStopped)
             {
                 Vector3 toTarget = m_Destination - m_SurfacePosition;
