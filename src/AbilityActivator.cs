@@ -227,6 +227,7 @@ public class AbilityActivator : MonoBehaviour {
     {
         // With nothing saved, both values read 0, so ammo becomes 0 and no cooldown is resumed.
         ammo = PlayerPrefs.GetInt("WeapSpecAmmo" + (int)actionType);
+        UpdateButtonText();
         cooldownTimePassed = PlayerPrefs.GetFloat("WeapSpecCD" + (int)actionType);
 
         // A saved partial cooldown resumes from where it stopped.
@@ -382,6 +383,7 @@ public class AbilityActivator : MonoBehaviour {
     protected virtual void FindComponents()
     {
         ammo = startAmmo;
+        UpdateButtonText();
 
         playerController = GetComponentInParent<PlayerController>();
         if (playerController != null)

@@ -92,6 +92,10 @@ namespace Game.Tests
             StartMission();
             AbilityActivator grenade = Abilities().abilityGranade;
             WeaponSpecialButtonHelper button = Find<WeaponSpecialButtonHelper>("GrenadeButton");
+            // The buttons show the charges held from the start: 3 grenades, 2 drones, 1 vehicle.
+            Assert.Equal("3", button.myText.text);
+            Assert.Equal("2", Find<WeaponSpecialButtonHelper>("DroneButton").myText.text);
+            Assert.Equal("1", Find<WeaponSpecialButtonHelper>("ClassAbilityButton").myText.text);
             Assert.True(grenade.ReadyToFire);
 
             Press("GrenadeButton");

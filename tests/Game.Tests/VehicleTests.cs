@@ -88,9 +88,9 @@ namespace Game.Tests
             Assert.Equal(health, trooper.GetComponent<CharacterStats>().currentHealth);
             // The rifle's reserve is what was kept, beside a full clip.
             Assert.Equal("30/" + (ammo - 30f), Find<Text>("AmmoText").text);
+            // The grenade button is back and shows the charges kept.
             Assert.True(Find<WeaponSpecialButtonHelper>("GrenadeButton").isActiveAndEnabled);
-            trooper.GetComponent<AbilitiesManager>().SaveData();
-            Assert.Equal(2, PlayerPrefs.GetInt("WeapSpecAmmo3"));
+            Assert.Equal("2", Find<WeaponSpecialButtonHelper>("GrenadeButton").myText.text);
             AssertNoErrors();
         }
 
