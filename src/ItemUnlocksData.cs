@@ -1249,9 +1249,6 @@ public class ItemUnlocksData : MonoBehaviour
         tempDataList.Add(new AbilityDataModel(1, 0));
         tempDataList.Add(new AbilityDataModel(2, 0));
         tempDataList.Add(new AbilityDataModel(3, 0));
-        tempDataList.Add(new AbilityDataModel(4, 0));
-        tempDataList.Add(new AbilityDataModel(5, 0));
-        tempDataList.Add(new AbilityDataModel(6, 0));
 
         List<int> tempList = new List<int>();
 

@@ -220,28 +220,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheFrostTheDamagingAndTheEnergyFieldAreBoughtInTheArmoryAndRaisedInTheMatch()
-        {
-            System.Type[] kinds = { typeof(FrozenField), typeof(DamagingForceField), typeof(ForceFieldNetworked) };
-            for (int i = 0; i < kinds.Length; i++)
-            {
-                // Special abilities 4, 5 and 6.
-                BuyInArmory("AbilityTypeButton", "Ability" + (4 + i) + "Button", "BuyButton");
-                StartMission();
-                GameObject field = Abilities().AbilitySpecial.graphicsEffect;
-                Assert.NotNull(field.GetComponent(kinds[i]));
-
-                ChargeSpecial();
-                Press("UltimateButton");
-                Engine.Step(30);
-                Assert.True(field.activeSelf);
-                Engine.Step(260);
-                Assert.False(field.activeSelf);
-                AssertNoErrors();
-            }
-        }
-
-        [Fact]
         public void OrbitalSupportIsReadyAfterAMinuteAndItsStrikeHitsEnemiesWhereThePlayerAimsForACrystal()
         {
             // The player holds fire: the hits are the strike's.
