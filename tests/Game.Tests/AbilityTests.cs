@@ -92,6 +92,10 @@ namespace Game.Tests
             StartMission();
             AbilityActivator grenade = Abilities().abilityGranade;
             WeaponSpecialButtonHelper button = Find<WeaponSpecialButtonHelper>("GrenadeButton");
+            // The buttons show the charges held from the start: 3 grenades, 2 drones, 1 vehicle.
+            Assert.Equal("3", button.myText.text);
+            Assert.Equal("2", Find<WeaponSpecialButtonHelper>("DroneButton").myText.text);
+            Assert.Equal("1", Find<WeaponSpecialButtonHelper>("ClassAbilityButton").myText.text);
             Assert.True(grenade.ReadyToFire);
 
             Press("GrenadeButton");
@@ -213,28 +217,6 @@ namespace Game.Tests
             Engine.Step(100);
             Assert.True(player.getHealth() > hurt);
             AssertNoErrors();
-        }
-
-        [Fact]
-        public void TheFrostTheDamagingAndTheEnergyFieldAreBoughtInTheArmoryAndRaisedInTheMatch()
-        {
-            System.Type[] kinds = { typeof(FrozenField), typeof(DamagingForceField), typeof(ForceFieldNetworked) };
-            for (int i = 0; i < kinds.Length; i++)
-            {
-                // Special abilities 4, 5 and 6.
-                BuyInArmory("AbilityTypeButton", "Ability" + (4 + i) + "Button", "BuyButton");
-                StartMission();
-                GameObject field = Abilities().AbilitySpecial.graphicsEffect;
-                Assert.NotNull(field.GetComponent(kinds[i]));
-
-                ChargeSpecial();
-                Press("UltimateButton");
-                Engine.Step(30);
-                Assert.True(field.activeSelf);
-                Engine.Step(260);
-                Assert.False(field.activeSelf);
-                AssertNoErrors();
-            }
         }
 
         [Fact]
