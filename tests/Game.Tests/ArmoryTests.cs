@@ -30,9 +30,9 @@ namespace Game.Tests
         }
 
         /// <summary>The weapon in the armory preview character's hands.</summary>
-        static Shooter PreviewWeapon()
+        static Shooter PreviewWeapon(int model = 0)
         {
-            return Assert.Single(Find<WeaponManager>("CharacterModel0").ActiveShooters);
+            return Assert.Single(Find<WeaponManager>("CharacterModel" + model).ActiveShooters);
         }
 
         static string Info(string row)
@@ -70,6 +70,26 @@ namespace Game.Tests
             // The preview character holds it.
             Assert.Equal(11, PreviewWeapon().weaponId);
             Assert.True(PreviewWeapon().gameObject.activeInHierarchy);
+            AssertNoErrors();
+        }
+
+        [Fact]
+        public void TheSecondCharacterBoughtHoldsTheEquippedPrimaryAndKeepsItWhenTheCharacterChanges()
+        {
+            // The Heavy Trooper: 1500 crystals, level 5.
+            BootToMenu();
+            CurrencyExpManager.ChangeCurrencyCount(1500);
+            CurrencyExpManager.ChangeExperienceCount(100000);
+            Press("ArmoryButton", 20);
+            foreach (string button in new[] { "CharacterTypeButton", "Character1Button", "BuyButton", "BackButton" })
+                Press(button, 1);
+            Assert.Equal(10, PreviewWeapon(1).weaponId);
+            Assert.True(PreviewWeapon(1).gameObject.activeInHierarchy);
+
+            foreach (string button in new[] { "CharacterTypeButton", "Character0Button", "BackButton", "CharacterTypeButton", "Character1Button", "BackButton" })
+                Press(button, 1);
+            Assert.Equal(10, PreviewWeapon(1).weaponId);
+            Assert.True(PreviewWeapon(1).gameObject.activeInHierarchy);
             AssertNoErrors();
         }
 
