@@ -147,11 +147,13 @@ namespace Game.Tests
             Assert.Equal(1, rifle.ba);
             Assert.Equal(2, rifle.bad[1]);
             Assert.True(GameObject.Find("ModActivatedText").activeSelf);
+            Assert.True(PreviewWeapon().transform.Find("Compensator").gameObject.activeSelf);
 
             // Swiping onto an owned mod installs it at once.
             Press("SwipeRightButton", 1);
             Assert.Equal(0, ItemUnlocksData.GetWeaponData(10).ba);
             Assert.True(GameObject.Find("ModActivatedText").activeSelf);
+            Assert.False(PreviewWeapon().transform.Find("Compensator").gameObject.activeSelf);
 
             // A bought material shows on the preview character's weapon.
             Press("WeaponMaterialTab", 1);
@@ -159,6 +161,20 @@ namespace Game.Tests
             Press("PurchaseButton", 1);
             Assert.Equal(1, ItemUnlocksData.GetWeaponData(10).mt);
             Assert.Equal("WeaponMaterial_Desert", PreviewWeapon().GetComponent<WeaponCustomizer>().body.GetComponent<Renderer>().sharedMaterial.name);
+            AssertNoErrors();
+        }
+
+        [Fact]
+        public void ABoughtCompensatorAndRedDotSightShowOnTheMatchWeaponAndAddTheirBonuses()
+        {
+            BuyInArmory("PrimaryTypeButton", "CustomizeButton", "SwipeRightButton", "PurchaseButton", "TargetingTab", "SwipeRightButton", "PurchaseButton");
+            StartMission();
+            Shooter rifle = PlayerSpawner.myActivePlayer.GetComponent<WeaponManager>().ActiveShooter;
+            Assert.True(rifle.transform.Find("Compensator").gameObject.activeSelf);
+            Assert.True(rifle.transform.Find("RedDotSight").gameObject.activeSelf);
+            // +20% and +10% on the rifle's damage of 30; the compensator takes 20% off its recoil.
+            Assert.Equal(39f, rifle.damage, 3);
+            Assert.True(rifle.recoilValues == new Vector2(0.48f, 0.32f));
             AssertNoErrors();
         }
 
