@@ -31,8 +31,17 @@ public static class Scenes
 		"game_level5", "game_level6", "game_level7", "game_level8", "game_level9"
 	};
 
+	/// <summary>The layers of the gun's muzzle check (CollisionChecker) and of the bonus pickups.</summary>
+	public const int MuzzleCheckLayer = 15;
+	public const int BonusLayer = 16;
+
+	/// <summary>
+	/// Registers the scenes and sets the layer collision matrix: a bonus flying to the player never
+	/// touches his muzzle check.
+	/// </summary>
 	public static void RegisterAll()
 	{
+		Physics.IgnoreLayerCollision(MuzzleCheckLayer, BonusLayer);
 		Engine.RegisterScene(StartScene, BuildStartScene);
 		Engine.RegisterScene(Menu, BuildMenu);
 		Engine.RegisterScene(GDPR, BuildGDPR);

@@ -262,6 +262,30 @@ namespace Game.Tests
             AssertNoErrors();
         }
 
+        [Fact]
+        public void AfterPickingUpWhatABrokenCrateDropsThePlayerFiresAtTheNextCrate()
+        {
+            PlayerPrefs.SetInt("enableAutoFire", 0);
+            PlayerPrefs.SetInt("enableAutoAim", 0);
+            HostRoom(2, 4); // Deathmatch
+            Engine.Step(300);
+            List<SearchableCharacter> crates = Team(-999);
+            Transform player = PlayerSpawner.myActivePlayer.transform;
+            WeaponSlot primary = System.Array.Find(player.GetComponents<WeaponSlot>(), s => s.weaponType == WeaponManager.WeaponType.Primary);
+
+            // He stands where the first crate was and its bonuses fly to him through his gun's muzzle.
+            player.position = crates[0].scTransform.position + Vector3.down;
+            Kill(crates[0].csCharacterStats, 100);
+            Assert.Empty(Object.FindObjectsOfType<Bonus>());
+
+            // Then, 8 m from the second crate and facing it, he fires.
+            player.position = crates[1].scTransform.position + Vector3.down - player.GetComponent<ComponentFinder>().WeaponPlatformVertical().forward * 8f;
+            float clip = primary.ammoInClip;
+            HoldFire(20);
+            Assert.True(primary.ammoInClip < clip);
+            AssertNoErrors();
+        }
+
         /// <summary>The director's wave number, as its inspector shows it.</summary>
         static int Wave(Director director)
         {

@@ -21,6 +21,10 @@ namespace UnityEngine
         // Pairs touching after the last step, keyed by their two collider ids.
         private static Dictionary<long, Contact> s_Contacts = new Dictionary<long, Contact>();
 
+        // The project's layer collision matrix: bit b of s_IgnoredLayers[a] set means layers a and b
+        // never touch. A project setting, so a reset keeps it.
+        private static readonly int[] s_IgnoredLayers = new int[32];
+
         static Physics()
         {
             Engine.OnReset += Clear;
@@ -34,6 +38,12 @@ namespace UnityEngine
         }
 
         public static Vector3 gravity { get { return s_Gravity; } }
+
+        public static void IgnoreLayerCollision(int layer1, int layer2)
+        {
+            s_IgnoredLayers[layer1] |= 1 << layer2;
+            s_IgnoredLayers[layer2] |= 1 << layer1;
+        }
 
         internal static int NextId() { return System.Threading.Interlocked.Increment(ref s_NextId); }
 
@@ -154,6 +164,8 @@ namespace UnityEngine
                 {
                     Collider a = live[i], b = live[j];
                     if (owners[i] != null && owners[i] == owners[j])
+                        continue;
+                    if ((s_IgnoredLayers[a.gameObject.layer] & (1 << b.gameObject.layer)) != 0)
                         continue;
                     if (!AabbOverlap(mins[i], maxs[i], mins[j], maxs[j]) || !a.Touches(b) || SameBranch(a.transform, b.transform))
                         continue;
