@@ -31,17 +31,20 @@ public static class Scenes
 		"game_level5", "game_level6", "game_level7", "game_level8", "game_level9"
 	};
 
-	/// <summary>The layers of the gun's muzzle check (CollisionChecker) and of the bonus pickups.</summary>
+	/// <summary>The layers of the gun's muzzle check (CollisionChecker), of the bonus pickups and of the
+	/// vehicles' enter spheres (ControlChangeSphere).</summary>
 	public const int MuzzleCheckLayer = 15;
 	public const int BonusLayer = 16;
+	public const int VehicleSphereLayer = 17;
 
 	/// <summary>
-	/// Registers the scenes and sets the layer collision matrix: a bonus flying to the player never
-	/// touches his muzzle check.
+	/// Registers the scenes and sets the layer collision matrix: neither a bonus flying to the player
+	/// nor a vehicle's enter sphere touches his muzzle check.
 	/// </summary>
 	public static void RegisterAll()
 	{
 		Physics.IgnoreLayerCollision(MuzzleCheckLayer, BonusLayer);
+		Physics.IgnoreLayerCollision(MuzzleCheckLayer, VehicleSphereLayer);
 		Engine.RegisterScene(StartScene, BuildStartScene);
 		Engine.RegisterScene(Menu, BuildMenu);
 		Engine.RegisterScene(GDPR, BuildGDPR);

@@ -171,21 +171,12 @@ namespace Game.Tests
             Assert.InRange(Vector3.Distance(drone.position, player.transform.position), 2f, 2.5f);
 
             // The first enemy to come near stops at its firing distance and shoots him.
-            SearchableCharacter enemy = null;
-            for (int i = 0; i < 1500 && enemy == null; i++)
-            {
-                Engine.Step();
-                enemy = Enemies().Find(e => Vector3.Distance(e.scTransform.position, player.transform.position) < 10f);
-            }
-            Engine.Step(100);
+            SearchableCharacter enemy = FirstEnemyNear(player);
             Assert.InRange(Vector3.Distance(enemy.scTransform.position, player.transform.position), 5f, 10f);
             Assert.True(stats.currentHealth < stats.maxHealth);
 
-            // Turned to it (5.33 px of the look pad a degree), he brings it down.
-            Transform aim = player.GetComponent<ComponentFinder>().WeaponPlatformHorizontal();
-            Vector3 toEnemy = enemy.scTransform.position - aim.position;
-            toEnemy.y = 0f;
-            DragLookPad(new Vector2(Vector3.Angle(aim.forward, toEnemy) * System.Math.Sign(Vector3.Cross(aim.forward, toEnemy).y) * 16f / 3f, 0f));
+            // Turned to it, he brings it down.
+            TurnToward(player.GetComponent<ComponentFinder>().WeaponPlatformHorizontal(), enemy.scTransform.position);
             CharacterStats enemyStats = enemy.csCharacterStats;
             HoldFire(150);
             Assert.True(enemyStats.currentHealth <= 0f);

@@ -123,6 +123,27 @@ namespace Game.Tests
             return enemy.csCharacterStats;
         }
 
+        /// <summary>The first enemy under AI to come within 10 m of the player, 100 frames after it does.</summary>
+        protected static SearchableCharacter FirstEnemyNear(GameObject player)
+        {
+            SearchableCharacter enemy = null;
+            for (int i = 0; i < 1500 && enemy == null; i++)
+            {
+                Engine.Step();
+                enemy = Enemies().Find(e => Vector3.Distance(e.scTransform.position, player.transform.position) < 10f);
+            }
+            Engine.Step(100);
+            return enemy;
+        }
+
+        /// <summary>Turns the aim toward the position with the look pad (5.33 px a degree of yaw).</summary>
+        protected static void TurnToward(Transform aim, Vector3 position)
+        {
+            Vector3 to = position - aim.position;
+            to.y = 0f;
+            DragLookPad(new Vector2(Vector3.Angle(aim.forward, to) * Math.Sign(Vector3.Cross(aim.forward, to).y) * 16f / 3f, 0f));
+        }
+
         /// <summary>The player kills the character with one hit; then the frames run.</summary>
         protected static void Kill(CharacterStats target, int frames = 0)
         {

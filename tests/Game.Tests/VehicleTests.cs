@@ -117,6 +117,39 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void WithTheVehicleByHimTheTrooperFiresTheEnemiesStopToShootAndDrivenItsGunHurtsThem()
+        {
+            PlayerPrefs.SetInt("enableAutoFire", 0);
+            GameObject vehicle = CallVehicle();
+            GameObject player = PlayerSpawner.myActivePlayer;
+            // The vehicle comes to stand by him: the enter button shows, and his gun still fires.
+            for (int i = 0; i < 400 && !EnterButton().activeSelf; i++)
+                Engine.Step();
+            Assert.True(EnterButton().activeSelf);
+            string ammo = Find<Text>("AmmoText").text;
+            HoldFire(10);
+            Assert.NotEqual(ammo, Find<Text>("AmmoText").text);
+
+            // The first enemy to come near stops at its firing distance and shoots.
+            CharacterStats stats = player.GetComponent<CharacterStats>();
+            CharacterStats vehicleStats = vehicle.GetComponent<CharacterStats>();
+            SearchableCharacter enemy = FirstEnemyNear(player);
+            Assert.InRange(Vector3.Distance(enemy.scTransform.position, player.transform.position), 5f, 10f);
+            Assert.True(stats.currentHealth < stats.maxHealth || vehicleStats.currentHealth < vehicleStats.maxHealth);
+
+            // Driven, the vehicle's gun turned to it (a second drag mends the first one's overshoot) hurts it.
+            Enter();
+            Transform aim = vehicle.GetComponent<ComponentFinder>().WeaponPlatformHorizontal();
+            TurnToward(aim, enemy.scTransform.position);
+            TurnToward(aim, enemy.scTransform.position);
+            CharacterStats enemyStats = enemy.csCharacterStats;
+            float health = enemyStats.currentHealth;
+            HoldFire(50);
+            Assert.True(enemyStats.currentHealth < health);
+            AssertNoErrors();
+        }
+
+        [Fact]
         public void OnlyTheLocalPlayersActiveCharacterInTheSphereShowsTheButton()
         {
             GameObject vehicle = CallVehicle();
