@@ -80,7 +80,6 @@ public class BulletSlowNetworked : Bullet {
             // The danger halo is shown only to players on a different team from the thrower.
             dangerHalo.SetActive(teamId != PlayerSpawner.TeamId);
         }
-		StartCoroutine(BulletLifetime());
 
 		// Only the owning client sets the launch velocity and sends it to the others; remote
 		// copies receive it through CompensateBulletLag.
@@ -108,8 +107,8 @@ public class BulletSlowNetworked : Bullet {
     {
         if (subBulletPrefab != null)
         {
-            subBulletPrefab.Spawn(_explosionPos, _explosionRot);
-            subBulletPrefab.GetComponent<Bullet>().SetBullet(playerId, teamId, 0, 0, -1);
+            var subBullet = subBulletPrefab.Spawn(_explosionPos, _explosionRot);
+            subBullet.GetComponent<Bullet>().SetBullet(playerId, teamId, 0, 0, -1);
 
         }
 		else if (networkedPrefab != null)
@@ -342,8 +341,8 @@ public class BulletSlowNetworked : Bullet {
         float velocityDelta = 1 - (fixedDeltaTime * rb.drag);
 
         // Number of whole physics steps lost to lag; e.g. 0.1 s / 0.02 s = 5, and any remainder is
-        // dropped.
-        int simulationCycles = (int)(_lagTime / fixedDeltaTime);
+        // dropped. At least one, so a lag under one step still yields the last step's velocity.
+        int simulationCycles = Mathf.Max(1, (int)(_lagTime / fixedDeltaTime));
 
         // Acceleration is scaled by dt squared and velocity by dt so both are displacements per
         // step and can simply be summed.

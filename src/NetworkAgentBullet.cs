@@ -25,6 +25,7 @@ public class NetworkAgentBullet : Photon.PunBehaviour, IPunObservable
         {
             playerId = _playerId;
             teamId = _teamId;
+            damage = _damage;
 
             photonView.RPC("SetBulletRPC", PhotonTargets.Others, _playerId, _teamId, _damage, _startVelocityV3, PhotonNetwork.time);
         }

@@ -96,6 +96,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnotherPlayersGrenadeFliesOnThisClientAsItsOwnerThrewIt()
+        {
+            PhotonRemoteClient bot = StartOnlineMatch();
+            // Bot throws forward at 10 m/s; its launch reaches this client within the same physics step.
+            int grenade = bot.Instantiate("Grenade0", new Vector3(0f, 2f, 0f), Quaternion.identity);
+            bot.Rpc(grenade, "SetBulletRPC", PhotonTargets.Others, bot.player.ID, 0, 0f, new Vector3(0f, 0f, 10f), PhotonNetwork.time);
+            Engine.Step(10);
+            Transform copy = Object.FindObjectOfType<BulletSlowNetworked>().transform;
+            Assert.InRange(copy.position.z, 1.5f, 2.5f);
+            AssertNoErrors();
+        }
+
+        [Fact]
         public void ANewPlayerIsNamedPlayerWithItsNumberInTheMatchAndNamesItsRoomInTheList()
         {
             BootToMenu();
