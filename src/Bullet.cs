@@ -67,6 +67,9 @@ public class Bullet : MonoBehaviour
 
     private int lastTeamId;
 
+    // The prefab shootDistance, taken at the first SetBullet, since a positive distance overwrites it.
+    private float prefabShootDistance = -1;
+
     public static event CameraShake OnCameraShake;
 
     [Space(10)]
@@ -138,6 +141,9 @@ public class Bullet : MonoBehaviour
         PlayerId = newPlayerId;
         TeamId = newTeamId;
 
+        if (prefabShootDistance < 0)
+            prefabShootDistance = shootDistance;
+
         if (newDistance > 0)
         {
             effectiveDistance = newDistance;
@@ -145,6 +151,7 @@ public class Bullet : MonoBehaviour
         }
         else
         {
+            shootDistance = prefabShootDistance;
             effectiveDistance = shootDistance;
         }
 
@@ -271,6 +278,11 @@ public class Bullet : MonoBehaviour
         hittedActorIds.Clear();
         directHit = false;
         
+        // Zero is read as "no position given", so a blast placed exactly at the world origin moves
+        // to the bullet.
+        if (_explosionPos == Vector3.zero)
+            _explosionPos = myTransform.position;
+
         if (_directHitCol != null)
         {
             damageReciever = _directHitCol.GetComponent<DamageReciever>();
@@ -294,11 +306,6 @@ public class Bullet : MonoBehaviour
             if (directHit)
                 SetDamage(_directHitCol, myTransform.position, _explosionPos, 1, false, false, true);
         }
-
-        // Zero is read as "no position given", so a blast placed exactly at the world origin moves
-        // to the bullet.
-        if (_explosionPos == Vector3.zero)
-            _explosionPos = myTransform.position;
 
         if (hitEffectPrefab != null)
             hitEffectPrefab.Spawn(_explosionPos, _explosionRot);

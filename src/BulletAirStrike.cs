@@ -42,7 +42,11 @@ public class BulletAirStrike : Bullet {
         timeBetweenHits = 0;
 
         if(setDamageAtStart)
+        {
+            // Waits a frame so the spawner's SetBullet has set damage, team and layer mask.
+            yield return null;
             Explode(null, myTransform.position, Quaternion.identity, false);
+        }
 
         while (lifetime < maxLifeTime)
         {

@@ -39,8 +39,10 @@ public class BulletRailgun : Bullet
 	{	
 		yield return null;
 
-		// Pierces everything along 50 units; RaycastAll returns hits in no guaranteed order.
+		// Pierces everything along 50 units; RaycastAll returns hits in no guaranteed order, so
+		// they are sorted nearest first.
 		hits = Physics.RaycastAll (myTransform.position, myTransform.forward, 50f, layerMask);
+		System.Array.Sort (hits, (a, b) => a.distance.CompareTo (b.distance));
 		rcHit = new RaycastHit ();
 		int i = 0;
 

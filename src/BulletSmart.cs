@@ -83,6 +83,9 @@ public class BulletSmart : BulletSlow
         // A lockAngle of zero or less uses a plain nearest search with no view-cone or
         // line-of-sight check.
         LockOnTarget = (lockAngle <= 0) ? FindNewTarget() : FindNewTargetAdvanced();
+        // The first lead is measured from where the target stands now, not from a stale position.
+        if (LockOnTarget != null)
+            oneFrameAgo = LockOnTarget.position;
     }
 
 

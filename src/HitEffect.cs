@@ -57,8 +57,9 @@ public class HitEffect : MonoBehaviour
 
         if (psTurnOnWithDelay != null)
         {
-            // Reset on every enable so a reused instance stays hidden until its delay has passed.
-            psTurnOnWithDelay.SetActive(false);
+            // Reset on every enable so a reused instance stays hidden until its delay has passed;
+            // without a delay to wait for (Shoot turns it on only after one), it shows at once.
+            psTurnOnWithDelay.SetActive(delayTime <= 0f || maxLifeTime <= 0f);
         }
     }
 
