@@ -293,7 +293,7 @@ public class GameManager : UIManager
             {
                 ChangeMode(UIScreen.UIScreenType.GamePauseUI);
             }
-            else
+            else if (activeUiScreen.screenType != UIScreen.UIScreenType.GameOverUI && activeUiScreen.screenType != UIScreen.UIScreenType.GameRespawnUI)
             {
                 ChangeMode(UIScreen.UIScreenType.GameMainUI);
             }

@@ -86,11 +86,18 @@ namespace Game.Tests
             // Survive gives two lives offline.
             KillPlayer();
             Assert.Equal(UIScreen.UIScreenType.GameRespawnUI, ActiveScreen());
+            // The back key leaves the respawn and game-over screens up.
+            Input.SimulateKeyDown(KeyCode.Escape);
+            Engine.Step(20);
+            Assert.Equal(UIScreen.UIScreenType.GameRespawnUI, ActiveScreen());
             Press("RespawnButton", 20);
             Assert.Equal(UIScreen.UIScreenType.GameMainUI, ActiveScreen());
             KillPlayer();
 
             Assert.True(gameManager.GameIsOver);
+            Assert.Equal(UIScreen.UIScreenType.GameOverUI, ActiveScreen());
+            Input.SimulateKeyDown(KeyCode.Escape);
+            Engine.Step(20);
             Assert.Equal(UIScreen.UIScreenType.GameOverUI, ActiveScreen());
             AssertNoErrors();
         }
