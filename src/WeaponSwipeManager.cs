@@ -64,10 +64,14 @@ public class WeaponSwipeManager : MonoBehaviour, IPointerDownHandler, IPointerUp
 	public void OnPointerUp(PointerEventData data)
 	{
 		// pointerId is used as an index into Input.touches, so it is read only when that many
-		// touches exist. Otherwise the last stored delta decides.
+		// touches exist. Otherwise (a mouse) the release position from the event decides.
 		if (Input.touchCount >= m_Id+1 && m_Id != -1)
 		{
 			pointerDelta = new Vector2(Input.touches[m_Id].position.x - m_Center.x, Input.touches[m_Id].position.y - m_Center.y);
+		}
+		else
+		{
+			pointerDelta = data.position - m_Center;
 		}
 		
 		m_Id = -1; 
@@ -191,6 +195,13 @@ public class WeaponSwipeManager : MonoBehaviour, IPointerDownHandler, IPointerUp
 			currentFlashTime += Time.deltaTime;
 			yield return null;
 		}
+		errorImage.gameObject.SetActive(false);
+		errorCorRunning = false;
+	}
+
+	void OnDisable()
+	{
+		// A flash stopped by the disable ends here, so the next error can flash again.
 		errorImage.gameObject.SetActive(false);
 		errorCorRunning = false;
 	}

@@ -121,6 +121,13 @@ namespace Game.Tests
             panel.OnPointerUp(Pointer(press + new Vector2(200f, 0f)));
             Engine.Step(30);
             Assert.NotEqual(primary, weaponManager.ActiveWeaponNum);
+
+            // With a mouse no finger is in touches: released 200 px to the left swaps back.
+            panel.OnPointerDown(Pointer(press));
+            Engine.Step();
+            panel.OnPointerUp(Pointer(press - new Vector2(200f, 0f)));
+            Engine.Step(30);
+            Assert.Equal(primary, weaponManager.ActiveWeaponNum);
             AssertNoErrors();
         }
 
