@@ -43,6 +43,7 @@ public class DynamicCrosshair : MonoBehaviour {
         crossHair = GetComponent<RectTransform>();
         // The authored size is the base that every multiplier scales.
         initialSize = crossHair.sizeDelta;
+        currentSize = targetSize = initialSize;
         aimIndicatorImage = aimIndicator.GetComponent<Image>();
         aimIndicatorImage.enabled = false;
         errorImage.enabled = false;
@@ -162,6 +163,9 @@ public class DynamicCrosshair : MonoBehaviour {
         {
             StopAllCoroutines();
         }
+        // The stopped eases no longer run, so the next change starts them again.
+        visCorRunning = false;
+        visCorTempRunning = false;
     }
 
 }

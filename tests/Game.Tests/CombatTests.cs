@@ -101,8 +101,12 @@ namespace Game.Tests
             StartMission();
             WeaponManager weaponManager = PlayerSpawner.myActivePlayer.GetComponent<WeaponManager>();
             WeaponSwipeManager panel = Find<WeaponSwipeManager>("WeaponPanel");
+            // The crosshair shows at its full size from the start, and the shots widen it.
+            RectTransform crosshair = Find<RectTransform>("Crosshair");
+            Assert.Equal(new Vector2(100f, 100f), crosshair.sizeDelta);
             HoldFire(20);
             Assert.True(Slot(WeaponManager.WeaponType.Primary).ammoInClip < 30);
+            Assert.True(crosshair.sizeDelta.x > 100f);
 
             // Without a touch screen the press is at the mouse; the finger lifts where it went down.
             Vector2 press = Input.mousePosition;
