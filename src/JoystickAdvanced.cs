@@ -66,6 +66,13 @@ public class JoystickAdvanced : MonoBehaviour, IPointerDownHandler, IPointerUpHa
     void OnEnable()
     {
         CreateVirtualAxes();
+        // A re-enable after Start listens to the setting again and shows the joystick as it asks,
+        // undoing OnDisable.
+        if (joystickBorderGo != null)
+        {
+            SettingsManager.OnStaticJoystickSettingsChange += SetStaticJoystick;
+            SetStaticJoystick(SettingsManager.enableStaticJoystick);
+        }
     }
     public void SetStaticJoystick(bool _static)
     {
@@ -214,6 +221,9 @@ public class JoystickAdvanced : MonoBehaviour, IPointerDownHandler, IPointerUpHa
         joystickImage.enabled = false;
         joystickBorderGo.SetActive(false);
         correctJoystickStart = false;
+        // A drag cut short by the disable ends here, so no movement input stays.
+        UpdateVirtualAxes(Vector2.zero);
+        touched = false;
 
         if (!staticJoystick)
         {
