@@ -188,6 +188,8 @@ public class HealthSliderHover : HealthSlider
         }
         else
         {
+            // A bar that DisableHealthSlider hid shows again now that it is permanent.
+            myTransform.gameObject.SetActive(true);
             if (!showCorRunning)
             {
                 showCor = StartCoroutine(Show());
@@ -201,6 +203,12 @@ public class HealthSliderHover : HealthSlider
         if (!followCorRunning && initialized)
         {
             followOwnerCor = StartCoroutine(FollowOwner());
+        }
+
+        // DisableHealthSlider hides the label with the bar, so it shows again with it.
+        if (textTransform != null)
+        {
+            textTransform.gameObject.SetActive(true);
         }
     }
 
@@ -221,8 +229,9 @@ public class HealthSliderHover : HealthSlider
             }
             else
             {               
-                // Already fading: a new hit restores full alpha and restarts the countdown.
-                canvasGroup.alpha = 1f;
+                // Already fading: a new hit restores the full alpha (maxAlpha) and restarts the
+                // countdown.
+                canvasGroup.alpha = maxAlpha;
                 lifeTime = 0f;
             }
         }
@@ -319,6 +328,9 @@ public class HealthSliderHover : HealthSlider
             yield return null;
         }
 
+        // A bar made permanent (maxLifeTime 0) stays shown, its flag raised for FollowOwner.
+        if (maxLifeTime == 0f) { yield break; }
+
         showCorRunning = false;
 
         DisableHealthSlider();
@@ -373,9 +385,11 @@ public class HealthSliderHover : HealthSlider
     {
         base.DisableHealthSlider();
 
-        // This also stops FollowOwner, so its flag is cleared here and OnEnable can restart it.
+        // This also stops FollowOwner and Show, so their flags are cleared here: OnEnable can
+        // restart FollowOwner and the next hit starts Show.
         StopAllCoroutines();
         followCorRunning = false;
+        showCorRunning = false;
 
         myTransform.gameObject.SetActive(false);
 
