@@ -52,7 +52,6 @@ public class CameraPositionController : MonoBehaviour {
         lastAutoZoomVal = _autoZoomValue;
         // Zero means no auto zoom, so the default goes back to the initial position.
         autoZoomed = !(_autoZoomValue == 0);
-        targetPositionOffset = _autoZoomValue;
         if(autoZoomed) {
             targetDefaultPosition = new Vector3(0, 0, _autoZoomValue);
         } else {

@@ -16,7 +16,7 @@ public class DamageVisualiser : MonoBehaviour {
 
     private Vector3 startScale = new Vector3(1, 1, 1); 
 
-    private float scaleCoeff;
+    private float scaleCoeff = 1;
     private float maxScaleCoeff = 1;
 
     private float damageMaxShowTime = 2f;
@@ -60,7 +60,7 @@ public class DamageVisualiser : MonoBehaviour {
         // Square root of coeff: 4 gives a peak text scale of 2, 0.25 gives 0.5.
         maxScaleCoeff = Mathf.Pow(coeff, 0.5F);
 
-        // Uses scaleCoeff from the last fade frame, not this hit's coeff.
+        // Uses scaleCoeff from the last fade frame (1 before the first), not this hit's coeff.
         crossHaairTransform.localScale = startScale * scaleCoeff;
 
         if (visCorRunning){

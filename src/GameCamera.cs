@@ -334,5 +334,6 @@ public class GameCamera : MonoBehaviour
         StopAllCoroutines();
         SubscribeEvents(false);
         deathEffectCorRunning = false;
+        isShaking = false;
     }
 }

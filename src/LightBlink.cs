@@ -21,6 +21,8 @@ public class LightBlink : MonoBehaviour
 	private void OnDisable()
 	{
 		StopAllCoroutines();
+		// The stopped loop never clears its flag, so the restart in OnEnable would exit at once.
+		courWork = false;
 	}
 
 	/// <summary>

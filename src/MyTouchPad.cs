@@ -49,7 +49,10 @@ public class MyTouchPad : MonoBehaviour, IPointerDownHandler, IPointerUpHandler,
 		if (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer)
 			touchSupported = true;
 		
+		// CreateVirtualAxes clears the stored angle, so it is kept across a re-enable.
+		Vector2 keptAxisValue = prevAxisValue;
 		CreateVirtualAxes();
+		prevAxisValue = keptAxisValue;
 
 		touchPadWidth = Screen.width / 2f;
 		touchPadHeight = Screen.height;
