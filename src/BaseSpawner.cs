@@ -151,6 +151,8 @@ public class BaseSpawner: Photon.PunBehaviour, IPunObservable {
     }
 
     private IEnumerator GameTimer() {
+        // A new host goes on from the gameTime the previous host sent.
+        floatTime = gameTime;
         for (;;) {
             // floatTime is local. On the host it feeds gameTime, which is then sent to the other
             // clients.

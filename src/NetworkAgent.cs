@@ -847,8 +847,6 @@ public class NetworkAgent : Photon.PunBehaviour, IPunObservable
                         ScoreManager.ChangeScore(reward);
                         PlayerSpawner.myScoreCounter.AddScore(reward);             
                     }
-                    ScoreManager.ChangeScore(reward);
-                    PlayerSpawner.myScoreCounter.AddScore(reward);
                 }
             }
             else if (PlayerSpawner.MyGameMode == PlayerSpawner.GameMode.CoopAssault)

@@ -175,6 +175,31 @@ namespace Game.Tests
             AssertNoErrors();
         }
 
+        [Fact]
+        public void ABaseTakenOverByANewMasterGoesOnFromTheMatchTimeItWasSent()
+        {
+            ModesTests.HostRoom(0, 4); // Coop Assault
+            PhotonRemoteClient bot = PhotonCloud.JoinRemoteClient(PhotonNetwork.room, "Bot");
+            RunSeconds(10);
+            int baseView = CharacterStats.searhableCharacters.Find(sc => sc.GetComponent<BaseSpawnerEnemy>() != null).GetComponent<PhotonView>().viewID;
+            Object.FindObjectOfType<PlayerSpawner>().GiveAwayLC();
+            Engine.Step(2);
+
+            // Bot's base has run five minutes; the base's state ends with the match time.
+            object[] state = (object[])bot.serialized[baseView].Clone();
+            state[state.Length - 1] = 300;
+            bot.Serialize(baseView, state);
+            Engine.Step(2);
+            bot.Leave();
+            RunSeconds(2);
+
+            PhotonRemoteClient late = PhotonCloud.JoinRemoteClient(PhotonNetwork.room, "Late");
+            Engine.Step(5);
+            Assert.True(PhotonNetwork.isMasterClient);
+            Assert.InRange((int)late.serialized[baseView][state.Length - 1], 301, 303);
+            AssertNoErrors();
+        }
+
         [Theory]
         [InlineData("eu")]
         [InlineData("")]

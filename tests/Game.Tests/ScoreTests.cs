@@ -48,6 +48,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void KillingASurviveEnemyScoresItsRewardOnceAndAnotherPlayersKillScoresNothingHere()
+        {
+            PhotonRemoteClient bot = StartOnlineMatch();
+            Press("RespawnButton");
+            CharacterStats enemy = EnemyAt(Vector3.zero);
+            int reward = enemy.GetRewardScore();
+
+            Kill(enemy, 2);
+            Assert.Equal(new[] { reward, reward, 1 }, new[] { ScoreManager.GetScore(), PlayerSpawner.myScoreCounter.score, PlayerSpawner.myScoreCounter.kills });
+
+            // Bot's shot kills the next one: the points are his, not this client's.
+            enemy = EnemyAt(Vector3.zero);
+            enemy.TakeDamage(Bullet.DamageType.Ballistic, 100000f, 1f, Vector3.zero, Vector3.zero, 0f, 0f, bot.player.ID);
+            Engine.Step(2);
+            Assert.Equal(new[] { reward, reward, 1 }, new[] { ScoreManager.GetScore(), PlayerSpawner.myScoreCounter.score, PlayerSpawner.myScoreCounter.kills });
+            AssertNoErrors();
+        }
+
+        [Fact]
         public void ADeathmatchRunsUntilTheLeaderReachesTheFragLimit()
         {
             PhotonRemoteClient bot = StartOnlineMatch("1", "DirectorPVP");
