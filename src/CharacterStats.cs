@@ -225,9 +225,9 @@ public class CharacterStats : MonoBehaviour
                 float damageCoeff = searchableCharacterType == SearchableCharacter.SearchableCharacterType.Boss ?
                     0.33f : 0.4f;
 
-                // With one player or fewer, SetAlive is not called on this path.
                 SetAlive(1 + (playersOnServer - 1) * damageCoeff);
             }
+            else SetAlive(1f);
         }
         else SetAlive(1f);
         GetHealthSlider();
@@ -701,13 +701,13 @@ public class CharacterStats : MonoBehaviour
     }
 
     /// <summary>
-    /// Scales both max values by coeff, rounding up. For example, 150 * 1.8 gives 270. Note that
-    /// maxHealth compounds if this is called again.
+    /// Scales both max values by coeff from the base max health, rounding up. For example, 150 * 1.8
+    /// gives 270, also when this is called again.
     /// </summary>
     public void SetAlive(float coeff)
     {
 		correctedMaxHealth = (int) Mathf.Ceil(initialMaxHealth * coeff);
-		maxHealth = (int)Mathf.Ceil(maxHealth * coeff);
+		maxHealth = correctedMaxHealth;
 		currentHealth = maxHealth;
 
         if (networkAgent != null)

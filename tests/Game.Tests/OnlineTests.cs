@@ -149,6 +149,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnEnemySetUpAgainByTheNewMasterKeepsItsMaxHealthForThePlayerCount()
+        {
+            PhotonRemoteClient bot = StartOnlineMatch();
+            for (int i = 0; i < 300 && Enemies().Count == 0; i++)
+                Engine.Step();
+            Engine.Step(5);
+            CharacterStats enemy = Enemies()[0].csCharacterStats;
+            // Two players: 1.4 times the soldier's 100.
+            Assert.Equal(140f, enemy.maxHealth);
+
+            // Bot takes over and sets the room's characters up again for the others, as a new master does.
+            Object.FindObjectOfType<PlayerSpawner>().GiveAwayLC();
+            Engine.Step(2);
+            bot.Rpc(enemy.GetComponent<PhotonView>().viewID, "SetCharacterRPC", PhotonTargets.OthersBuffered, false, -777, -777, 0);
+            Engine.Step(2);
+            Assert.Equal(140f, enemy.maxHealth);
+            AssertNoErrors();
+        }
+
+        [Fact]
         public void ThePingIsAveragedIntoAPlayerPropertyAndTheMasterPassesToALowerPingAndBack()
         {
             PhotonRemoteClient bot = StartOnlineMatch();
