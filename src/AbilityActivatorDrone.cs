@@ -51,7 +51,7 @@ public class AbilityActivatorDrone : AbilityActivator {
         // killed by overwhelming damage before the new one spawns.
         if (spawnedCount + spawnCount > maxActorsOnScene)
         {
-            for (int i = 0; i < spawnedCount + spawnCount - maxActorsOnScene; i++)
+            for (int i = 0; i < Mathf.Min(spawnedCount, spawnedCount + spawnCount - maxActorsOnScene); i++)
             {
                 CharacterStats cs = scTemp[i].csCharacterStats;
 

@@ -52,7 +52,7 @@ public class BaseSpawnerEnemy: BaseSpawner {
             currentTier = startTier + 1;
             currentTier = currentTier <= 4 ? currentTier : 4;
             maxPowerOnSceneRegular = 12 * currentTier;
-            maxPowerOnSceneMedic = 2;
+            maxPowerOnSceneMedic = 2 * medicPower;
             if (NetworkScoreManager.PlayersCount > 2) {
                 maxPowerOnSceneBoss = 15;
             } else {

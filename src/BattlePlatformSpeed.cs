@@ -90,10 +90,9 @@ public class BattlePlatformSpeed : MonoBehaviour {
     private void CheckSpeed() {
         if (animator != null) {
             if (animMultipleStates) {
-                // Below 1.01 the value is clamped to 0.99. This also overwrites the smoothed
-                // field, which LateUpdate then blends back.
-                if (linearSpeed < 1.01f) { linearSpeed = 0.99f; }
-                animator.SetFloat(speedId, linearSpeed * coefficient);
+                // Below 1.01 the animator gets 0.99. The smoothed field is left as it is, so the
+                // particle check below still sees a standing platform.
+                animator.SetFloat(speedId, (linearSpeed < 1.01f ? 0.99f : linearSpeed) * coefficient);
 
             } else {
                 animator.speed = linearSpeed * coefficient;

@@ -38,6 +38,7 @@ public class BonusSpawner : MonoBehaviour
             return null;
         }
 
+        bonusPack.Clear();
         totalDropChance = 0;
         foreach(BonusPrefab bp in bonusPrefabs)
         {
@@ -61,8 +62,7 @@ public class BonusSpawner : MonoBehaviour
                 }
             }
         }
-        // bonusPack is never cleared, so each call returns the same list with new drops appended
-        // to earlier ones.
+        // The same list is returned each time, emptied first, so it holds only this call's drops.
         return bonusPack;
     }
 

@@ -178,7 +178,7 @@ public class DirectorDefence : Director
 
                 // Spawning is capped by both the live enemy power and the live enemy count.
                 // Enemies are counted on team -777.
-                if (currentEnemyPower <= maxEnemyPower && currentEnemyCount < maxEnemyCount)
+                if (currentEnemyPower < maxEnemyPower && currentEnemyCount < maxEnemyCount)
                 {
                     SpawnEnemy();
                 }

@@ -143,7 +143,7 @@ public class PlayerSpawner : Photon.PunBehaviour
 
     public float CorrectedMaxHealth
     {
-        get { return CorrectedMaxHealth; }
+        get { return myActivePlayer.GetComponent<CharacterStats>().CorrectedMaxHealth; }
     }
 
     #endregion
@@ -782,6 +782,11 @@ public class PlayerSpawner : Photon.PunBehaviour
     private void OnDisable()
     {
         StopAllCoroutines();
+    }
+
+    private void OnDestroy()
+    {
+        ButtonsListener.PlayerModelChangeEvent -= PlayerSpawn;
     }
 
     private void OnApplicationQuit()

@@ -64,7 +64,8 @@ public class Spawner : MonoBehaviour
         }
 
 
-        na = spawnedObject.GetComponent<NetworkAgent>();
+        // Only the master has the new object to set up.
+        na = PhotonNetwork.isMasterClient ? spawnedObject.GetComponent<NetworkAgent>() : null;
         if (na != null)
         {
             na.SetCharacter(playerId, teamId, 0);
