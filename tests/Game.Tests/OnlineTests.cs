@@ -162,6 +162,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnEnemySetUpAgainByTheNewMasterKeepsItsMaxHealthForThePlayerCount()
+        {
+            PhotonRemoteClient bot = StartOnlineMatch();
+            for (int i = 0; i < 300 && Enemies().Count == 0; i++)
+                Engine.Step();
+            Engine.Step(5);
+            CharacterStats enemy = Enemies()[0].csCharacterStats;
+            // Two players: 1.4 times the soldier's 100.
+            Assert.Equal(140f, enemy.maxHealth);
+
+            // Bot takes over and sets the room's characters up again for the others, as a new master does.
+            Object.FindObjectOfType<PlayerSpawner>().GiveAwayLC();
+            Engine.Step(2);
+            bot.Rpc(enemy.GetComponent<PhotonView>().viewID, "SetCharacterRPC", PhotonTargets.OthersBuffered, false, -777, -777, 0);
+            Engine.Step(2);
+            Assert.Equal(140f, enemy.maxHealth);
+            AssertNoErrors();
+        }
+
+        [Fact]
         public void ThePingIsAveragedIntoAPlayerPropertyAndTheMasterPassesToALowerPingAndBack()
         {
             PhotonRemoteClient bot = StartOnlineMatch();
@@ -185,6 +205,31 @@ namespace Game.Tests
             Assert.True(ObjectFinder.GetDirector().photonView.isMine);
             RunSeconds(11);
             Assert.Equal(50f, PhotonNetwork.player.CustomProperties["Ping"]);
+            AssertNoErrors();
+        }
+
+        [Fact]
+        public void ABaseTakenOverByANewMasterGoesOnFromTheMatchTimeItWasSent()
+        {
+            ModesTests.HostRoom(0, 4); // Coop Assault
+            PhotonRemoteClient bot = PhotonCloud.JoinRemoteClient(PhotonNetwork.room, "Bot");
+            RunSeconds(10);
+            int baseView = CharacterStats.searhableCharacters.Find(sc => sc.GetComponent<BaseSpawnerEnemy>() != null).GetComponent<PhotonView>().viewID;
+            Object.FindObjectOfType<PlayerSpawner>().GiveAwayLC();
+            Engine.Step(2);
+
+            // Bot's base has run five minutes; the base's state ends with the match time.
+            object[] state = (object[])bot.serialized[baseView].Clone();
+            state[state.Length - 1] = 300;
+            bot.Serialize(baseView, state);
+            Engine.Step(2);
+            bot.Leave();
+            RunSeconds(2);
+
+            PhotonRemoteClient late = PhotonCloud.JoinRemoteClient(PhotonNetwork.room, "Late");
+            Engine.Step(5);
+            Assert.True(PhotonNetwork.isMasterClient);
+            Assert.InRange((int)late.serialized[baseView][state.Length - 1], 301, 303);
             AssertNoErrors();
         }
 
