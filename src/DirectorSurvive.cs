@@ -67,7 +67,7 @@ public class DirectorSurvive : Director {
 			currentEnemyCount=SearchableCharacter.CountSearchableCharacters(-777, false);
 			currentEnemyPower=SearchableCharacter.CountSearchableCharactersPower(-777, false);
 			// Spawning pauses while either the live power cap or the live count cap is reached.
-			if (currentEnemyPower<=maxEnemyPower&&currentEnemyCount<maxEnemyCount){
+			if (currentEnemyPower<maxEnemyPower&&currentEnemyCount<maxEnemyCount){
 				SpawnEnemy();
 			}
 			yield return directorTickTime;
