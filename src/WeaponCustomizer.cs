@@ -79,9 +79,10 @@ public class WeaponCustomizer : MonoBehaviour
         if (bulletTypeIdTest != -1)
             bulletTypeId = bulletTypeIdTest;
 
-        // Every Apply call below adds its part's stats into the bonus fields, so they must all run
-        // before ApplyShooterBonuses. ReinitializeStats comes last so the shooter picks up the
-        // final values.
+        // Every Apply call below adds its part's stats into the bonus fields, so they start from
+        // zero and must all run before ApplyShooterBonuses. ReinitializeStats comes last so the
+        // shooter picks up the final values.
+        damageBonus = recoilBonus = fireRateBonus = overheatBonus = weightBonus = distanceBonus = 0f;
         ApplyBulletType(bulletTypeId, true);
         ApplyBarrelAttachment(barrelAttachmentId, true);
         ApplyLaserSight(laserSightId, true);
@@ -355,8 +356,8 @@ public class WeaponCustomizer : MonoBehaviour
         }
         ItemStatsModel itemStats = ItemsStatsContainer.GetItemStats(ItemUnlocksData.ItemType.Weapon, weaponId);
         // Bonuses are fractions on the base stats: with a base damage of 40 and damageBonus 0.25,
-        // damage becomes 40 * 1.25 = 50. The fields are only ever added to here and are never
-        // reset, so they carry whatever earlier Apply calls put in them.
+        // damage becomes 40 * 1.25 = 50. The fields hold what the Apply calls of this
+        // ApplyWeaponMods added.
         shooter.damage = itemStats.damage * (1.0f + damageBonus);
         shooter.fireRate = itemStats.fireRate * (1.0f + fireRateBonus);
         shooter.shootHeat = itemStats.heat * (1.0f + overheatBonus);
@@ -377,6 +378,9 @@ public class WeaponCustomizer : MonoBehaviour
             return;
         }
 
+        // A bake that found no attachment left nothing baked: start over.
+        meshesList.Clear();
+        combines.Clear();
         meshesList.Add(body);
         if (barrelAttachment != null)
         {

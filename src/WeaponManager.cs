@@ -10,8 +10,8 @@ using Photon;
 public class WeaponManager : MonoBehaviour
 {
 	/// <summary>
-	/// The first three values double as slot indices for WeaponSwap, so their order has to match
-	/// the order of the weapon slots.
+	/// The weapon slots are created in the order of the first three values, which WeaponSwap steps
+	/// through.
 	/// </summary>
 	public enum WeaponType
 	{
@@ -171,7 +171,7 @@ public class WeaponManager : MonoBehaviour
 	public void WeaponSwap(bool swapRight)
 	{
 
-		int currentInd = (int)activeWeaponType;
+		int currentInd = weaponSlots.IndexOf(activeWeaponSlot);
 		int weaponSlotsCount = weaponSlots.Count;
 		int newIndex;
 		if(swapRight)
@@ -191,9 +191,8 @@ public class WeaponManager : MonoBehaviour
 			newIndex = weaponSlotsCount - 1;
 		}
 
-		// The index is cast back to WeaponType, so this depends on the enum order matching the
-		// slot count.
-		StartWeaponChange((WeaponType)newIndex, true);
+		// A slot index, so a missing secondary slot is skipped.
+		StartWeaponChange(weaponSlots[newIndex].weaponType, true);
 	}
 
 	/// <summary>
@@ -705,18 +704,18 @@ public class WeaponManager : MonoBehaviour
 		weaponSlot.InitialiseWeaponSlot(this, WeaponType.Primary, primaryWeaponNum, GetActiveShooters(primaryWeaponNum), primaryWeaponAmmo, recieveAmmoAudio);
 		weaponSlots.Add(weaponSlot);
 
-		weaponSlot = gameObject.AddComponent<WeaponSlot>();
-		weaponSlot.InitialiseWeaponSlot(this, WeaponType.Special, specialWeaponNum, GetActiveShooters(specialWeaponNum), specialWeaponAmmo, recieveAmmoAudio);
-		weaponSlots.Add(weaponSlot);
-
-		// A secondary id of -1 means there is no secondary slot. The special slot is added before
-		// the secondary, so slot order is Primary, Special, Secondary.
+		// A secondary id of -1 means there is no secondary slot. The slot order is Primary,
+		// Secondary, Special, the order WeaponSwap steps through.
 		if (secondaryWeaponNum != -1)
 		{
 			weaponSlot = gameObject.AddComponent<WeaponSlot>();
 			weaponSlot.InitialiseWeaponSlot(this, WeaponType.Secondary, secondaryWeaponNum, GetActiveShooters(secondaryWeaponNum), secondaryWeaponAmmo, recieveAmmoAudio);
 			weaponSlots.Add(weaponSlot);
 		}
+
+		weaponSlot = gameObject.AddComponent<WeaponSlot>();
+		weaponSlot.InitialiseWeaponSlot(this, WeaponType.Special, specialWeaponNum, GetActiveShooters(specialWeaponNum), specialWeaponAmmo, recieveAmmoAudio);
+		weaponSlots.Add(weaponSlot);
 
 	}
 

@@ -95,6 +95,36 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void EnteredAgainTheVehicleKeepsItsGunsAsTheyWereAndASwipeTakesUpItsLauncher()
+        {
+            GameObject vehicle = CallVehicle();
+            Enter();
+            EnterButton().GetComponent<Button>().onClick.Invoke();
+            Engine.Step(10);
+            Enter();
+            Assert.Same(vehicle, PlayerSpawner.myActivePlayer);
+
+            // The saved loadout's Explosive ammo adds its +30% on the launcher's 150 once; the machine gun,
+            // with no attachment, keeps its own mesh.
+            WeaponManager weapons = vehicle.GetComponent<WeaponManager>();
+            Shooter[] guns = vehicle.GetComponentsInChildren<Shooter>(true);
+            Assert.Equal(195f, System.Array.Find(guns, s => s.weaponId == 30).damage, 3);
+            Assert.Equal("LightMachineGun", weapons.ActiveShooter.GetComponent<MeshFilter>().sharedMesh.name);
+
+            // Its two slots: a swipe on the weapon panel goes from the machine gun to the launcher.
+            Vector2 press = Input.mousePosition;
+            WeaponSwipeManager panel = Find<WeaponSwipeManager>("WeaponPanel");
+            panel.OnPointerDown(new PointerEventData(null) { position = press });
+            Input.SimulateTouch(press + new Vector2(200f, 0f));
+            Engine.Step();
+            panel.OnPointerUp(new PointerEventData(null) { position = press + new Vector2(200f, 0f) });
+            Engine.Step(30);
+            Assert.Equal(30, weapons.ActiveWeaponNum);
+            Assert.True(weapons.ActiveShooter.gameObject.activeInHierarchy);
+            AssertNoErrors();
+        }
+
+        [Fact]
         public void TheTanksGunLocksOnAnEnemyInSightAndFiresAtIt()
         {
             // The Tank; aim assist off (a setting), so the look stays where the player puts it.
