@@ -148,7 +148,7 @@ public class Shooter : MonoBehaviour
         set
         {
             // only if not special weapon give information to weaponManager
-            if (!specialWeapon)
+            if (!specialWeapon && weaponManager != null)
             {
                 weaponManager.ShootingFact = value;
             }
@@ -466,12 +466,12 @@ public class Shooter : MonoBehaviour
             reloadAudio.Play();
         }
 
-        cooldownTimePassed = 0f;
-        // Reload time advances with Time.deltaTime, so it scales with timescale and pauses when
-        // timescale is zero.
-        while (cooldownTimePassed < reloadTime)
+        // A timer of its own: the shooting loop's cooldown runs beside it. Reload time advances
+        // with Time.deltaTime, so it scales with timescale and pauses when timescale is zero.
+        float reloadTimePassed = 0f;
+        while (reloadTimePassed < reloadTime)
         {
-            cooldownTimePassed += Time.deltaTime;
+            reloadTimePassed += Time.deltaTime;
             yield return null;
         }
         ammoInClip = clipSize;
@@ -500,7 +500,7 @@ public class Shooter : MonoBehaviour
             else
             {
                 // reload shooter if non player is shooting
-                if (localControl && !isPlayer && ammoInClip <= 0 && clipSize != 0)
+                if (localControl && !isPlayer && ammoInClip <= 0 && clipSize != 0 && weaponManager != null)
                 {
                     weaponManager.ReloadShootersNonPlayer();
                 }
@@ -518,9 +518,9 @@ public class Shooter : MonoBehaviour
                 {
                     Shoot(Quaternion.identity, Vector3.zero);
                 }
-                // The queue counts consecutive shots; spread and recoil grow with it until
-                // StopFire, a reload or a burst end resets it.
-                bulletInQueue++;
+                // The queue counts consecutive shots up to maxBulletInQueue; spread and recoil grow
+                // with it until StopFire, a reload or a burst end resets it.
+                bulletInQueue = bulletInQueue < maxBulletInQueue ? bulletInQueue + 1 : maxBulletInQueue;
 
                 PlayConstantWeaponAnimation();
 
@@ -778,10 +778,10 @@ public class Shooter : MonoBehaviour
             return;
         }
 
-        // sounds
-        if (shootingFact || !SettingsManager.enableSounds)
+        // sounds: stopped once the trigger is released or a reload starts
+        if (!shooting || reloading || !SettingsManager.enableSounds)
         {
-            if (gunAudio.isPlaying)
+            if (gunAudio != null && gunAudio.isPlaying)
             {
                 gunAudio.Stop();
             }
@@ -1103,9 +1103,9 @@ public class ShooterBullet : Shooter
             else
             {
                 // Fixed fan for non-chaotic spread: pellets sit evenly from -spreadY/2 to
-                // +spreadY/2 (e.g. 3 pellets, spreadY 6 give -3, 0, +3). With bulletsAtOnce of 1
-                // the divisor is zero and the angle is not finite.
-                barrelEndRotation = Quaternion.Euler(0f, spreadY * ((bulletNum * 1f) / (bulletsAtOnce * 1f - 1f) - 0.5f), 0f);
+                // +spreadY/2 (e.g. 3 pellets, spreadY 6 give -3, 0, +3). A single bullet goes
+                // straight.
+                barrelEndRotation = Quaternion.Euler(0f, bulletsAtOnce > 1 ? spreadY * ((bulletNum * 1f) / (bulletsAtOnce * 1f - 1f) - 0.5f) : 0f, 0f);
             }
 
             // apply rpc/local rotation or keep static

@@ -336,5 +336,7 @@ public class WeaponSlot : MonoBehaviour
 	private void OnDisable()
 	{
 		StopAllCoroutines();
+		// The stopped overheat starts again on enable: the heat is still over 1.1.
+		overHeat = false;
 	}
 }

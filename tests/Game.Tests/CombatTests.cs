@@ -96,6 +96,49 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void UnderAHeldTriggerTheSpreadStopsGrowingAndAReloadHoldsTheFireToItsEnd()
+        {
+            // Auto fire and aim assist off (settings): only the held finger fires and nothing turns the gun.
+            PlayerPrefs.SetInt("enableAutoFire", 0);
+            PlayerPrefs.SetInt("enableAutoAim", 0);
+            StartMission();
+            WeaponSlot primary = Slot(WeaponManager.WeaponType.Primary);
+            Transform barrel = primary.shooters[0].transform.Find("BarrelEnd");
+            MyTouchPad touchPad = Find<MyTouchPad>("TouchPadLook");
+            Vector2 fireArea = Find<RectTransform>("FireButton").position;
+            touchPad.OnPointerDown(Pointer(fireArea));
+
+            // 25 rounds of the rifle (spread 1 degree, doubled at most): each bullet within 2.83 degrees of the barrel.
+            Dictionary<BulletFast, Quaternion> shots = new Dictionary<BulletFast, Quaternion>();
+            float widest = 0f;
+            for (int i = 0; i < 150; i++)
+            {
+                Engine.Step();
+                foreach (BulletFast bullet in Object.FindObjectsOfType<BulletFast>())
+                {
+                    if (shots.TryGetValue(bullet, out Quaternion seen) && seen == bullet.transform.rotation)
+                        continue;
+                    shots[bullet] = bullet.transform.rotation;
+                    widest = Mathf.Max(widest, Quaternion.Angle(bullet.transform.rotation, barrel.rotation));
+                }
+            }
+            Assert.Equal(5f, primary.ammoInClip);
+            Assert.InRange(widest, 0.5f, 2.9f);
+
+            // A reload started with the trigger still held: no round leaves until it ends.
+            float ammo = primary.ammoTotal;
+            Press("ReloadButton");
+            for (int i = 0; i < 100 && primary.reloadCorRunning; i++)
+            {
+                Assert.Equal(ammo, primary.ammoTotal);
+                Engine.Step();
+            }
+            touchPad.OnPointerUp(Pointer(fireArea));
+            Assert.False(primary.reloadCorRunning);
+            AssertNoErrors();
+        }
+
+        [Fact]
         public void ATapOnTheWeaponPanelReloadsAndASwipeSwapsTheWeapon()
         {
             StartMission();
