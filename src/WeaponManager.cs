@@ -217,11 +217,14 @@ public class WeaponManager : MonoBehaviour
 
 	/// <summary>
 	/// Switches to the slot of the given type and disables every other slot. This assumes the slot
-	/// has at least one shooter and that a slot of this type exists. Otherwise activeWeaponSlot
-	/// keeps its old value or stays null.
+	/// has at least one shooter. A type without a slot (no secondary weapon) changes nothing.
 	/// </summary>
 	public void WeaponChange(WeaponType weaponType)
 	{
+		if (!weaponSlots.Exists(slot => slot.weaponType == weaponType))
+		{
+			return;
+		}
 		foreach (WeaponSlot weaponSlot in weaponSlots)
 		{
 			if(weaponSlot.weaponType == weaponType)

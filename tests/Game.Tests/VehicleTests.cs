@@ -95,23 +95,13 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void EnteredAgainTheVehicleKeepsItsGunsAsTheyWereAndASwipeTakesUpItsLauncher()
+        public void TheVehicleSwipesToItsLauncherKeepsItOutOfRocketsAndEnteredAgainHasItsGunsAsBefore()
         {
             GameObject vehicle = CallVehicle();
             Enter();
-            EnterButton().GetComponent<Button>().onClick.Invoke();
-            Engine.Step(10);
-            Enter();
-            Assert.Same(vehicle, PlayerSpawner.myActivePlayer);
-
-            // The saved loadout's Explosive ammo adds its +30% on the launcher's 150 once; the machine gun,
-            // with no attachment, keeps its own mesh.
             WeaponManager weapons = vehicle.GetComponent<WeaponManager>();
-            Shooter[] guns = vehicle.GetComponentsInChildren<Shooter>(true);
-            Assert.Equal(195f, System.Array.Find(guns, s => s.weaponId == 30).damage, 3);
-            Assert.Equal("LightMachineGun", weapons.ActiveShooter.GetComponent<MeshFilter>().sharedMesh.name);
 
-            // Its two slots: a swipe on the weapon panel goes from the machine gun to the launcher.
+            // Its two slots, no secondary: a swipe on the weapon panel goes from the machine gun to the launcher.
             Vector2 press = Input.mousePosition;
             WeaponSwipeManager panel = Find<WeaponSwipeManager>("WeaponPanel");
             panel.OnPointerDown(new PointerEventData(null) { position = press });
@@ -121,6 +111,25 @@ namespace Game.Tests
             Engine.Step(30);
             Assert.Equal(30, weapons.ActiveWeaponNum);
             Assert.True(weapons.ActiveShooter.gameObject.activeInHierarchy);
+
+            // Out of rockets, with no secondary weapon to fall back on, the held trigger keeps the launcher in hand.
+            WeaponSlot launcher = System.Array.Find(vehicle.GetComponents<WeaponSlot>(), s => s.weaponType == WeaponManager.WeaponType.Special);
+            for (int i = 0; i < 30 && launcher.ammoTotal > 0; i++)
+                HoldFire(100);
+            Assert.Equal(0f, launcher.ammoTotal);
+            HoldFire(100);
+            Assert.Equal(30, weapons.ActiveWeaponNum);
+            Assert.True(weapons.ActiveShooter.gameObject.activeInHierarchy);
+
+            // Left and entered again: the saved Explosive ammo adds its +30% on the launcher's 150 once, and the
+            // machine gun, with no attachment, keeps its own mesh.
+            EnterButton().GetComponent<Button>().onClick.Invoke();
+            Engine.Step(10);
+            Enter();
+            Assert.Same(vehicle, PlayerSpawner.myActivePlayer);
+            Shooter[] guns = vehicle.GetComponentsInChildren<Shooter>(true);
+            Assert.Equal(195f, System.Array.Find(guns, s => s.weaponId == 30).damage, 3);
+            Assert.Equal("LightMachineGun", weapons.ActiveShooter.GetComponent<MeshFilter>().sharedMesh.name);
             AssertNoErrors();
         }
 
