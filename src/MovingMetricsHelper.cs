@@ -104,7 +104,11 @@ public class MovingMetricsHelper : MonoBehaviour
 
             if (!localControl)
             {
-                if (bodyTransform != null)
+                if (networkAgent == null)
+                {
+                    // No NetworkAgent: no rotation is received to turn the body or platform by.
+                }
+                else if (bodyTransform != null)
                 {
                     bodyTransform.rotation = networkAgent.BodyRotation;
 
@@ -119,7 +123,8 @@ public class MovingMetricsHelper : MonoBehaviour
 
 
 
-                linearMovingSpeed = networkTransformAgent.LinearMovingSpeed;
+                if (networkTransformAgent != null)
+                    linearMovingSpeed = networkTransformAgent.LinearMovingSpeed;
 
                 if (movingTimeCheckTime > movingTimeCheckCooldown)
                 {
@@ -237,7 +242,8 @@ public class MovingMetricsHelper : MonoBehaviour
 
                 rotationAngleNL = Vector3.Angle(movingVector, newLookDir) * sign;
                 lookDirV3 = Vector3.Lerp(lookDirV3, Quaternion.Euler(new Vector3(0, rotationAngleNL, 0)) * Vector3.forward, timeSpan * 15f);
-                networkAgent.DirectionV3 = lookDirV3.normalized;
+                if (networkAgent != null)
+                    networkAgent.DirectionV3 = lookDirV3.normalized;
             }
 
             if (calculateWpRotSpeed)
@@ -245,7 +251,8 @@ public class MovingMetricsHelper : MonoBehaviour
                 rotLocalFrameAgo = rotLocal;
                 rotLocal = weaponPlatformHorizontal.eulerAngles.y;
                 rotationSpeed = Mathf.Abs(rotLocal - rotLocalFrameAgo) / (timeSpan * 15f);
-                networkAgent.WpRotSpeed = rotationSpeed;
+                if (networkAgent != null)
+                    networkAgent.WpRotSpeed = rotationSpeed;
             }
 
             if (animator != null)
@@ -315,8 +322,6 @@ public class MovingMetricsHelper : MonoBehaviour
             battlePlatform.localRotation = Quaternion.Euler(eulerAngls);
         }
 
-        StartCoroutine(findNetworkAgent());
-
         if (calculateReliefSpeedFactor)
             calculateReliefBending = true;
     }
@@ -338,6 +343,12 @@ public class MovingMetricsHelper : MonoBehaviour
         StartCoroutine(CheckMetrics());
 
         yield break;
+    }
+
+    // Awake runs first; each enable, the first one included, starts the loop that OnDisable stops.
+    void OnEnable()
+    {
+        StartCoroutine(findNetworkAgent());
     }
 
     void OnDisable()

@@ -683,10 +683,12 @@ public class PlayerController : TKFCharacterController
         if (cameraPositionController != null) {
             if (!_zoom) {
                 zoomSpeedCoeff = 1f;
+                zoomed = false;
                 cameraPositionController.SetControlZoom(0);
             }
             else {
                 zoomSpeedCoeff = 0.4f;
+                zoomed = true;
                 cameraPositionController.SetControlZoom(1);
             }
         }
@@ -864,6 +866,8 @@ public class PlayerController : TKFCharacterController
                 else {
                     targetIsInSight = false;
                     distanceToTarget = 50;
+                    // The scan below reuses searchableCharacter, so the next hit reads its collider anew.
+                    targetHitCollider = null;
                 }
 
                 if (!targetIsInSight) {

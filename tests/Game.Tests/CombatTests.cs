@@ -187,6 +187,48 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnEnemyTakenOffTheFieldAndBackTurnsItsBodyToWhereItWalks()
+        {
+            StartMission();
+            Transform player = PlayerSpawner.myActivePlayer.transform;
+            CharacterStats enemy = FirstEnemy();
+            Transform body = enemy.GetComponent<ComponentFinder>().BattlePlatform();
+
+            // Off and on again, as a pool does, then it walks in from the side.
+            enemy.gameObject.SetActive(false);
+            enemy.gameObject.SetActive(true);
+            enemy.transform.position = player.position + new Vector3(20f, 0f, 0f);
+            Engine.Step(100);
+            Vector3 from = enemy.transform.position;
+            Engine.Step(25);
+            Assert.InRange(Vector3.Angle(body.forward, enemy.transform.position - from), 0f, 20f);
+            AssertNoErrors();
+        }
+
+        [Fact]
+        public void TheLookTargetSentIsTheEnemyUnderTheAimWhenTheAimComesBackToIt()
+        {
+            // The player holds his fire and aims by hand (settings).
+            PlayerPrefs.SetInt("enableAutoFire", 0);
+            PlayerPrefs.SetInt("enableAutoAim", 0);
+            StartMission();
+            NetworkAgent agent = PlayerSpawner.myActivePlayer.GetComponent<NetworkAgent>();
+            // Held 15 m ahead of the camera (0.6 m right of the aim), just under its level line.
+            Transform aim = PlayerSpawner.myActivePlayer.GetComponent<ComponentFinder>().WeaponPlatformHorizontal();
+            int enemy = EnemyAt(aim.position + new Vector3(0.6f, 0f, 12f)).MySearchableCharacter.characterId;
+            DragLookPad(new Vector2(0f, -21f));
+            Assert.Equal(enemy, agent.LookAtTargetId);
+
+            // Up over it into the empty distance and down on it again, while the next enemies are on the field.
+            DragLookPad(new Vector2(0f, 21f));
+            Assert.Equal(-1, agent.LookAtTargetId);
+            Assert.True(Enemies().Count > 1);
+            DragLookPad(new Vector2(0f, -21f));
+            Assert.Equal(enemy, agent.LookAtTargetId);
+            AssertNoErrors();
+        }
+
+        [Fact]
         public void ARocketKillsTheEnemyItHitsHurtsTheOneBesideByDistanceAndTheLauncherReloadsItself()
         {
             PlayerPrefs.SetInt("enableAutoFire", 0);
