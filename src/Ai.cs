@@ -132,6 +132,7 @@ public class Ai : TKFCharacterController
 
     private ComponentFinder cf;
     bool thinkCooldownCorRunning;
+    private bool isProtectorTemp;   // a protector suspended by a running hack
 
     private float myMaxSpeed;
     private float targetDistance;
@@ -936,6 +937,9 @@ public class Ai : TKFCharacterController
 
             distance = Vector3.Distance(searchableCharacter.scTransform.position, myTransform.position);
 
+            if (distance > scanRadius)
+                continue;
+
             if (searchableCharacter.searchableCharacterType == SearchableCharacter.SearchableCharacterType.Building)
                 searchableCharacter.targetPriority = distance*2;
             else
@@ -1016,8 +1020,8 @@ public class Ai : TKFCharacterController
 
         //fastest target isn't visible or not else enemies around, atack closest enemy:
         targetTransform = target;
-        // If no enemy lay within scanRadius, targetSearchabelCharacter still holds a previous
-        // result, so the bounds may belong to another character.
+        // The search returned above when no enemy lay within scanRadius, so
+        // targetSearchabelCharacter is the closest one found.
         targetBounds = targetSearchabelCharacter.scBounds;
 
         yield break;
@@ -1043,7 +1047,7 @@ public class Ai : TKFCharacterController
 
         // Protection is suspended while hacked and restored afterwards; the followed object is
         // found again by LookForNewTarget.
-        bool isProtectorTemp = protector;
+        isProtectorTemp = protector;
         if (isProtectorTemp)
         {
             protector = false;
@@ -1060,6 +1064,7 @@ public class Ai : TKFCharacterController
         }
 
         protector = isProtectorTemp;
+        isProtectorTemp = false;
         networkAgent.Hacked = false;
     }
     #endregion
@@ -1076,7 +1081,9 @@ public class Ai : TKFCharacterController
     /// <returns></returns>
     Transform FindProtectableTarget()
     {
-        target = null;
+        // A local of its own: the field target belongs to a target search that may still be
+        // iterating over frames and would take the followed object as its enemy.
+        Transform target = null;
 
         if (networkAgent == null)
             return null;
@@ -1327,9 +1334,13 @@ public class Ai : TKFCharacterController
         if (findNewTargetCoroutine != null)
             StopCoroutine(findNewTargetCoroutine);
 
-        // Stops think, aim, hack and search loops alike; a hack interrupted here never restores
-        // protector or clears Hacked.
+        // Stops think, aim, hack and search loops alike; a hack interrupted here ends here, so
+        // Hacked is cleared and protector restored.
         StopAllCoroutines();
+
+        if (isProtectorTemp)
+            protector = true;
+        isProtectorTemp = false;
 
         SubscribeArmoryEvent(false);
 
@@ -1339,6 +1350,7 @@ public class Ai : TKFCharacterController
         if (networkAgent != null)
         {
             networkAgent.Shooting = false;
+            networkAgent.Hacked = false;
         }
 
         if (navMeshAgent != null)

@@ -47,6 +47,15 @@ public class SpecialBulletEffectApplyer : UnityEngine.MonoBehaviour {
     }
     private void OnDisable() {
         StopAllCoroutines();
+        // A freeze or burn stopped here ends here: full speed again, and the next hit starts anew.
+        if (frostCorRunning) {
+            if (isPlayer)
+                playerController.SetSpeedEffect(1);
+            else if (navMeshAgent != null && ai != null)
+                navMeshAgent.speed = ai.MaxSpeed;
+        }
+        frostCorRunning = false;
+        fireCorRunning = false;
     }
     /// <summary>
     /// Damage types other than Fire, Frost and Healing are ignored.

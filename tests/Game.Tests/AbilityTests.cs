@@ -87,6 +87,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AFrozenEnemyTakenOffTheFieldComesBackAtFullSpeed()
+        {
+            BuyInArmory("GrenadeTypeButton", "Grenade1Button", "BuyButton");
+            PlayerPrefs.SetInt("enableAutoFire", 0);
+            StartMission();
+            CharacterStats frozen = EnemyAt(PlayerSpawner.myActivePlayer.transform.position + new Vector3(1f, 0f, 7f));
+            NavMeshAgent agent = frozen.GetComponent<NavMeshAgent>();
+            Press("GrenadeButton");
+            Engine.Step(130);
+            Assert.Equal(frozen.GetComponent<Ai>().MaxSpeed / 2f, agent.speed);
+
+            // Off and on again during the frost, as a pool does: the frost is over.
+            frozen.gameObject.SetActive(false);
+            frozen.gameObject.SetActive(true);
+            Engine.Step(200);
+            Assert.Equal(frozen.GetComponent<Ai>().MaxSpeed, agent.speed);
+            AssertNoErrors();
+        }
+
+        [Fact]
         public void AnAbilityCountsItsAmmoAndWaitsForItsCooldown()
         {
             StartMission();
@@ -227,6 +247,32 @@ namespace Game.Tests
             Engine.Step(260);
             Assert.False(field.activeSelf);
             Assert.False(special.ReadyToFire);
+            AssertNoErrors();
+        }
+
+        [Fact]
+        public void AHackedEnemyWhoseAiIsSwitchedOffAndOnFightsForItsOwnTeamAgain()
+        {
+            // Special ability 2: the hack field turns the enemy bots near the player to his team.
+            BuyInArmory("AbilityTypeButton", "Ability2Button", "BuyButton");
+            StartMission();
+            ChargeSpecial();
+            for (int i = 0; i < 300 && Enemies().Count == 0; i++)
+                Engine.Step();
+            Engine.Step(5);
+            SearchableCharacter enemy = Enemies()[0];
+            NetworkAgent agent = enemy.GetComponent<NetworkAgent>();
+            enemy.transform.position = PlayerSpawner.myActivePlayer.transform.position + new Vector3(0f, 0f, 5f);
+            Press("UltimateButton");
+            Engine.Step(30);
+            Assert.Equal(PlayerSpawner.TeamId, agent.TeamIdAi);
+
+            // Its AI off and on again (as a control handover does): the hack is over, past its 10 s as well.
+            Ai ai = enemy.GetComponent<Ai>();
+            ai.enabled = false;
+            ai.enabled = true;
+            Engine.Step(550);
+            Assert.Equal(-777, agent.TeamIdAi);
             AssertNoErrors();
         }
 
