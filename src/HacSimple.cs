@@ -39,6 +39,9 @@ public class HacSimple : MonoBehaviour
 				animator.SetIKPosition(rightHandGoal, rightHandTarget.position);
 				animator.SetIKRotationWeight(rightHandGoal, 1f);
 				animator.SetIKRotation(rightHandGoal, rightHandTarget.rotation);
+			}
+			if (leftHandTarget != null)
+			{
 				animator.SetIKPositionWeight(leftHandGoal, 1f);
 				animator.SetIKPosition(leftHandGoal, leftHandTarget.position);
 				animator.SetIKRotationWeight(leftHandGoal, 1f);
