@@ -95,6 +95,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheVehicleLeftAtOnceFiresWhenEnteredAgain()
+        {
+            GameObject vehicle = CallVehicle();
+            Enter();
+            EnterButton().GetComponent<Button>().onClick.Invoke();
+            Engine.Step(10);
+            // The trooper's spawn shield, gone as he gets in, leaves no contact on the muzzle check.
+            Enter();
+            WeaponSlot gun = System.Array.Find(vehicle.GetComponents<WeaponSlot>(), s => s.weaponType == WeaponManager.WeaponType.Primary);
+            float rounds = gun.ammoTotal;
+            HoldFire(50);
+            Assert.True(gun.ammoTotal < rounds);
+        }
+
+        [Fact]
         public void TheVehicleSwipesToItsLauncherKeepsItOutOfRocketsAndEnteredAgainHasItsGunsAsBefore()
         {
             GameObject vehicle = CallVehicle();

@@ -364,6 +364,8 @@ namespace UnityEngine
             inStep = true;
             try
             {
+                // What was destroyed between frames (a test's press) belongs to the last frame's end.
+                RunPendingDestroys();
                 for (int i = 0; i < frames; i++) Frame();
             }
             finally
