@@ -86,6 +86,8 @@ public class UIScreen : MonoBehaviour {
         }
 
         screenActivated = true;
+        // A fade-out still running from a quick deactivation would hide the screen when it ends.
+        StopAllCoroutines();
         // forcedTimeScale applies only in offline mode. Online, the time scale is always reset to
         // 1.
         if (PhotonNetwork.offlineMode) {

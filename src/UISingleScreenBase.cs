@@ -41,6 +41,8 @@ public class UISingleScreenBase : MonoBehaviour {
         // Input is enabled when fade-in starts and blocked as soon as fade-out starts.
         canvasGroup.interactable = true;
         screenActivated = true;
+        // A fade-out still running from a quick deactivation would hide the screen when it ends.
+        StopAllCoroutines();
         gameObject.SetActive(true);
 
         ActionsOnActivation();

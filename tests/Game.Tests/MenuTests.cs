@@ -18,8 +18,6 @@ namespace Game.Tests
             GameObject back = menu.backButton;
             Assert.False(back.activeSelf);
 
-            // A player waits for each screen's 0.2 s fade: a switch back within the fade is undone
-            // when the old screen's fade-out ends (UIScreen.ActivateScreen leaves it running).
             // Entering level select also calls the Android host (ADManager.ShowYS): off Android
             // that is swallowed, so the press goes through.
             Press("PlayButton");
@@ -46,6 +44,22 @@ namespace Game.Tests
             Assert.Equal(UIScreen.UIScreenType.MenuMainUI, ActiveScreen());
             Engine.Step(20);
             Assert.True(Find<Button>("PlayButton").isActiveAndEnabled);
+            AssertNoErrors();
+        }
+
+        [Fact]
+        public void AScreenOrPopUpReopenedWithinItsFadeOutStaysShown()
+        {
+            MenuManager menu = BootToMenu();
+
+            Press("PlayButton");
+            Press("BackButton", 20);
+            Assert.True(Find<Button>("PlayButton").isActiveAndEnabled);
+
+            Press("PlayerStatsButton", 20);
+            Press("BackButton");
+            Press("PlayerStatsButton", 20);
+            Assert.True(menu.playerStatsScreen.gameObject.activeSelf);
             AssertNoErrors();
         }
 
