@@ -157,10 +157,11 @@ public class ArmoryManager : MonoBehaviour {
         {
             ChangeMode(lastActivatedItemType);
             // ChangeMode has already selected the equipped item. This re-selects the item that was
-            // being browsed when the screen closed. An id of 0 is not restored.
+            // being browsed when the screen closed, in its category: in the mod shop activeItemType
+            // still holds the modded item's category. An id of 0 is not restored.
             if(lastActivatedItemId > 0)
             {
-                SelectItem(lastActivatedItemType, lastActivatedItemId);
+                SelectItem(activeItemType, lastActivatedItemId);
             }
         }
 
