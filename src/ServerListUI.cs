@@ -45,9 +45,10 @@ public class ServerListUI : MonoBehaviour
         // Добавляем все элементы в общий список
         ServerListElementUI[] childElements = panel.GetComponentsInChildren<ServerListElementUI>();
         // Each row gets a back-reference so that clicking it reaches SetHighlighedElement.
+        // A refresh that ran to its end above has already listed its rows under panel.
         for (int i = 0; i < childElements.Length; i++) {
             childElements[i].ServerListUI = this;
-            serverList.Add(childElements[i]);
+            if (!serverList.Contains(childElements[i])) serverList.Add(childElements[i]);
         }
 
         // Once this flag is saved it persists across sessions, so every later enable forces
@@ -117,9 +118,9 @@ public class ServerListUI : MonoBehaviour
                     roomMapObj = host.CustomProperties["map"];
                     roomModeObj = host.CustomProperties["mode"];
                     roomDifficultyObj = host.CustomProperties["diff"];
-                    // Rooms missing a pass, name, map or mode are skipped and take no row.
-                    // roomVersion is never null here.
-                    if(roomVersion != null && serverPassObj != null && serverNameObj != null && roomMapObj != null && roomModeObj != null) {
+                    // Rooms missing a pass, name, map, mode or difficulty are skipped and take no
+                    // row. roomVersion is never null here.
+                    if(roomVersion != null && serverPassObj != null && serverNameObj != null && roomMapObj != null && roomModeObj != null && roomDifficultyObj != null) {
                         hostDataCount += 1;
                         rowsInFrame += 1;
                         

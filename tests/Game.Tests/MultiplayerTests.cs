@@ -147,6 +147,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ARoomWithoutDifficultyTakesNoRowAndTheListStillFills()
+        {
+            OpenMultiplayer();
+            OtherClientsRoom("r1", "0", "Alpha", "");
+            Hashtable properties = new Hashtable { { "version", "0" }, { "pass", "" }, { "name", "NoDiff" }, { "map", "3" }, { "mode", "3" } };
+            PhotonCloud.HostRoom("r2", new RoomOptions { MaxPlayers = 4, CustomRoomProperties = properties, CustomRoomPropertiesForLobby = new[] { "version", "pass", "name", "map", "mode" } }, "Host");
+            Press("BrowseServersButton", 5);
+            Engine.Step(5);
+
+            Assert.Equal("Alpha", Assert.Single(Rows()).customRoomNameText.text);
+            AssertNoErrors();
+        }
+
+        [Fact]
         public void APasswordRoomAsksForThePasswordAndOnlyTheRightOneJoins()
         {
             OpenMultiplayer();
