@@ -151,7 +151,7 @@ public class ItemUnlocksData : MonoBehaviour
         }
 
         // The saved list is walked by position, so index i must map to the same item in both
-        // lists; a saved list longer than the base list would throw here.
+        // lists; saved entries past the base list (from a newer version) are dropped.
         if (savedDataWeaponsList != null)
         {
 
@@ -205,7 +205,7 @@ public class ItemUnlocksData : MonoBehaviour
 
         if (savedDataDroneList != null)
         {
-            for (int i = 0; i < savedDataDroneList.Count; i++)
+            for (int i = 0; i < savedDataDroneList.Count && i < baseDataDroneList.Count; i++)
             {
                 tempDroneDataModel = savedDataDroneList[i];
                 baseDroneDataModel = baseDataDroneList[i];
@@ -237,7 +237,7 @@ public class ItemUnlocksData : MonoBehaviour
 
         if (savedDataCharacterList != null)
         {
-            for (int i = 0; i < savedDataCharacterList.Count; i++)
+            for (int i = 0; i < savedDataCharacterList.Count && i < baseDataCharacterList.Count; i++)
             {
                 tempCharacterDataModel = savedDataCharacterList[i];
                 baseCharacterDataModel = baseDataCharacterList[i];
@@ -266,7 +266,7 @@ public class ItemUnlocksData : MonoBehaviour
 
         if (savedDataVehicleList != null)
         {
-            for (int i = 0; i < savedDataVehicleList.Count; i++)
+            for (int i = 0; i < savedDataVehicleList.Count && i < baseDataVehicleList.Count; i++)
             {
                 tempVehicleDataModel = savedDataVehicleList[i];
                 baseVehicleDataModel = baseDataVehicleList[i];
@@ -296,7 +296,7 @@ public class ItemUnlocksData : MonoBehaviour
 
         if (savedDataAbilityList != null)
         {
-            for (int i = 0; i < savedDataAbilityList.Count; i++)
+            for (int i = 0; i < savedDataAbilityList.Count && i < baseDataAbilityList.Count; i++)
             {
                 tempAbilityDataModel = savedDataAbilityList[i];
                 baseAbilityDataModel = baseDataAbilityList[i];
@@ -322,7 +322,7 @@ public class ItemUnlocksData : MonoBehaviour
 
         if (savedDataGrenadeList != null)
         {
-            for (int i = 0; i < savedDataGrenadeList.Count; i++)
+            for (int i = 0; i < savedDataGrenadeList.Count && i < baseDataGrenadeList.Count; i++)
             {
                 tempGrenadeDataModel = savedDataGrenadeList[i];
                 baseGrenadeDataModel = baseDataGrenadeList[i];
@@ -967,8 +967,8 @@ public class ItemUnlocksData : MonoBehaviour
             _json = PlayerPrefs.GetString(wpPPKey);
         }
         
-        //create base list
-        List<WeaponDataModel> tempList = CreateEmptyWeaponList();
+        //create base list, its mtd compressed as the saved entries' are
+        List<WeaponDataModel> tempList = new List<WeaponDataModel>(CompressWeaponData(CreateEmptyWeaponList()));
 
         //read saved data
         List<WeaponDataModel> loadedDataList = WeaponDataDeserializeFromJson(_json);

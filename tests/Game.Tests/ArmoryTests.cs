@@ -230,6 +230,23 @@ namespace Game.Tests
             AssertNoErrors();
         }
 
+        [Fact]
+        public void ASaveWithoutSomeWeaponsLeavesTheirMaterialsForSale()
+        {
+            // An older save that holds the Assault Rifle (10) alone; the Pistol (0) is owned by default.
+            PlayerPrefs.SetString(ItemUnlocksData.wpPPKey, "{\"dataList\":[{\"id\":10,\"unl\":2,\"ba\":0,\"ls\":0,\"ts\":0,\"aa\":0,\"mt\":0,"
+                + "\"bad\":[2,1],\"lsd\":[2,1],\"tsd\":[2,1],\"aad\":[2,1,1,1,0,0,0],\"mtd\":[0]}]}");
+            OpenArmory();
+            Press("SecondaryTypeButton", 1);
+            Press("CustomizeButton", 1);
+            Press("WeaponMaterialTab", 1);
+            Press("SwipeRightButton", 1);
+
+            Assert.NotNull(GameObject.Find("PurchaseButton"));
+            Assert.Equal(1, ItemUnlocksData.GetWeaponData(0).mtd[2]);
+            AssertNoErrors();
+        }
+
         // ------------------------------------------------------------------ Back
 
         [Fact]

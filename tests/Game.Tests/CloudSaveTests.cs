@@ -21,5 +21,19 @@ namespace Game.Tests
             Assert.Equal(2, ItemUnlocksData.GetWeaponData(10).unl);
             AssertNoErrors();
         }
+
+        [Fact]
+        public void CloudDataOfANewerVersionWithMoreItemsLoadsTheKnownOnes()
+        {
+            StartMission();
+            ButtonsListener buttons = UnityEngine.Object.FindObjectOfType<ButtonsListener>();
+            UnityEngine.PlayerPrefs.SetString(ItemUnlocksData.grPPKey, "{\"dataList\":[{\"id\":0,\"unl\":2},{\"id\":1,\"unl\":2},{\"id\":2,\"unl\":2}]}");
+
+            buttons.SaveData();
+            buttons.LoadData();
+
+            Assert.Equal(2, ItemUnlocksData.GetGrenadeData(1).unl);
+            AssertNoErrors();
+        }
     }
 }
