@@ -111,7 +111,8 @@ public class SettingsManager : MonoBehaviour
         // This copies enableSounds before AudioMixerCor recomputes it from the saved volume, so it
         // reflects the static value held at this point.
         enableClicks = enableSounds;
-        // ApplySoundsVolume runs one frame later and sets enableSounds again from the volume.
+        // ApplySoundsVolume runs one frame later and sets enableSounds again from the volume, so
+        // AudioMixerCor turns the sounds of demo mode off once more after it.
         if (ObjectFinder.GetDemoMode()) { enableSounds = false; }
         StartCoroutine(AudioMixerCor());
     }
@@ -121,6 +122,7 @@ public class SettingsManager : MonoBehaviour
         yield return null;
         ApplySoundsVolume(soundsVolume);
         ApplyMusicVolume(musicVolume);
+        if (ObjectFinder.GetDemoMode()) { enableSounds = false; }
     }
 
     public void SetSoundsVolume() {

@@ -101,6 +101,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheMenuDemoStartsWithSoundsOffAtAStoredVolume()
+        {
+            PlayerPrefs.SetFloat("soundsVolume", 0.5f);
+
+            SettingsManager settings = OpenSettings();
+
+            Assert.Equal(-6.02f, Mixer(settings, "soundsVol"), 2);
+            Assert.False(SettingsManager.enableSounds);
+        }
+
+        [Fact]
         public void ChoosingARegionStoresItAsTheManualRegionAndTheLastEntryClearsIt()
         {
             OpenSettings();
