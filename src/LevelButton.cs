@@ -152,6 +152,8 @@ public class LevelButton : MonoBehaviour
 	private IEnumerator ShowFlashEffect(Image image)
 	{
 		image.gameObject.SetActive(true);
+		// UpdateButton disabled the Image itself.
+		image.enabled = true;
 		CanvasGroup canvasGroup = image.GetComponent<CanvasGroup>();
 		float currentFlashTime = 0f;
 		float flashTime = 0.3f;

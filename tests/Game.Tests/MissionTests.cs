@@ -85,6 +85,8 @@ namespace Game.Tests
         {
             PlayerPrefs.SetInt("m0", 1);
             BootToMenu();
+            Press("PlayButton");
+            Assert.True(Find<LevelButton>("LevelButton1").unlockedImage.isActiveAndEnabled);
             Engine.Step(100);
 
             // The flash (0.3 s in, 1.5 s out) is remembered under the key + "unl".
