@@ -279,9 +279,11 @@ public class ExperienceVisualizer : MonoBehaviour {
         effectCorRunning = false;
     }
 
-    private void Disable() {
+    private void OnDisable() {
         if ( expEffectCoroutine != null )
             StopAllCoroutines();
+        // The stopped pop-up coroutine no longer clears its flag, so the next gain starts a new one.
+        effectCorRunning = false;
     }
 
     #endregion VisualizeExperience
@@ -332,6 +334,10 @@ public class ExperienceVisualizer : MonoBehaviour {
 
 
     private int GetLevelInstance() {
+        // maxExperience is set in FindComponents, which may not have run yet.
+        if ( !componentsFound )
+            FindComponents();
+
         int exp = CurrencyExpManager.GetExperienceCount();
         exp = exp <= maxExperience ? exp : maxExperience;
 
@@ -340,6 +346,10 @@ public class ExperienceVisualizer : MonoBehaviour {
 
 
     private float GetLevelFloatInstance() {
+        // maxExperience is set in FindComponents, which may not have run yet.
+        if ( !componentsFound )
+            FindComponents();
+
         int exp = CurrencyExpManager.GetExperienceCount();
         exp = exp <= maxExperience ? exp : maxExperience;
 
