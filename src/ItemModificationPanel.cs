@@ -63,7 +63,12 @@ public class ItemModificationPanel : MonoBehaviour
 
     void Awake()
     {
-        FindComponents();
+        // Activate may have found them already; Initialize enabling the panel then runs Awake,
+        // which must not reset the carousel midway.
+        if (!componentsFound)
+        {
+            FindComponents();
+        }
     }
 
     public void Activate()
@@ -393,7 +398,7 @@ public class ItemModificationPanel : MonoBehaviour
         {
             gameObject.SetActive(true);
         }
-        else if (savedModData.Length == 0 && gameObject.activeInHierarchy)
+        else if (savedModData.Length == 0)
         {
             gameObject.SetActive(false);
 
