@@ -14,7 +14,7 @@ public class ADManager : MonoBehaviour {
         {
             if (instance == null)
             {
-                instance = new ADManager();
+                instance = new GameObject("ADManager").AddComponent<ADManager>();
             }
             return instance;
         }

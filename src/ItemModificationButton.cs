@@ -145,7 +145,7 @@ public class ItemModificationButton : MonoBehaviour
         }
         else if (ulockableCount <= 1)
         {
-            if (gameObject.activeInHierarchy)
+            if (gameObject.activeSelf)
             {
                 gameObject.SetActive(false);
             }

@@ -130,7 +130,7 @@ public class MenuManager : UIManager
 			LocalisationManager.Initialise(loginGooglePlayScreen.gameObject);
 			activeSingleScreen = loginGooglePlayScreen.ActivateScreen();
 		}
-		else
+		else if(!show)
 		{
 			loginGooglePlayScreen.DeactivateScreen();
 			activeSingleScreen = null;

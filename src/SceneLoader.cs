@@ -112,6 +112,8 @@ public class SceneLoader : MonoBehaviour {
    {
        splashScreen.SetActive(true);
        Debug.Log("Start scene load");
+       // The previous load's splash may still be waiting or fading out.
+       StopAllCoroutines();
        StartCoroutine(LevelCoroutine(sceneName));
    }
 
