@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // J19 abilities (grenade, support drone, special ability) and J20 orbital support, in the offline Survive match.
+    // Abilities (grenade, support drone, special ability) and orbital support, in the offline Survive match.
     public class AbilityTests : GameTest
     {
         static AbilitiesManager Abilities()

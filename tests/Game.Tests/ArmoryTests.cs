@@ -7,8 +7,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // J9 armory: browse, buy, equip; J10 mod shop; J11 persisted unlocks, loadout and mods;
-    // Back from the armory; J32 the loadout checksum ("TempAppData") WeaponManager checks.
+    // Armory: browse, buy, equip; mod shop; persisted unlocks, loadout and mods;
+    // Back from the armory; the loadout checksum ("TempAppData") WeaponManager checks.
     public class ArmoryTests : GameTest
     {
         /// <summary>Boots, gets the crystals (before the screen opens: a gain presses Back) and opens the armory.</summary>
@@ -41,7 +41,7 @@ namespace Game.Tests
         }
 
 
-        // ------------------------------------------------------------------ J9
+        // ------------------------------------------------------------------ armory: browse, buy, equip
 
         [Fact]
         public void APlayerBrowsesBuysAndEquipsAWeapon()
@@ -122,7 +122,7 @@ namespace Game.Tests
             Assert.Equal(1000, CurrencyExpManager.GetCurrencyCount());
         }
 
-        // ------------------------------------------------------------------ J10
+        // ------------------------------------------------------------------ mod shop
 
         [Fact]
         public void AModIsPreviewedBoughtForItsShareOfTheItemPriceAndOwnedModsActivate()
@@ -198,7 +198,7 @@ namespace Game.Tests
             Assert.Equal(1, ItemUnlocksData.GetCharacterData(0).mtd[1]);
         }
 
-        // ------------------------------------------------------------------ J11
+        // ------------------------------------------------------------------ persisted unlocks, loadout and mods
 
         [Fact]
         public void UnlocksLoadoutAndModsSurviveARestart()
@@ -272,7 +272,7 @@ namespace Game.Tests
             AssertNoErrors();
         }
 
-        // ------------------------------------------------------------------ J32
+        // ------------------------------------------------------------------ loadout checksum
 
         /// <summary>An autopilot character, as Ai starts it: its WeaponManager loads the saved loadout and checks it.</summary>
         static void StartAutopilotWeapons()

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // J22 bonuses and dispensers.
+    // Bonuses and dispensers.
     public class BonusTests : GameTest
     {
         static WeaponSlot Slot(GameObject player, WeaponManager.WeaponType type)

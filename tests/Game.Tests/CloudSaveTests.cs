@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // J8: the unlock data kept for the cloud save (ButtonsListener.SaveData / LoadData).
+    // The unlock data kept for the cloud save (ButtonsListener.SaveData / LoadData).
     public class CloudSaveTests : GameTest
     {
         [Fact]

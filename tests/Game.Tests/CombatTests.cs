@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // J17 move, aim, shoot, reload, switch weapons; J18 damage, death, respawn; J23 AI enemies.
+    // Move, aim, shoot, reload, switch weapons; damage, death, respawn; AI enemies.
     public class CombatTests : GameTest
     {
         static CharacterStats FirstEnemy()

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // J12: currency, experience, level.
+    // Currency, experience, level.
     public class CurrencyTests : GameTest
     {
         [Fact]

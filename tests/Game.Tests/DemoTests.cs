@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // J4 the menu's background demo battle.
+    // The menu's background demo battle.
     public class DemoTests : GameTest
     {
         [Fact]

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // J32: the health checksum of the local player, in an online match.
+    // The health checksum of the local player, in an online match.
     public class IntegrityTests : OnlineTest
     {
         [Fact]

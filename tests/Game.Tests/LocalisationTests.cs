@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // J26: localisation by the device language (English here).
+    // Localisation by the device language (English here).
     public class LocalisationTests : GameTest
     {
         static Text MakeText(string name, string text, bool translatable, Transform parent = null)

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // J14 match lifecycle, J15 Survive, J16 spawning the player.
+    // Match lifecycle, Survive, spawning the player.
     public class MatchTests : GameTest
     {
         [Fact]

@@ -5,11 +5,11 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // J3 main menu and screen navigation, J6 ads and rewarded video, J7 rate/more games/quit,
-    // J8 leaderboard without sign-in.
+    // Main menu and screen navigation, ads and rewarded video, rate/more games/quit,
+    // leaderboard without sign-in.
     public class MenuTests : GameTest
     {
-        // ------------------------------------------------------------------ J3
+        // ------------------------------------------------------------------ main menu and screen navigation
 
         [Fact]
         public void MainMenuButtonsOpenTheirScreensAndBackOrEscapeReturns()
@@ -102,7 +102,7 @@ namespace Game.Tests
             AssertNoErrors();
         }
 
-        // ------------------------------------------------------------------ J6
+        // ------------------------------------------------------------------ ads and rewarded video
 
         [Fact]
         public void GetCrystalsAsksTheHostForAVideoAndItsAnswerToMainMenuUIAddsACrystal()
@@ -160,7 +160,7 @@ namespace Game.Tests
             AssertNoErrors();
         }
 
-        // ------------------------------------------------------------------ J7
+        // ------------------------------------------------------------------ rate, more games, quit
 
         [Fact]
         public void ExitStoresTheSplashFlagAndQuits()
@@ -188,7 +188,7 @@ namespace Game.Tests
             AssertNoErrors();
         }
 
-        // ------------------------------------------------------------------ J8
+        // ------------------------------------------------------------------ leaderboard without sign-in
 
         [Fact]
         public void LeaderboardWithoutSignInShowsTheLoginScreenUntilClosed()

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // J13: choose and start a mission.
+    // Choose and start a mission.
     public class MissionTests : GameTest
     {
         /// <summary>Boots to the menu and presses Play, which opens the mission map.</summary>

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // J15 modes: Defence, Coop Assault, Training, Deathmatch, and the Survive rating rule (J14 game over).
+    // Modes: Defence, Coop Assault, Training, Deathmatch, and the Survive rating rule (game over).
     public class ModesTests : GameTest
     {
         /// <summary>Starts the mission with missions 0 and 1 done, so the ones after them are open.</summary>

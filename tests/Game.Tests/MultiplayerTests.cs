@@ -7,14 +7,14 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // J28 player name, J29 create a room, J30 room list and join, Back on the multiplayer screen.
+    // Player name, create a room, room list and join, Back on the multiplayer screen.
     public class MultiplayerTests : GameTest
     {
         /// <summary>Main menu → MULTIPLAYER; waits until the launcher has joined the lobby and the list cooldown is over.</summary>
         static MultiplayerUIManager OpenMultiplayer()
         {
             BootToMenu();
-            // The match on the map is other jobs' work: here the map scene loads empty.
+            // The match on the map is tested elsewhere: here the map scene loads empty.
             Engine.RegisterScene("game_level2", () => { });
             Press("MultiplayerButton", 5);
             Engine.Step(200);

@@ -54,7 +54,7 @@ namespace Game.Tests
         }
     }
 
-    // J31 online match start, ping check and master handoff, disconnects, room visibility.
+    // Online match start, ping check and master handoff, disconnects, room visibility.
     public class OnlineTests : OnlineTest
     {
         [Fact]

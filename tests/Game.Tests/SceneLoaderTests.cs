@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // J2: the scene loading service.
+    // The scene loading service.
     public class SceneLoaderTests : GameTest
     {
         /// <summary>Runs frames until the scene is open and the loading screen has faded out.</summary>

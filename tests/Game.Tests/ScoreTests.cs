@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // J24 score, kill feed, chat, scoreboard, notifications (online, with a second client "Bot").
+    // Score, kill feed, chat, scoreboard, notifications (online, with a second client "Bot").
     public class ScoreTests : OnlineTest
     {
         /// <summary>Bot's character, as its client spawns and sets it up (team 0). Returns its view id.</summary>

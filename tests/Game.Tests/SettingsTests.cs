@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // J25: settings. The sliders, toggles and dropdowns call their SettingsManager handler through
+    // Settings. The sliders, toggles and dropdowns call their SettingsManager handler through
     // the onValueChanged bindings of MenuSettingsUI; a test moves the control.
     public class SettingsTests : GameTest
     {

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // J1: boot and open the main menu; J5: the GDPR consent dialog (in the menu).
+    // Boot and open the main menu; the GDPR consent dialog (in the menu).
     public class StartTests : GameTest
     {
         [Fact]

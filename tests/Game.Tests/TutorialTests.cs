@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // J27 tutorial prompts in the match HUD.
+    // Tutorial prompts in the match HUD.
     public class TutorialTests : GameTest
     {
         static readonly string[] Prompts = { "OrbitalSupportTutorial", "SupportDroneTutorial", "SpecialAbilityTutorial", "WeaponSelectTutorial" };

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // J21 vehicles: called in by the class ability, entered through its sphere and the vehicle button, driven, left.
+    // Vehicles: called in by the class ability, entered through its sphere and the vehicle button, driven, left.
     public class VehicleTests : GameTest
     {
         static GameObject CallVehicle()

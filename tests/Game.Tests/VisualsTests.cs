@@ -7,8 +7,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // The looks of the match: J18 monster damage types (MonsterCustomizer), J10/J17 ammo-type mod (WeaponCustomizer,
-    // ParticleSystemModifier), J19 the Cloak (InvisibilityField, CharacterCustomizer), J10 character and drone camo in the match.
+    // The looks of the match: monster damage types (MonsterCustomizer), ammo-type mod (WeaponCustomizer,
+    // ParticleSystemModifier), the Cloak (InvisibilityField, CharacterCustomizer), character and drone camo in the match.
     public class VisualsTests : GameTest
     {
         /// <summary>Opens the armory's mod shop of the category and buys the first mod to the right on the tab.</summary>
