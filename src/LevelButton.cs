@@ -86,7 +86,7 @@ public class LevelButton : MonoBehaviour
 			GetComponent<Button>().interactable = true;
 			// The flash plays once per mission: the "unl" key is only set after it finishes.
 			// Coroutines cannot start on an inactive object, hence the hierarchy check.
-			if (!unlockedEffectShown && PlayerPrefs.GetInt(missionData.GetPlayerPrefsKey() + "unl", 0) == 0 && base.gameObject.activeInHierarchy)
+			if (!unlockedEffectShown && PlayerPrefs.GetInt(missionData.GetPlayerPrefsKey() + "unl", 0) == 0 && gameObject.activeInHierarchy)
 			{
 				StartCoroutine(ShowFlashEffect(unlockedImage));
 			}
@@ -121,7 +121,7 @@ public class LevelButton : MonoBehaviour
 			if (starsCount > 0)
 			{
 				// 32 units per star, so 3 stars gives a width of 96.
-				ratingImageTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, 32f * (float)starsCount);
+				ratingImageTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, 32f * starsCount);
 			}
 			else
 			{

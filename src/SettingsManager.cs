@@ -90,7 +90,7 @@ public class SettingsManager : MonoBehaviour
         lookSensitivity = PlayerPrefs.GetFloat(LOOK_SENSITIVITY, .5f);
 
         // A null default means that no manual region is stored.
-        prefsRegionManual = PlayerPrefs.GetString(REGION_KEY_MANUAL, (string)null);
+        prefsRegionManual = PlayerPrefs.GetString(REGION_KEY_MANUAL, null);
 
         if (autoAimToggle != null) { autoAimToggle.isOn = enableAutoAim; }
 
@@ -234,7 +234,7 @@ public class SettingsManager : MonoBehaviour
             // Index 8 is the last entry and maps to no token, so choosing it clears the manual
             // region.
             if(dropdownIndex == 8) {                                        //custom
-                PlayerPrefs.SetString(REGION_KEY_MANUAL, (string)null);
+                PlayerPrefs.SetString(REGION_KEY_MANUAL, null);
             } else {
                 string autoRegionToken = PlayerPrefs.GetString(REGION_KEY_AUTO, string.Empty);
                 string regionToken = GetRegionToken(dropdownIndex);
@@ -242,7 +242,7 @@ public class SettingsManager : MonoBehaviour
                 // Choosing the detected best region stores no manual region, so the auto choice
                 // keeps applying.
                 if (regionToken == autoRegionToken) {                       //auto
-                    PlayerPrefs.SetString(REGION_KEY_MANUAL, (string)null);
+                    PlayerPrefs.SetString(REGION_KEY_MANUAL, null);
                 } else {                                                    //manual
                     PlayerPrefs.SetString(REGION_KEY_MANUAL, regionToken);
                 }
