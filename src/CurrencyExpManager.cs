@@ -128,17 +128,13 @@ public class CurrencyExpManager: MonoBehaviour {
 
 	private void InstanceReadCloudData(string _clodData){
 
-		char c = '|';
-
-		string[] arr_str = _clodData.Split (c);
-
-		int vCount = arr_str.Length;
+		string[] arr_str = _clodData.Split ('|');
 
 		string levelStr = null;
 
 		// Cloud data is '|' separated with the level in field 9; a shorter record counts as level
 		// 0.
-		if (vCount > 9) {
+		if (arr_str.Length > 9) {
 			levelStr = arr_str [9];
 		}
 
@@ -176,11 +172,11 @@ public class CurrencyExpManager: MonoBehaviour {
 
 				// if needed, we create one
 				if (_instance == null) {
-					var obj = GameObject.Instantiate(Resources.Load<GameObject>("CurrencyExpManager")) as GameObject;
-					_instance = obj.GetComponent<CurrencyExpManager>();
+					var singletonObject = GameObject.Instantiate(Resources.Load<GameObject>("CurrencyExpManager"));
+					_instance = singletonObject.GetComponent<CurrencyExpManager>();
 
-					obj.name = "(singleton) " + typeof(CurrencyExpManager);
-					DontDestroyOnLoad(obj);
+					singletonObject.name = "(singleton) " + typeof(CurrencyExpManager);
+					DontDestroyOnLoad(singletonObject);
 				}
 			}
 

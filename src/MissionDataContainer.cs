@@ -63,7 +63,7 @@ public class MissionDataContainer : MonoBehaviour
 
 				if(_instance == null)
 				{
-					GameObject gameObject = (GameObject)GameObject.Instantiate(Resources.Load<GameObject>("MissionDataContainer"));
+					GameObject gameObject = GameObject.Instantiate(Resources.Load<GameObject>("MissionDataContainer"));
 					_instance = gameObject.GetComponent<MissionDataContainer>();
 					gameObject.name = "(singleton) "+ typeof(MissionDataContainer).ToString();
 					

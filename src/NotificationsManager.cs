@@ -106,7 +106,7 @@ public class NotificationsManager : MonoBehaviour
     private void SpawnNotofocationPanel(GameObject _panelPrefab, string _value)
     {
 
-        panel = Instantiate(_panelPrefab) as GameObject;
+        panel = Instantiate(_panelPrefab);
         panelTransform = panel.GetComponent<Transform>();
         panelScript = panel.GetComponent<NotificationPanel>();
        

@@ -474,7 +474,7 @@ public class SceneLoader : MonoBehaviour {
                 {
                     // Requires a "SceneLoader" prefab in a Resources folder; only this path runs
                     // FindElements and DontDestroyOnLoad.
-                    GameObject SceneLoaderObject = Instantiate(Resources.Load<GameObject>("SceneLoader")) as GameObject;
+                    GameObject SceneLoaderObject = Instantiate(Resources.Load<GameObject>("SceneLoader"));
    					_instance = SceneLoaderObject.GetComponent<SceneLoader>();
                     SceneLoaderObject.name = "(singleton) "+ typeof(SceneLoader).ToString();
    					_instance.FindElements();
