@@ -1305,10 +1305,9 @@ public class ItemUnlocksData : MonoBehaviour
     /// </summary>
     void ReadCloudData(string _clodData)
     {
-        char s = '|';
         // Example: "x|W|D" gives len 3, so only wpCloudData and drCloudData are set and the other
         // four stay null.
-        string[] temp = _clodData.Split(s);
+        string[] temp = _clodData.Split('|');
         int len = temp.Length;
         wpCloudData = null;
         drCloudData = null;
