@@ -29,13 +29,13 @@ public class ADManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Calls the no-argument Java method named by str on the current activity. Any exception is
+    /// Calls the no-argument Java method named by methodName on the current activity. Any exception is
     /// discarded, so callers never see a failure, and the success logs in the wrappers run either
     /// way.
     /// </summary>
-    public void ShowAD(string str)
+    public void ShowAD(string methodName)
     {
-        Debug.Log(str);
+        Debug.Log(methodName);
         try
         {
             using (AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
@@ -44,7 +44,7 @@ public class ADManager : MonoBehaviour {
                 using (AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity"))
                 {
 
-                    jo.Call(str);
+                    jo.Call(methodName);
                    
                 }
             }
@@ -55,9 +55,9 @@ public class ADManager : MonoBehaviour {
     /// <summary>
     /// Same as ShowAD(string), but passes arg as the single string parameter of the Java method.
     /// </summary>
-    public void ShowAD(string str,string arg)
+    public void ShowAD(string methodName,string arg)
     {
-        Debug.Log(str);
+        Debug.Log(methodName);
         try
         {
             using (AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
@@ -66,7 +66,7 @@ public class ADManager : MonoBehaviour {
                 using (AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity"))
                 {
 
-                    jo.Call(str, arg);
+                    jo.Call(methodName, arg);
 
                 }
             }
@@ -106,7 +106,7 @@ public class ADManager : MonoBehaviour {
         Debug.Log("ShowDie调用成功");
     }
 
-    public void ShowVideo(string name, string str, string str1)
+    public void ShowVideo(string name, string callbackObject, string callbackMethod)
     {
         ShowAD(name);
         Debug.Log(name + "激励调用成功");
@@ -115,7 +115,7 @@ public class ADManager : MonoBehaviour {
     /// <summary>
     /// Only name and arg reach the activity; name is the Java method that gets called.
     /// </summary>
-    public void ShowVideo(string name, string str, string str1, string arg)
+    public void ShowVideo(string name, string callbackObject, string callbackMethod, string arg)
     {
         ShowAD(name, arg);
         Debug.Log(name + "激励调用成功");
