@@ -69,9 +69,9 @@ public class MultiplayerUIServerCreate : MonoBehaviour
                 serverPasswordInputField.text = serverPassword;
             }
 
-            InputField.SubmitEvent submitEvent2 = new InputField.SubmitEvent();
-            submitEvent2.AddListener(SetServerPassword);
-            serverPasswordInputField.onEndEdit = submitEvent2;
+            InputField.SubmitEvent passwordSubmitEvent = new InputField.SubmitEvent();
+            passwordSubmitEvent.AddListener(SetServerPassword);
+            serverPasswordInputField.onEndEdit = passwordSubmitEvent;
         }
 
         if (serverMapDropdown != null)

@@ -66,11 +66,11 @@ public class ServerListUI : MonoBehaviour
         // Only non-matching rows are un-highlighted here, and the matching row's version, name and
         // password go to the launcher as the selection.
         for (int i = 0; i < serverList.Count; i++) {
-            ServerListElementUI element2 = serverList[i];
-            if (element2 == element) {
-                networkLauncher.SelectRoom(element2.Version, element2.RoomName, element2.RoomPassword);
+            ServerListElementUI listElement = serverList[i];
+            if (listElement == element) {
+                networkLauncher.SelectRoom(listElement.Version, listElement.RoomName, listElement.RoomPassword);
             } else {
-                element2.SetHighlighted(false);
+                listElement.SetHighlighted(false);
             }
         }
     }

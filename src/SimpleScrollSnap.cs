@@ -163,18 +163,18 @@ public class SimpleScrollSnap : MonoBehaviour
         this.listing = true;
         // Steps from the nearest element, not from the current target, so repeated calls before
         // the list moves land on the same element.
-        int num = this.minElementNum + changePosCount;
+        int elementNum = this.minElementNum + changePosCount;
 
         // Wrapping jumps to the far end for any overshoot, so a step of -2 from index 0 also lands
         // on the last element.
-        if ( num < 0 ) // If we cross to first element, continue from the last element
-            num = this.elements.Length - 1;
+        if ( elementNum < 0 ) // If we cross to first element, continue from the last element
+            elementNum = this.elements.Length - 1;
 
-        if ( num > this.elements.Length - 1 ) // If we cross to last element, continue from the first element
-            num = 0;
+        if ( elementNum > this.elements.Length - 1 ) // If we cross to last element, continue from the first element
+            elementNum = 0;
 
         // Update the selected element number
-        this.targetElementNum = num;
+        this.targetElementNum = elementNum;
 
     }
 
