@@ -150,12 +150,12 @@ public class SceneLoader : MonoBehaviour {
 	// return scenedata based on stringid
 	public SceneData GetSceneDataInstance(string _stringId)
 	{
-		int newInt;
+		int id;
 		// A non-numeric id parses as 0 and resolves to the first scene.
-		int.TryParse(_stringId, out newInt);
-		if(newInt < sceneData.Length)
+		int.TryParse(_stringId, out id);
+		if(id < sceneData.Length)
 		{
-			return sceneData[newInt];
+			return sceneData[id];
 		}
 		return null;
 	}
@@ -163,11 +163,11 @@ public class SceneLoader : MonoBehaviour {
 	//return the scene title translated based on stringid
 	public string GetSceneTitleInstance(string _stringId)
 	{
-		int newInt;
-		int.TryParse(_stringId, out newInt);
-		if (newInt < translatedSceneNames.Count)
+		int id;
+		int.TryParse(_stringId, out id);
+		if (id < translatedSceneNames.Count)
 		{
-			return translatedSceneNames[newInt];
+			return translatedSceneNames[id];
 		}
 		return null;
 	}
@@ -175,10 +175,10 @@ public class SceneLoader : MonoBehaviour {
 	//return the game mode title translated based on stringid
 	public string GetGameModeTitleInstance(string _stringId)
 	{
-		int newInt;
-		int.TryParse (_stringId, out newInt);	
+		int id;
+		int.TryParse (_stringId, out id);	
 		// The id is not clamped; it must lie within the game mode enum range.
-		return gameModeData[newInt].translatedName;
+		return gameModeData[id].translatedName;
 	}
 
 	//return the game mode title translated based on gameMode
@@ -196,19 +196,18 @@ public class SceneLoader : MonoBehaviour {
 		//return game mode data based on stringid
 		public PlayerSpawner.GameMode GetGameModeInstance(string _stringId)
 		{
-			int newInt;
-			int.TryParse(_stringId, out newInt);
+			int id;
+			int.TryParse(_stringId, out id);
 			// The cast is unchecked, so any parsed integer becomes a GameMode value.
-			PlayerSpawner.GameMode tmpGameMode = (PlayerSpawner.GameMode) newInt;
-			return tmpGameMode;
+			return (PlayerSpawner.GameMode) id;
 		}
 
 	//return the difficulty title translated based on stringid
 	public string GetDifficultyTitleInstance(string _stringId)
 	{
-		int newInt;
-		int.TryParse (_stringId, out newInt);	
-		return difficultyData[newInt].translatedName;
+		int id;
+		int.TryParse (_stringId, out id);	
+		return difficultyData[id].translatedName;
 	}
 
 	//return the difficulty title translated based on difficulty
@@ -220,10 +219,9 @@ public class SceneLoader : MonoBehaviour {
 		//return game difficulty based on stringid
 		public PlayerSpawner.Difficulty GetDifficultyInstance(string _stringId)
 		{
-			int newInt;
-			int.TryParse(_stringId, out newInt);
-			PlayerSpawner.Difficulty tmpDifficulty = (PlayerSpawner.Difficulty) newInt;
-			return tmpDifficulty;
+			int id;
+			int.TryParse(_stringId, out id);
+			return (PlayerSpawner.Difficulty) id;
 		}
 
    //Waits a frame, then shows the splash screen while loading a scene
