@@ -7,7 +7,7 @@ using Random = UnityEngine.Random;
 /// Runs a dead body's timed physics and removal: ragdoll bodies are destroyed, other bodies are
 /// reset and returned to the pool.
 /// </summary>
-public class DeadBodyLifetime : MonoBehaviour {
+public class DeadBodyLifetime : UnityEngine.MonoBehaviour {
 	#region Variables
 	public bool regdollBody;
 	public Rigidbody rootRigidbody;

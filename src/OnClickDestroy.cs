@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>Provides OnClick() event to network-destroy this GameObject.</summary>
 [RequireComponent(typeof(PhotonView))]
-public class OnClickDestroy : Photon.MonoBehaviour1 {
+public class OnClickDestroy : Photon.MonoBehaviour {
     public bool DestroyByRpc;
     public void OnClick() {
         if (!DestroyByRpc) {

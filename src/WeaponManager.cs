@@ -7,7 +7,7 @@ using Photon;
 /// Owns the weapon slots and shooters of one character. Only the locally controlled player keeps
 /// slots and ammo; remote copies and bots switch by weapon id and replay shots from the network.
 /// </summary>
-public class WeaponManager : MonoBehaviour
+public class WeaponManager : UnityEngine.MonoBehaviour
 {
 	/// <summary>
 	/// The weapon slots are created in the order of the first three values, which WeaponSwap steps

@@ -1,7 +1,7 @@
-// Stand-in for PUN classic's Photon.MonoBehaviour (named MonoBehaviour1 here) and Photon.PunBehaviour callback base.
+// Stand-in for PUN classic's Photon.MonoBehaviour and Photon.PunBehaviour callback base.
 namespace Photon
 {
-    public class MonoBehaviour1 : UnityEngine.MonoBehaviour
+    public class MonoBehaviour : UnityEngine.MonoBehaviour
     {
         private PhotonView pvCache;
 
@@ -19,7 +19,7 @@ namespace Photon
     }
 
     /// <summary>PhotonNetwork calls these by name on every active MonoBehaviour.</summary>
-    public class PunBehaviour : MonoBehaviour1
+    public class PunBehaviour : MonoBehaviour
     {
         public virtual void OnConnectedToMaster() { }
         public virtual void OnFailedToConnectToPhoton(DisconnectCause cause) { }
