@@ -186,7 +186,7 @@ public class JoystickAdvanced : MonoBehaviour, IPointerDownHandler, IPointerUpHa
         // Only the drawn knob is limited to the border circle.
         if (pointerDelta.magnitude > joystickMoveRadius)
             pointerDelta = pointerDelta.normalized * joystickMoveRadius;
-        joyPosV2 = (Vector2)m_Center + pointerDelta;
+        joyPosV2 = m_Center + pointerDelta;
         joystickImageTransform.position = new Vector3(joyPosV2.x, joyPosV2.y, 0);
     }
 

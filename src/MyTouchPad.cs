@@ -68,7 +68,7 @@ public class MyTouchPad : MonoBehaviour, IPointerDownHandler, IPointerUpHandler,
 	private void Start()
 	{
 		m_Image = GetComponent<Image>();
-		m_Center = (Vector2)m_Image.transform.position;
+		m_Center = m_Image.transform.position;
 	}
 
 	public void CreateVirtualAxes()
