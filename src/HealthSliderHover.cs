@@ -441,9 +441,9 @@ public class HealthSliderHover : HealthSlider
         nameOffset = new Vector3(0, screenHeight / 12f * baseNameOffset, 0);
 
         // At 1920 wide, x is accepted from about -231 to 2304.
-        screenLeftBorder = -(float)Screen.width / 8.3f;
+        screenLeftBorder = -Screen.width / 8.3f;
         screenRightBorder = Screen.width * 1.2f;
-        screenTopBorder = -(float)Screen.height / 8.3f;
+        screenTopBorder = -Screen.height / 8.3f;
         screenBottomBorder = Screen.height * 1.2f;
     }
 }
