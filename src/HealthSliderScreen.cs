@@ -39,12 +39,12 @@ public class HealthSliderScreen : HealthSlider
         }
         // Includes inactive children so the fill image is found even when hidden; the last match
         // named HealthSliderFill wins.
-        Transform[] componentsInChildren = base.transform.GetComponentsInChildren<Transform>(true);
-        foreach (Transform transform in componentsInChildren)
+        Transform[] children = transform.GetComponentsInChildren<Transform>(true);
+        foreach (Transform child in children)
         {
-            if (transform.name == "HealthSliderFill")
+            if (child.name == "HealthSliderFill")
             {
-                healthSliderUiFillImage = transform.GetComponent<Image>();
+                healthSliderUiFillImage = child.GetComponent<Image>();
             }
         }
     }
