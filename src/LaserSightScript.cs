@@ -41,12 +41,9 @@ public class LaserSightScript : MonoBehaviour
 	{
 		while (true)
 		{
-			Vector3 position = myTransform.position;
-			Vector3 forward = myTransform.forward;
-			int num = layerMask;
-			if (Physics.Raycast(position, forward, out hit, maxLength, num))
+			if (Physics.Raycast(myTransform.position, myTransform.forward, out hit, maxLength, layerMask))
 			{
-				if ((bool)hit.collider)
+				if (hit.collider)
 				{
 					// Hits within 1 unit of maxLength still draw the full beam.
 					if (hit.distance + 1f < maxLength)
