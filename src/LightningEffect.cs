@@ -58,7 +58,7 @@ public class LightningEffect : MonoBehaviour
 
 	private void RotateLightning()
 	{
-		base.transform.localEulerAngles = new Vector3(UnityEngine.Random.Range(25f, 45f), UnityEngine.Random.Range(0f, 360f), 0f);
+		transform.localEulerAngles = new Vector3(UnityEngine.Random.Range(25f, 45f), UnityEngine.Random.Range(0f, 360f), 0f);
 	}
 
 	private IEnumerator UpdateLightning()
@@ -87,13 +87,13 @@ public class LightningEffect : MonoBehaviour
 	private void RenderLightning(float dist)
 	{
 		lr.positionCount = NumberOfSegments;
-		Vector2 vector = UnityEngine.Random.insideUnitCircle * Radius;
+		Vector2 randomValue = UnityEngine.Random.insideUnitCircle * Radius;
 		for (int i = 1; i < NumberOfSegments - 1; i++)
 		{
-			float num = (float)i * dist / (float)(NumberOfSegments - 1);
-			float x = -vector.x * num * num / (2f * dist) + num * vector.x / 2f;
-			float y = -vector.y * num * num / (2f * dist) + num * vector.y / 2f;
-			lr.SetPosition(i, new Vector3(x + UnityEngine.Random.Range(Randomness, 0f - Randomness), y + UnityEngine.Random.Range(Randomness, 0f - Randomness), num));
+			float z = i * dist / (NumberOfSegments - 1);
+			float x = -randomValue.x * z * z / (2f * dist) + z * randomValue.x / 2f;
+			float y = -randomValue.y * z * z / (2f * dist) + z * randomValue.y / 2f;
+			lr.SetPosition(i, new Vector3(x + UnityEngine.Random.Range(Randomness, -Randomness), y + UnityEngine.Random.Range(Randomness, -Randomness), z));
 		}
 		// The last point always lands on the axis at the full distance.
 		lr.SetPosition(NumberOfSegments - 1, new Vector3(0f, 0f, dist));
