@@ -83,7 +83,7 @@ public class HackField : Bullet
 			lifeTime += Time.deltaTime;
 			yield return null;
 		}
-		base.gameObject.SetActive(false);
+		gameObject.SetActive(false);
 	}
 
 	protected override void FindComponents()

@@ -54,7 +54,7 @@ public class HealingField : Bullet
 				Heal();
 			}
 		}
-		base.gameObject.SetActive(false);
+		gameObject.SetActive(false);
 	}
 
 	private void OnDisable()

@@ -21,7 +21,7 @@ public class LaserRay : MonoBehaviour
 	{
 		lr = GetComponent<LineRenderer>();
 		// Without a LineRenderer the full width stays 0, so the fade below has nothing to shrink.
-		maxBeamPower = ((!(lr == null)) ? lr.startWidth : 0f);
+		maxBeamPower = lr != null ? lr.startWidth : 0f;
 	}
 
 	private void OnEnable()
@@ -60,7 +60,7 @@ public class LaserRay : MonoBehaviour
 		}
 		if (!noAutoDisable)
 		{
-			base.gameObject.SetActive(false);
+			gameObject.SetActive(false);
 		}
 	}
 }
