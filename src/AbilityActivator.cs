@@ -192,7 +192,7 @@ public class AbilityActivator : MonoBehaviour {
 
         // Energy converts to skipped cooldown seconds. With energyPrice 500 and cooldownTime 40, a
         // 100-point reward skips 100 / 500 * 40 = 8 s.
-        float t_reg = (float)_plusEnergy / (float)energyPrice * (float)cooldownTime;
+        float t_reg = (float)_plusEnergy / energyPrice * cooldownTime;
         cooldownTimePassed += t_reg;
     }
 

@@ -45,7 +45,7 @@ public class ShooterMortarSimple : ShooterBullet
         {
             // Scales x and z by up to ±spread percent. For example, x = 50 with spreadX 10 lands
             // between 45 and 55.
-            hitPositionFact = new Vector3(hitPositionAim.x * (1 + ((float)Random.Range(-spreadX, spreadX) / 100)), hitPositionAim.y, hitPositionAim.z * (1 + ((float)Random.Range(-spreadY, spreadY) / 100)));
+            hitPositionFact = new Vector3(hitPositionAim.x * (1 + (Random.Range(-spreadX, spreadX) / 100)), hitPositionAim.y, hitPositionAim.z * (1 + (Random.Range(-spreadY, spreadY) / 100)));
         }
         else
         {
