@@ -9,7 +9,7 @@ public class InvisibilityField : MonoBehaviour
 {
     public Material invisibleMaterial;
 
-    private CharacterCustomizer mm;
+    private CharacterCustomizer characterCustomizer;
     private ComponentFinder cf;
     private CharacterStats cs;
     private HealthSlider hs;
@@ -26,9 +26,9 @@ public class InvisibilityField : MonoBehaviour
 
     void Awake()
     {
-        mm = transform.root.GetComponent<CharacterCustomizer>();
+        characterCustomizer = transform.root.GetComponent<CharacterCustomizer>();
 
-        cs = mm.GetComponent<CharacterStats>();
+        cs = characterCustomizer.GetComponent<CharacterStats>();
     }
 
     void OnEnable()
@@ -99,13 +99,13 @@ public class InvisibilityField : MonoBehaviour
                 }
             }
 
-            mm = searchableCharacter.GetComponent<CharacterCustomizer>();
-            if (mm != null)
+            characterCustomizer = searchableCharacter.GetComponent<CharacterCustomizer>();
+            if (characterCustomizer != null)
             {
                 if (isInvisible)
-                    mm.ChangeMaterials(invisibleMaterial, true);
+                    characterCustomizer.ChangeMaterials(invisibleMaterial, true);
                 else
-                    mm.ResetMaterials();
+                    characterCustomizer.ResetMaterials();
             }
         }
     }
