@@ -36,11 +36,11 @@ public class FakeRocketFlyUp : MonoBehaviour {
     protected void OnEnable() {
         // Speed and lifetime are reset on enable, so a pooled rocket starts fresh on each reuse.
         bulletSpeed = startSpeed;
-        StartCoroutine( WaitForLock() );
+        StartCoroutine( FlyUp() );
     }
 
 
-    protected IEnumerator WaitForLock() {
+    protected IEnumerator FlyUp() {
         lifeTime = 0f;
 
         while ( lifeTime < maxLifeTime ) {
