@@ -19,8 +19,7 @@ public class LocalHover : MonoBehaviour {
 		// Wrap after one full sine period; the sine is near zero there, so the reset barely jumps.
 		if (currentLerpTime > Mathf.PI*2) currentLerpTime = 0.0f;
 		float per = Mathf.Sin (currentLerpTime) * hoverDiap;
-		float num = per;
-		targetPosition = new Vector3 (transform.localPosition.x, (float)num, transform.localPosition.z);
+		targetPosition = new Vector3 (transform.localPosition.x, per, transform.localPosition.z);
 		// Lerping by deltaTime eases toward the target, so y trails the sine smoothly.
 		transform.localPosition = Vector3.Lerp (transform.localPosition, targetPosition,  Time.deltaTime);
 
