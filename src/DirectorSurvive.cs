@@ -127,7 +127,7 @@ public class DirectorSurvive : Director {
 			spawnPosCount=Mathf.Clamp(spawnPosCount, 1, 2);
 			// Example for wave 3 with max power 10: round(10*(1.2+3/20)) gives 14 planned power.
 			// The result is clamped to 1..140.
-			plannedWaveSpawnedPower = (int)Mathf.Round(maxEnemyPower*(1.2f+(waveNum-2f*Mathf.Floor((float)waveNum/5f))/20f));
+			plannedWaveSpawnedPower = (int)Mathf.Round(maxEnemyPower*(1.2f+(waveNum-2f*Mathf.Floor(waveNum/5f))/20f));
 			plannedWaveSpawnedPower=Mathf.Clamp(plannedWaveSpawnedPower, 1, 140);
 		}
 		waveEnemyPrefabsList.Clear();

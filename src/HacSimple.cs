@@ -26,7 +26,7 @@ public class HacSimple : MonoBehaviour
 	/// </summary>
 	private void OnAnimatorIK()
 	{
-		if ((bool)animator)
+		if (animator)
 		{
 			if (lookAtObj != null)
 			{

@@ -21,7 +21,7 @@ public class ScoreManager : MonoBehaviour
 
                 if (_instance == null)
                 {
-                    GameObject singletonObject = (GameObject)Instantiate(Resources.Load<GameObject>("ScoreManager"));
+                    GameObject singletonObject = Instantiate(Resources.Load<GameObject>("ScoreManager"));
                     _instance = singletonObject.GetComponent<ScoreManager>();
                     singletonObject.name = "(singleton) " + typeof(ScoreManager).ToString();
 
