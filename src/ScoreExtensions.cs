@@ -6,7 +6,7 @@ public static class ScoreExtensions
     public static void SetScore(this PhotonPlayer player, int newScore)
     {
         Hashtable playerScore				= new Hashtable();
-		playerScore["score"]				= newScore;
+		playerScore[PunPlayerScores.PlayerScoreProp]				= newScore;
 
 		player.SetCustomProperties(playerScore);
     }
@@ -19,7 +19,7 @@ public static class ScoreExtensions
         int current					= player.GetScore();
 		current						= current + scoreToAddToCurrent;
 		Hashtable playerScore		= new Hashtable();
-		playerScore["score"]		= current;
+		playerScore[PunPlayerScores.PlayerScoreProp]		= current;
 
 		player.SetCustomProperties(playerScore);
     }
@@ -29,7 +29,7 @@ public static class ScoreExtensions
 		object score;
 		// A player with no "score" property counts as 0. A stored value that is not a boxed int
 		// makes this cast throw.
-		if (player.CustomProperties.TryGetValue("score", out score))
+		if (player.CustomProperties.TryGetValue(PunPlayerScores.PlayerScoreProp, out score))
 		{
 			return (int)score;
 		}
