@@ -397,7 +397,7 @@ public class PlayerSpawner : Photon.PunBehaviour
 
         // Only the master client may instantiate scene objects, which is why online this runs only
         // on the master. The prefab is loaded by name.
-        GameObject gmComponent = PhotonNetwork.InstantiateSceneObject(directorPrefab.name, Vector3.zero, Quaternion.identity, 0, null);
+        PhotonNetwork.InstantiateSceneObject(directorPrefab.name, Vector3.zero, Quaternion.identity, 0, null);
     }
     private void SpawnScoreCounter(int newPlayerId, int newTeamId, string newPlayername)
     {
