@@ -36,14 +36,14 @@ public class DirectorDemo : Director
     public override void DirectorStart()
     {
         ObjectFinder.GetPlayerSpawner().PlayerSpawn();
-        StartCoroutine(BonusDispenserSpawnCor());
+        StartCoroutine(EnemySpawnCor());
     }
 
     #endregion
 
     #region Methods
 
-    private IEnumerator BonusDispenserSpawnCor()
+    private IEnumerator EnemySpawnCor()
     {
 
         while (true)
