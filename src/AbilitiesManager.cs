@@ -174,7 +174,7 @@ public class AbilitiesManager : MonoBehaviour {
         }
 
         // Parented to the platform, then zeroed locally so it sits at the mount point.
-        shooter = (GameObject)Instantiate(shooterSpecialObj, platform);
+        shooter = Instantiate(shooterSpecialObj, platform);
         shooter.transform.localPosition = Vector3.zero; //equip const
         // Replaces any special ability this manager held before.
         abilitySpecial = shooter.GetComponent<AbilityActivator>();
